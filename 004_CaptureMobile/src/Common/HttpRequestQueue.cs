@@ -1,0 +1,9 @@
+namespace Capture.Mobile.Common {
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public class HttpRequestQueue {
+        public HttpRequestQueue() {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Capture.Mobile.Common.Utils;
+using Capture.Mobile.MessageEmitter;
+using WELVOTO.Mobile.Core.MessageEmitter;
+using Xamvvm;
+
+namespace Capture.Mobile.ViewModels.LoggedOutViewModels
+{
+    public class NavigationModel : BasePageModel
+    {
+        /// <summary>
+        /// Both overrides only call base, so pop behaviour is BasePageModel's default.
+        /// </summary>
+        public override void NavigationPopped()
+        {
+            base.NavigationPopped();
+        }
+
+        public override bool NavigationCanPop()
+        {
+            return base.NavigationCanPop();
+        }
+    }
+}

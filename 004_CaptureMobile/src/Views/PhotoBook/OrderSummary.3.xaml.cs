@@ -1,0 +1,14 @@
+using Capture.Common.Controls;
+using Capture.Mobile.Common;
+using Capture.Mobile.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Capture.Mobile.Extensions;
+
+namespace Capture.Mobile.Views.PhotoBook
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OrderSummary : CaptureBasePage<OrderSummaryModel>
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Capture.Mobile.Shared.Enums;
+
+namespace Capture.Mobile.Shared.ReadModels
+{
+	public class Question_YesNo : IQuestion
+	{
+		public Guid QuestionId { get; set; }
+		public QuestionType QuestionType { get; set; }
+		public string QuestionText { get; set; }
+
+		public int MinimumValue { get; set; }
+		public int MaximumValue { get; set; }
+	}
+}

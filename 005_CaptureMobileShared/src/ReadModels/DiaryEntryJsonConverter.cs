@@ -35,10 +35,10 @@ namespace Capture.Mobile.Shared.ReadModels
         {
             var rawEntry = JObject.Load(reader);
             var type = rawEntry.Value<string>(nameof(DiaryEntryBase.Type));
-            // A missing or unknown Type string fails TryParse and leaves entryType at its default
-            // value, so such entries read as general entries.
-            DiaryEntryType entryType = DiaryEntryType.General;
-            Enum.TryParse(type, out entryType);
+            // A missing or unknown Type string fails TryParse, so such entries read as general entries.
+            DiaryEntryType entryType;
+            if (!Enum.TryParse(type, out entryType))
+                entryType = DiaryEntryType.General;
             var entry = this.CreateEntryOfType(entryType);
             // Populate fills the new instance from a fresh reader over the buffered JSON, using
             // the same settings.

@@ -1,0 +1,75 @@
+// Stand-in for the app's Android head (MainActivity in 001_App, which can't build here): the
+// program's start on this machine. It sets up Xamarin.Forms without Android, registers the
+// platform's services, loads the app and passes typed commands in as touches.
+using System;
+using System.IO;
+using Xamarin.Forms;
+
+namespace Capture.Host
+{
+    public static class Program
+    {
+        /// <summary>
+        /// Sets up Forms and the platform's services, then creates and starts the app. Settings come
+        /// from the environment: CAPTURE_DATA_DIR (the app's files; a fresh folder is a fresh
+        /// install), CAPTURE_BASE_API_URL and CAPTURE_SYNC_URL (read by the app), CAPTURE_PICK_DIR
+        /// (read by the camera, gallery and file picker stand-ins).
+        /// </summary>
+        public static Screen Start(Func<Application> createApp, Action<string> changed = null)
+        {
+            var dataDir = Environment.GetEnvironmentVariable("CAPTURE_DATA_DIR");
+            if (string.IsNullOrEmpty(dataDir))
+            {
+                dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Capture");
+                Environment.SetEnvironmentVariable("CAPTURE_DATA_DIR", dataDir);
+            }
+            Directory.CreateDirectory(dataDir);
+
+            var loop = new MainLoop();
+            Platform.Init(loop);
+            // App: MainActivity.SetIoc registers IImageHelper and IStripeHelper here, with ILocalise.
+
+            var screen = new Screen(loop);
+            if (changed != null)
+            {
+                screen.Changed += changed;
+            }
+            // App: MainActivity.OnBackPressed's own part (a page's CustomBackButtonAction) goes in
+            // screen.BackPressed.
+            screen.Load(createApp);
+            // App: every 90 s, what the periodic service does for the write queue
+            // (RestTaskProcessor.Instance.Process()).
+            return screen;
+        }
+
+        static int Main()
+        {
+            // App: the app is created here (new App()) once 004 builds it.
+            Func<Application> createApp = null;
+            if (createApp == null)
+            {
+                Console.Error.WriteLine("The app (Capture.Mobile.App) is not in the build yet.");
+                return 1;
+            }
+            using (var screen = Start(createApp, text => Console.WriteLine(Environment.NewLine + text)))
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    try
+                    {
+                        if (!screen.Run(line))
+                        {
+                            break;
+                        }
+                    }
+                    catch (Exception e) when (e is TouchException || e is FormatException)
+                    {
+                        Console.WriteLine("[host] " + e.Message);
+                    }
+                }
+            }
+            return 0;
+        }
+    }
+}

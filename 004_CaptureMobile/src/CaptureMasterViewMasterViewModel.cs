@@ -175,7 +175,7 @@ namespace Capture.Mobile
 					await FullNavigate<PaymentsMenu, PaymentsMenuModel>(new PaymentsMenuModel());
 				}));
 			}
-			if (config != null && config.Features.Contains(Feature.SMS))
+			if (config != null && config.Features.Contains(Feature.Sms))
 			{
 				menuItems.Add(newMenuItem(AppResources.Sms, ResourceImage.SmsIcon, async () =>
 				{

@@ -20,7 +20,7 @@ namespace Capture.Mobile
             var employeeMemberIds = employee.KeyMemberIds ?? new List<Guid>();
             var employeeGroupIds = employee.GroupIds ?? new List<Guid>();
 
-            var hasElevatedPermissions = employeeRoles.Any(r => r == OrganisationRole.Administrator || r == OrganisationRole.Coordinator);
+            var hasElevatedPermissions = employeeRoles.Any(r => r == OrganisationRole.Admin || r == OrganisationRole.Coordinator);
             
             if (post.WorkflowStatus == PostWorkflowStatus.Disapproved)
             {
@@ -49,19 +49,19 @@ namespace Capture.Mobile
                 return false;
             }
 
-            if (post.EmployeePublishOption == EmployeePublishOption.PrivateToPeople
+            if (post.EmployeePublishOption == EmployeePublishOption.IndividualEmployees
                 && post.EmployeesToShareWith?.Contains(employee.Id) == true)
             {
                 return true;
             }
 
-            if (post.EmployeePublishOption == EmployeePublishOption.PrivateToGroup
+            if (post.EmployeePublishOption == EmployeePublishOption.EmployeesInGroup
                 && post.EmployeeGroupsToShareWith?.Intersect(employeeGroupIds)?.Any() == true)
             {
                 return true;
             }
 
-            if (post.EmployeePublishOption == EmployeePublishOption.PublicToAll && hasElevatedPermissions)
+            if (post.EmployeePublishOption == EmployeePublishOption.AllEmployees && hasElevatedPermissions)
             {
                 return true;
             }

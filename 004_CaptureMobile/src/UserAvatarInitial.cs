@@ -69,7 +69,7 @@ namespace Capture.Mobile
                     }
                 }
 
-                avatar = new Avatar() { ArtifactId = artifactsummary.Id, AvatarId = artifactsummary.Id, AvatarType = AvatarType.Artifact, ReducedImages = rImages };
+                avatar = new Avatar() { ArtifactId = artifactsummary.Id, AvatarId = artifactsummary.Id, AvatarType = AvatarType.Custom, ReducedImages = rImages };
             }
 
             return avatar;

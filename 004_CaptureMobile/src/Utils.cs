@@ -66,7 +66,7 @@ namespace Capture.Mobile
             // another publish option reads as "shared".
             string action;
             if ((workflowStatus == PostWorkflowStatus.Draft)
-                || (publishOption == EmployeePublishOption.StayPrivate))
+                || (publishOption == EmployeePublishOption.NoEmployees))
             {
                 action = " created";
             }
@@ -84,7 +84,7 @@ namespace Capture.Mobile
             // " private draft".
             string result = string.Empty;
 
-            if (publishOption == EmployeePublishOption.StayPrivate)
+            if (publishOption == EmployeePublishOption.NoEmployees)
             {
                 result = " private";
             }

@@ -79,7 +79,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/general";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, CreateDiaryGeneralEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, CreateDiaryGeneralEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -152,7 +152,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/general/{1}/attachments/{2}";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response>(url, HttpMethod.Delete, organisationMemberId.ToString(), entryId.ToString(), artifactId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response>(url, HttpMethod.Delete, organisationMemberId.ToString(), entryId.ToString(), artifactId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -171,7 +171,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/arrival";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, CreateDiaryArrivalEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, CreateDiaryArrivalEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -190,7 +190,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/departure";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, CreateDiaryDepartureEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, CreateDiaryDepartureEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -209,7 +209,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/food";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, CreateDiaryFoodEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, CreateDiaryFoodEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -228,7 +228,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/food/{1}/quantity";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, DiaryFoodQuantity>(url, HttpMethod.Put, quantity, organisationMemberId.ToString(), entryId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, DiaryFoodQuantity>(url, HttpMethod.Put, quantity, organisationMemberId.ToString(), entryId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -247,7 +247,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/food/{1}/description";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, string>(url, HttpMethod.Put, description, organisationMemberId.ToString(), entryId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, string>(url, HttpMethod.Put, description, organisationMemberId.ToString(), entryId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -266,7 +266,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/sleep";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, CreateDiarySleepEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, CreateDiarySleepEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -288,7 +288,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/sleep/{1}/duration";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, UInt32>(url, HttpMethod.Put, duration, organisationMemberId.ToString(), entryId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, UInt32>(url, HttpMethod.Put, duration, organisationMemberId.ToString(), entryId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -307,7 +307,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/nappy";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, CreateDiaryNappyEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, CreateDiaryNappyEntry>(url, HttpMethod.Post, entry, organisationMemberId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -326,7 +326,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/nappy/{1}/state";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, DiaryNappyState>(url, HttpMethod.Put, state, organisationMemberId.ToString(), entryId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, DiaryNappyState>(url, HttpMethod.Put, state, organisationMemberId.ToString(), entryId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -348,7 +348,7 @@ namespace Capture.Mobile.Services
                 {
                     string url = TypedAppConfig.Current.BaseApiUrl + "diary/{0}/entries/{1}";
 
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response>(url, HttpMethod.Delete, organisationMemberId.ToString(), entryId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response>(url, HttpMethod.Delete, organisationMemberId.ToString(), entryId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }
@@ -369,7 +369,7 @@ namespace Capture.Mobile.Services
 
                     // The DateTime is serialised by the client, so any time-zone handling depends
                     // on its serializer, unlike the "s" format used for the range query.
-                    await client.GetAsync<WELVOTO.Mobile.Models.Editor.Response, DateTime>(url, HttpMethod.Put, dateRecorded, organisationMemberId.ToString(), entryId.ToString());
+                    await client.GetAsync<WELVOTO.Mobile.Models.Transport.Response, DateTime>(url, HttpMethod.Put, dateRecorded, organisationMemberId.ToString(), entryId.ToString());
 
                     return ApiResponse.SuccessResponse();
                 }

@@ -55,7 +55,7 @@ namespace Capture.Mobile.Services
             return post;
         }
 
-        public async Task<PaginatedPostsDetail> ListPaginatedPosts(Guid? lastPostId, PostSortField sortField = PostSortField.DateCreated, bool sortDirectionDescending = true, int pageSize = 10)
+        public async Task<PaginatedPostsDetail> ListPaginatedPosts(Guid? lastPostId, PostSortField sortField = PostSortField.CreatedDate, bool sortDirectionDescending = true, int pageSize = 10)
         {
             // Starts as an empty page, so callers get an empty result instead of null when the
             // request fails with InvalidOperationException.

@@ -429,7 +429,7 @@ namespace Capture.Mobile.ViewModels
         }
 
 	    /// <summary>
-	    /// Builds the long label. Organisation or Private give one localised word; otherwise group
+	    /// Builds the long label. AllEmployees or NoEmployees give one localised word; otherwise group
 	    /// names and then employee names are joined with ", ". Returns an empty string when neither
 	    /// list has content.
 	    /// </summary>
@@ -439,7 +439,7 @@ namespace Capture.Mobile.ViewModels
 		    var label = string.Empty;
 		    
 		    // First check EmployeePublishOption
-		    if (SelectedEmployeePublishOption == EmployeePublishOption.Organisation || SelectedEmployeePublishOption == EmployeePublishOption.Private)
+		    if (SelectedEmployeePublishOption == EmployeePublishOption.AllEmployees || SelectedEmployeePublishOption == EmployeePublishOption.NoEmployees)
 		    {
 			    // The enum name is the resource key, so renaming an enum member needs a matching
 			    // resource entry.
@@ -481,13 +481,13 @@ namespace Capture.Mobile.ViewModels
 		    
 		    // The count is appended only for the Groups option, even if other options also carry
 		    // groups.
-		    if (SelectedEmployeePublishOption == EmployeePublishOption.Groups && SharedWithEmployeesGroups != null && SharedWithEmployeesGroups.Any())
+		    if (SelectedEmployeePublishOption == EmployeePublishOption.EmployeesInGroup && SharedWithEmployeesGroups != null && SharedWithEmployeesGroups.Any())
 		    {
 			    label = $"{label} ({SharedWithEmployeesGroups.Count})";
 		    }
 
 		    // Groups and SpecificEmployees cannot both hold, so at most one count is appended.
-		    if (SelectedEmployeePublishOption == EmployeePublishOption.SpecificEmployees && SharedEmployeeSummaries != null && SharedEmployeeSummaries.Any())
+		    if (SelectedEmployeePublishOption == EmployeePublishOption.IndividualEmployees && SharedEmployeeSummaries != null && SharedEmployeeSummaries.Any())
 		    {
 			    label = $"{label} ({SharedEmployeeSummaries.Count})";
 		    }

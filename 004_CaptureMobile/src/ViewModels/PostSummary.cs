@@ -71,9 +71,9 @@ namespace Capture.Mobile.ViewModels
         /// </summary>
         void PostSummary_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only Approved gives white. Every other status, including a newly added enum value,
+            // Only Published gives white. Every other status, including a newly added enum value,
             // falls through to light grey.
-            if(WorkflowStatus == PostWorkflowStatus.Approved )
+            if(WorkflowStatus == PostWorkflowStatus.Published )
             {
                 BackgroundColor = Color.White;
             }

@@ -145,7 +145,7 @@ namespace Capture.Mobile.Views
             // UpdateQuestion accepts.
             if (question.Options == null || question.Options.Count == 0)
             {
-                if (question.QuestionType == QuestionType.SingleSelect || question.QuestionType == QuestionType.MultiSelect)
+                if (question.QuestionType == QuestionType.MultipleChoice || question.QuestionType == QuestionType.MultipleSelect)
                 {
                     question.Options = new ObservableCollection<ObservableOption>
                     {
@@ -229,7 +229,7 @@ namespace Capture.Mobile.Views
                         });
 
                 }
-                else if (question.QuestionType == QuestionType.SingleSelect)
+                else if (question.QuestionType == QuestionType.MultipleChoice)
                 {
                     var questionmc = new Question_MultipleChoice
                     {
@@ -253,7 +253,7 @@ namespace Capture.Mobile.Views
                         });
                     }
                 }
-                else if (question.QuestionType == QuestionType.MultiSelect)
+                else if (question.QuestionType == QuestionType.MultipleSelect)
                 {
                     var questionms = new Question_MultipleSelect
                     {
@@ -291,7 +291,7 @@ namespace Capture.Mobile.Views
                         await Task.Run(() => { _messageStore.Dispatch(new YesNoQuestionAdded(_messageId, questionyn)); });
                     }
                 }
-                else if (question.QuestionType == QuestionType.Number)
+                else if (question.QuestionType == QuestionType.Numeric)
                 {
                     var questionn = new Question_Numeric
                     {
@@ -314,8 +314,8 @@ namespace Capture.Mobile.Views
                 // options with non-empty text before the page pops.
                 if (!string.IsNullOrEmpty(question.QuestionText))
                 {
-                    if (question.QuestionType == QuestionType.MultiSelect ||
-                        question.QuestionType == QuestionType.SingleSelect)
+                    if (question.QuestionType == QuestionType.MultipleSelect ||
+                        question.QuestionType == QuestionType.MultipleChoice)
                     {
                         if (question.Options.Count >= 2)
                         {

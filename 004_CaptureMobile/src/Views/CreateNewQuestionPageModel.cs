@@ -237,7 +237,7 @@ namespace Capture.Mobile.Views {
                         // name without a known extension is rejected even though the bytes are
                         // already saved.
                         FileType uploadFileType = Capture.Common.Common.Utils.GetFileType(System.IO.Path.GetExtension(fileItem.FileName));
-                        if (uploadFileType != FileType.NONE)
+                        if (uploadFileType != FileType.Unknown)
                         {
                             // The file shows in the list before the store records the attachment.
                             FilesList.Add(fileItem);
@@ -354,7 +354,7 @@ namespace Capture.Mobile.Views {
             SendMessage = new BaseCommand(async param => {
                 if (QuestionsList != null && QuestionsList.Any())
                 {
-                    await Task.Run(() => _messageStore.Dispatch(new MessageTypeUpdated(_messageId, MessageType.QUESTION)));
+                    await Task.Run(() => _messageStore.Dispatch(new MessageTypeUpdated(_messageId, MessageType.Question)));
                 }
                 // At least one employee or member must be chosen before subject and body are
                 // checked; the message type switch above already happens even if sending stops

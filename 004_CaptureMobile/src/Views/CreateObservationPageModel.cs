@@ -655,7 +655,7 @@ namespace Capture.Mobile.Views
                                     // user is an educator; in every other case the command
                                     // silently stops without opening the tag screen.
                                     if (CrossConnectivity.Current.IsConnected && CaptureSettings.Instance.Roles != null &&
-                                        CaptureSettings.Instance.Roles.Contains(OrganisationRole.Educator))
+                                        CaptureSettings.Instance.Roles.Contains(OrganisationRole.Teacher))
                                     {
                                         var ok = await DisplayAlert(AppResources.NoGroups,
                                             AppResources.NoClassesForOrganization, AppResources.YesButton,
@@ -805,7 +805,7 @@ namespace Capture.Mobile.Views
                         _imageHelper.SaveImage(mFile.Path, filePathToSave);
 
                         // EF-1495 skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
-                        await AddArtifact(brtFileUid, FileType.JPEG, filePathToSave, filePathToSave);
+                        await AddArtifact(brtFileUid, FileType.Image, filePathToSave, filePathToSave);
                     }
 
                     Loading = false;
@@ -845,7 +845,7 @@ namespace Capture.Mobile.Views
                     Loading = true;
 
                     // EF-1495 skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
-                    await AddArtifact(artifactId, FileType.JPEG, mFile.Path, mFile.Path);
+                    await AddArtifact(artifactId, FileType.Image, mFile.Path, mFile.Path);
 
                     Loading = false;
                 });
@@ -884,7 +884,7 @@ namespace Capture.Mobile.Views
 
                     string thumbnailImage = await GetVideoThumbnailImage(filePathToSave);
 
-                    await AddArtifact(artifactId, FileType.MP4, filePathToSave, thumbnailImage);
+                    await AddArtifact(artifactId, FileType.Video, filePathToSave, thumbnailImage);
 
                     Loading = false;
                 });
@@ -924,7 +924,7 @@ namespace Capture.Mobile.Views
 
                     string thumbnailImage = await GetVideoThumbnailImage(file.Path);
 
-                    await AddArtifact(artifactId, FileType.MP4, file.Path, thumbnailImage);
+                    await AddArtifact(artifactId, FileType.Video, file.Path, thumbnailImage);
 
                     Loading = false;
                 });
@@ -1111,8 +1111,8 @@ namespace Capture.Mobile.Views
                         DateRecorded = dateCreated,
                         CreatedByUserId = _userId,
                         CreatedByUserDisplayName = user.DisplayName,
-                        WorkflowStatus = PostWorkflowStatus.Observation,
-                        EmployeePublishOption = EmployeePublishOption.AllSharedEmployees,
+                        WorkflowStatus = PostWorkflowStatus.Draft,
+                        EmployeePublishOption = EmployeePublishOption.AllEmployees,
                         Members = new Dictionary<Guid, string>()
                     };
 
@@ -1127,8 +1127,8 @@ namespace Capture.Mobile.Views
                         DateRecorded = dateCreated,
                         CreatedByUserId = _userId,// EF-589: Missing createdby user object at time of creation
                         CreatedByUserDisplayName = user.DisplayName,
-                        SelectedEmployeePublishOption = EmployeePublishOption.AllSharedEmployees,
-                        WorkflowStatus = PostWorkflowStatus.Observation,
+                        SelectedEmployeePublishOption = EmployeePublishOption.AllEmployees,
+                        WorkflowStatus = PostWorkflowStatus.Draft,
                         Members = new List<MemberSummary>(),
                         Artifacts = new ObservableCollection<Artifact>(),
                         Achievements = new List<Achievement>()
@@ -1234,7 +1234,7 @@ namespace Capture.Mobile.Views
                 // no members there are no parents to share with.
                 ShareWithParentsVisible = Post.Members != null && Post.Members.Count > 0;
                 ShareWithParents = Post.ProxyPublishOptions != null &&
-                                   Post.ProxyPublishOptions.Contains(ProxyPublishOption.AllSharedParents);
+                                   Post.ProxyPublishOptions.Contains(ProxyPublishOption.AllProxies);
 
                 DateRecorded = Post.DateRecorded;
 
@@ -1378,7 +1378,7 @@ namespace Capture.Mobile.Views
         /// <returns></returns>
         public PostWorkflowStatus GetWorkflowStatus()
         {
-            return this._storedPost?.WorkflowStatus ?? PostWorkflowStatus.Observation;
+            return this._storedPost?.WorkflowStatus ?? PostWorkflowStatus.Draft;
         }
 
         /// <summary>
@@ -1396,7 +1396,7 @@ namespace Capture.Mobile.Views
             // Dispatches only when the checkbox state differs from what the post already records,
             // or when no proxy options exist yet, so a redraw that sets ShareWithParents from the
             // store does not echo back as a new event.
-            if (Post.ProxyPublishOptions == null || Post.ProxyPublishOptions.Contains(ProxyPublishOption.AllSharedParents) != ShareWithParents)
+            if (Post.ProxyPublishOptions == null || Post.ProxyPublishOptions.Contains(ProxyPublishOption.AllProxies) != ShareWithParents)
             {
                 await System.Threading.Tasks.Task.Run(() => _postsStore.Dispatch(new PostShareWithProxiesUpdated(PostId, ShareWithParents)));
             }

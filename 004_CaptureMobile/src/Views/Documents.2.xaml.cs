@@ -190,10 +190,10 @@ namespace Capture.Mobile.Views
                     case DocumentVisibility.Private:
                         document.VisibilityText = "Private";
                         break;
-                    case DocumentVisibility.InternalRestricted:
+                    case DocumentVisibility.RestrictedInternal:
                         document.VisibilityText = "Restricted Internal";
                         break;
-                    case DocumentVisibility.InternalUnrestricted:
+                    case DocumentVisibility.Internal:
                         document.VisibilityText = "Internal";
                         break;
                     case DocumentVisibility.Public:

@@ -169,7 +169,7 @@ namespace Capture.Mobile.Views
 				var roles = CaptureSettings.Instance.LoggedInUser.Roles;
 				// Only these three roles may create diary entries; every other role gets the
 				// restricted message and a 10-unit row instead of the shortcuts.
-				if (roles.Contains(OrganisationRole.Admins) 
+				if (roles.Contains(OrganisationRole.Admin) 
 				    || roles.Contains(OrganisationRole.CarerManagement) 
 				    || roles.Contains(OrganisationRole.PracticeNurses))
 				{
@@ -257,7 +257,7 @@ namespace Capture.Mobile.Views
 					 Label = AppResources.Changed, 
 					 NavigationCommand = new Command(async param =>
 					 {
-						 await RedirectToEntryComponent(DiaryEntryType.Changed);
+						 await RedirectToEntryComponent(DiaryEntryType.Nappy);
 					 }), 
 				 },
 				 new NavigationItem

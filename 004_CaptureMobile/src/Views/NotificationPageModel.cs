@@ -171,7 +171,7 @@ namespace Capture.Mobile.Views {
 							_notificationStore.Dispatch<NotificationStore>(new NotificationRead(notification.Id));
 						}
 					);
-					if (notification.NotificationEntityType == PushNotificationEntityType.Query) {
+					if (notification.NotificationEntityType == PushNotificationEntityType.Messaging) {
 						var dest = new MessageDetailPageModel(notification.EntityId);
 						await this.SafeNavigate(dest);
 					} else {

@@ -496,7 +496,7 @@ namespace Capture.Mobile.Views
                 // that is waiting on its author. The logged-in user must also be a credential
                 // owner or a publisher.
                 if (convertedToEmployeePostByUserIdNullable == null
-                    && Post.WorkflowStatus == PostWorkflowStatus.PostAuthorWaitingToConvertPostToOrganisationPost)
+                    && Post.WorkflowStatus == PostWorkflowStatus.AwaitingConversion)
                 {
                     if (CaptureSettings.Instance.LoggedInUser.Roles.Contains(OrganisationRole.CredentialOwner) ||
                         CaptureSettings.Instance.LoggedInUser.Roles.Contains(OrganisationRole.Publisher))

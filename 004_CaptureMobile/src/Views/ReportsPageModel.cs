@@ -98,7 +98,7 @@ namespace Capture.Mobile.Views
                     {
                         role = LegacyRoles.AdminSchool.ToString();
                     }
-                    else if (CaptureSettings.Instance.Roles.Contains(OrganisationRole.Senior))
+                    else if (CaptureSettings.Instance.Roles.Contains(OrganisationRole.SeniorTeacher))
                     {
                         role = LegacyRoles.SeniorTeacher.ToString();
                     }

@@ -12,6 +12,8 @@ namespace Capture.Mobile.Shared.Enums
         NoEmployees = 0,
         AllEmployees = 1,
         EmployeesInGroup = 4,
-        IndividualEmployees = 8
+        IndividualEmployees = 8,
+        AllInGroup = 16,
+        Role = 32
     }
 }

@@ -17,6 +17,8 @@ namespace Capture.Mobile.Shared.Enums
             _optionDescriptions.Add(EmployeePublishOption.AllEmployees, string.Empty);
             _optionDescriptions.Add(EmployeePublishOption.EmployeesInGroup, string.Empty);
             _optionDescriptions.Add(EmployeePublishOption.IndividualEmployees, string.Empty);
+            _optionDescriptions.Add(EmployeePublishOption.AllInGroup, string.Empty);
+            _optionDescriptions.Add(EmployeePublishOption.Role, string.Empty);
         }
 
         private static readonly Dictionary<EmployeePublishOption, string> _optionDescriptions;

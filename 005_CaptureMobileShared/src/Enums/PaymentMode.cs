@@ -11,6 +11,7 @@ namespace Capture.Mobile.Shared.Enums
 		CreditCard = 3,
 		Cash = 4,
 		Cheque = 5,
-		Other = 6
+		Other = 6,
+		Unknown = 7
 	}
 }

@@ -7,6 +7,7 @@ namespace Capture.Mobile.Shared.Enums
 	{
 		Pending = 0,
 		InProgress = 1,
-		Paid = 2
+		Paid = 2,
+		OverDue = 3
 	}
 }

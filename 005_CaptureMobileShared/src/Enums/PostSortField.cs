@@ -3,10 +3,12 @@ using System;
 namespace Capture.Mobile.Shared.Enums
 {
 	/// <summary>
-	/// DateTime (0) is the only sort key and also the default.
+	/// DateTime (0) is the default sort key.
 	/// </summary>
 	public enum PostSortField
 	{
-		DateTime = 0
+		DateTime = 0,
+		CreatedDate = 1,
+		DateModified = 2
 	}
 }

@@ -9,6 +9,13 @@ namespace Capture.Mobile.Shared.Enums
 		Draft = 0,
 		AwaitingApproval = 5,
 		Published = 10,
-		Archived = 20
+		Archived = 20,
+		ActionRequired = 21,
+		AwaitingConversion = 22,
+		DeletedByCredentialOwnerWhenProxyPost = 23,
+		Disapproved = 24,
+		FeedbackReceived = 25,
+		NoLongerRequired = 26,
+		Unknown = 27
     }
 }

@@ -10,6 +10,11 @@ namespace Capture.Mobile.Shared.Enums
         Small = 2,
         Medium = 3,
         MediumLarge = 4,
-        Large = 5
+        Large = 5,
+        Dpi150X150Cropped = 6,
+        PostViewOrg = 7,
+        PlaybackPortrait = 8,
+        SmallPortrait = 9,
+        Video = 10
     }
 }

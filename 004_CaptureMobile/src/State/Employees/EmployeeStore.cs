@@ -62,7 +62,7 @@ namespace Capture.Mobile.State.Employees
                 // The summary is built locally from the command rather than refetched, with an
                 // image avatar by default.
                 return new[] { new EmployeeCreated(new EmployeeSummary{
-                    Avatar = new Avatar(){ AvatarType = AvatarType.Image},
+                    Avatar = new Avatar(){ AvatarType = AvatarType.Custom},
                     FirstName = command.Forename,
                     LastName = command.Surname,
                     Id = employeeId,

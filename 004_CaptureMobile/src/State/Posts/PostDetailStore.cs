@@ -718,14 +718,14 @@ namespace Capture.Mobile.State.Posts
                 if(ev.ShareWithProxies)
                 {
                     // The proxy options are replaced with a single entry rather than appended to.
-                    post.ProxyPublishOptions = new List<ProxyPublishOption> { ProxyPublishOption.ShareWithProxies };
+                    post.ProxyPublishOptions = new List<ProxyPublishOption> { ProxyPublishOption.AllProxies };
 
                     await AddUpdateTaskWithDependencies(ev.Id, async dependentTaskIds =>
                         await _postService.ShareWithProxies(ev.Id, dependentTaskIds));
                 }
                 else
                 {
-                    post.ProxyPublishOptions = new List<ProxyPublishOption> { ProxyPublishOption.DoNotShare };
+                    post.ProxyPublishOptions = new List<ProxyPublishOption> { ProxyPublishOption.NoProxies };
 
                     await AddUpdateTaskWithDependencies(ev.Id, async dependentTaskIds =>
                         await _postService.UnShareWithProxies(ev.Id, dependentTaskIds));

@@ -110,7 +110,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 			if (string.IsNullOrEmpty(highUrl)) highUrl = thumbnailUrl;
 			// For photos, the medium URL is the Video-type reduced image if there is one,
 			// otherwise the thumbnail. The original Url is then not used.
-			if (artifact.FileType == FileType.Photo)
+			if (artifact.FileType == FileType.Image)
 			{
 				var media = artifact.ReducedImages.FirstOrDefault(i => i.ImageType == ReducedImageType.Video);
 				if (media != null) mediumUrl = media.Url;

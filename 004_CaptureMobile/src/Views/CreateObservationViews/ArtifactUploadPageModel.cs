@@ -350,7 +350,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
                     new ReducedImageSummary
                     {
                         Url = thumbnailLocalPath,
-                        ImageType = ReducedImageType.Tiny
+                        ImageType = ReducedImageType.Thumbnail
                     }
                 }
             };
@@ -533,7 +533,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
                         await _imageHelper.DeleteFile(file.Path);
 
                         await AddArtifact(artifactId,
-                                          FileType.Photo,
+                                          FileType.Image,
                                           filePathToSave,
                                           filePathToSave);
                     }
@@ -576,7 +576,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
                         Loading = true;
 
                         await AddArtifact(artifactId,
-                                          FileType.Photo,
+                                          FileType.Image,
                                           file.Path,
                                           file.Path);
                     }

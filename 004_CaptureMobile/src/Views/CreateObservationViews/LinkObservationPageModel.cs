@@ -96,7 +96,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
                     {
                         currentPost = await currentPostTask.PostDetailReadModelToPostViewModel();
 
-                        var otherPosts = _postsStore.GetItems(p => p != null && p.WorkflowStatus == PostWorkflowStatus.Saved);
+                        var otherPosts = _postsStore.GetItems(p => p != null && p.WorkflowStatus == PostWorkflowStatus.Draft);
 
                         if (otherPosts != null && otherPosts.Count > 0)
                         {

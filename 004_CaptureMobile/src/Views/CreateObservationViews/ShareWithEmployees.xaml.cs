@@ -81,23 +81,23 @@ namespace Capture.Mobile.Views.CreateObservationViews
                 EmployeePublishOption.TryParse(this.GetPageModel().PublishOptions[picker.SelectedIndex], out EmployeePublishOption option);
                 switch (option)
                 {
-                    // Self and Role leave the layout untouched, so whatever the last option built
+                    // NoEmployees and Role leave the layout untouched, so whatever the last option built
                     // stays shown.
-                    case EmployeePublishOption.Self:
+                    case EmployeePublishOption.NoEmployees:
                         break;
-                    case EmployeePublishOption.Group:
+                    case EmployeePublishOption.EmployeesInGroup:
                         OptionsDisplayLayout.Children.Clear();
                         IReadOnlyCollection<GroupSummary> tempGroups = App.State.GroupSummaries;
                         InitializeMultiSelectGroups(tempGroups.ToList());
                         break;
-                    case EmployeePublishOption.Individual:
+                    case EmployeePublishOption.IndividualEmployees:
                         OptionsDisplayLayout.Children.Clear();
                         break;
                     case EmployeePublishOption.AllInGroup:
                         OptionsDisplayLayout.Children.Clear();
                         await DisplayGroupSelection(true);
                         break;
-                    case EmployeePublishOption.All:
+                    case EmployeePublishOption.AllEmployees:
                         OptionsDisplayLayout.Children.Clear();
                         break;
                     case EmployeePublishOption.Role:

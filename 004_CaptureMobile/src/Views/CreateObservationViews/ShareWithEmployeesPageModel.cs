@@ -163,13 +163,13 @@ namespace Capture.Mobile.Views.CreateObservationViews
                 return;
             }
             // The readable list is built index-aligned with PublishOptions, which lets the
-            // Some_Members slot be found by its position in PublishOptions.
+            // IndividualEmployees slot be found by its position in PublishOptions.
             var lstEmployeePublishOptions = Utils.ConvertEnumToReadableList<EmployeePublishOption>();
 
-            var index = PublishOptions.IndexOf(EmployeePublishOption.Some_Members.ToString());
+            var index = PublishOptions.IndexOf(EmployeePublishOption.IndividualEmployees.ToString());
             if (index >= 0)
             {
-                lstEmployeePublishOptions[index] = _resourceContainer.GetString(EmployeePublishOption.Some_Members.ToString());
+                lstEmployeePublishOptions[index] = _resourceContainer.GetString(EmployeePublishOption.IndividualEmployees.ToString());
 
                 // This check reads CurrentPost before it is replaced below, so the key people
                 // suffix reflects the previous update; on the first call CurrentPost is still null

@@ -520,7 +520,7 @@ namespace Capture.Mobile.Views.DailyDiary
 					case DiaryEntryType.Arrival:
 						success = await SaveArrivalEntry();
 						break;
-					case DiaryEntryType.NappyChange:
+					case DiaryEntryType.Nappy:
 						// The picker shows readable names, so the value must parse back to the
 						// enum; an unset or unparsable value blocks the save.
 						if (string.IsNullOrEmpty(NappyState) || !Enum.TryParse(NappyState, out DiaryNappyState nappyState))
@@ -754,7 +754,7 @@ namespace Capture.Mobile.Views.DailyDiary
 					EntryTypeIcon = ResourceImage.SleepIcon;
 					IsSleepDurationVisible = true;
 					break;
-				case DiaryEntryType.NappyChange:
+				case DiaryEntryType.Nappy:
 					EntryTypeIcon = ResourceImage.ChangedIcon;
 					EntryTypeName = "Nappy Change";
 					IsNappyStateVisible = true;

@@ -219,8 +219,8 @@ namespace Capture.Mobile.Views.DailyDiary
 
             // Senior and Administrator may edit any entry. Carer adds only page-level editing, and
             // per entry is limited to their own (see IsEditable in the mapping).
-            _isAdminOrSenior = _loggedInUser.Roles.Contains(OrganisationRole.Senior) ||
-                               _loggedInUser.Roles.Contains(OrganisationRole.Administrator);
+            _isAdminOrSenior = _loggedInUser.Roles.Contains(OrganisationRole.SeniorTeacher) ||
+                               _loggedInUser.Roles.Contains(OrganisationRole.Admin);
 
             // IsEditable is only ever set to true here and never cleared.
             if (_isAdminOrSenior || _loggedInUser.Roles.Contains(OrganisationRole.Carer))
@@ -237,7 +237,7 @@ namespace Capture.Mobile.Views.DailyDiary
                     BackgroundColour = "#ffffff00",
                     Icon = ResourceImage.ArrivedIcon,
                     Label = Resx.AppResources.Arrived,
-                    NavigationCommand = new Command(async param => await RedirectToEntryComponent(DiaryEntryType.Arrived))
+                    NavigationCommand = new Command(async param => await RedirectToEntryComponent(DiaryEntryType.Arrival))
                 },
 
                 new NavigationItem
@@ -273,7 +273,7 @@ namespace Capture.Mobile.Views.DailyDiary
                     BackgroundColour = "#ffffff00",
                     Icon = ResourceImage.DepartedIcon,
                     Label = Resx.AppResources.Departed,
-                    NavigationCommand = new Command(async param => await RedirectToEntryComponent(DiaryEntryType.Departed))
+                    NavigationCommand = new Command(async param => await RedirectToEntryComponent(DiaryEntryType.Departure))
                 }
             };
 
@@ -317,7 +317,7 @@ namespace Capture.Mobile.Views.DailyDiary
                 {
                     Artifact attachment = entry.Attachment;
 
-                    if (attachment.FileType == FileType.Photo || attachment.FileType == FileType.Video)
+                    if (attachment.FileType == FileType.Image || attachment.FileType == FileType.Video)
                     {
                         Guid preselectedId = attachment.Id;
                         IBasePage<FullScreenModel> newPage = GetPageFromCache(
@@ -422,7 +422,7 @@ namespace Capture.Mobile.Views.DailyDiary
         {
             switch (type)
             {
-                case DiaryEntryType.Arrived:
+                case DiaryEntryType.Arrival:
                     return ResourceImage.ArrivedIcon;
 
                 case DiaryEntryType.Nappy:
@@ -437,7 +437,7 @@ namespace Capture.Mobile.Views.DailyDiary
                 case DiaryEntryType.Sleep:
                     return ResourceImage.SleepIcon;
 
-                case DiaryEntryType.Departed:
+                case DiaryEntryType.Departure:
                     return ResourceImage.DepartedIcon;
 
                 // Entry types without a mapping get no icon.

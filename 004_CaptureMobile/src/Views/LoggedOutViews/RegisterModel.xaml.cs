@@ -726,7 +726,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 			_organisationService = new OrganisationService ();
 			memberSubscriptionOptions = new List<MemberSubscriptionOption> ();
 			SubscriptionTypes = new ObservableCollection<string> ();
-			_selectedSubscriptionType = SubscriptionType.MonthlyPerMember;
+			_selectedSubscriptionType = SubscriptionType.Monthly;
 			SelectedSubscriptionType = _selectedSubscriptionType.ToString ();
 			OrganisationTypeSelected = _selectedOType.ToString ();
 			_selectedSubscriptionId = string.Empty;
@@ -770,7 +770,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 				OrganisationSizeText = OrganisationSize [SelectedOrgSizeIndex];
 				// Only per-member plans change price with size. Other plan types keep the figures
 				// already shown.
-				if (_selectedSubscriptionType == SubscriptionType.MonthlyPerMember || _selectedSubscriptionType == SubscriptionType.AnnuallyPerMember) {
+				if (_selectedSubscriptionType == SubscriptionType.Monthly || _selectedSubscriptionType == SubscriptionType.Annual) {
 					CalculateAnnualSubscriptionValue (_selectedOType, _selectedSubscriptionType);
 				}
 			});
@@ -914,7 +914,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 					// Annual billing sets IsMonthly to true, the same as
 					// CalculateAnnualSubscriptionValue does. The annual savings text depends on
 					// this flag.
-					if (_selectedSubscriptionType == SubscriptionType.AnnuallyPerMember)
+					if (_selectedSubscriptionType == SubscriptionType.Annual)
 					{
 						IsMonthly = true;
 					}
@@ -956,7 +956,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 
 							if (_selectedSubscriptionType == SubscriptionType.None)
 							{
-								_selectedSubscriptionType = SubscriptionType.MonthlyPerMember;
+								_selectedSubscriptionType = SubscriptionType.Monthly;
 							}
 
 							CalculateAnnualSubscriptionValue(_selectedOType, _selectedSubscriptionType);
@@ -1012,7 +1012,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 							}
 
 							RegisterInfo.CountryCode = CountryCode;
-							RegisterInfo.Market = (Countries.Get(CountryCode)?.Market).Value;
+							RegisterInfo.Market = (WELVOTO.Mobile.Models.Constants.Market)(Countries.Get(CountryCode)?.Market).Value;
 							RegisterInfo.DeviceInfo = new DeviceInfo()
 							{
 								Version = CrossDeviceInfo.Current.Version,
@@ -1197,7 +1197,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 
 			// The baseline always comes from the monthly option, whichever schedule is chosen. The
 			// annual saving is measured against this baseline.
-			var capturePortalVal = memberSubscriptionOptions.FirstOrDefault (x => x.SubscriptionType == SubscriptionType.MonthlyPerMember);
+			var capturePortalVal = memberSubscriptionOptions.FirstOrDefault (x => x.SubscriptionType == SubscriptionType.Monthly);
 			var capturePortalValue = capturePortalVal.Plans.FirstOrDefault (a => a.Required == true).Price;
 
 			var memberValue = capturePortalVal.Plans.FirstOrDefault (a => a.Required == false).Price;
@@ -1225,7 +1225,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 					OrgSizeText = string.Format ("Up to {0} Members :", ((SelectedOrgSizeIndex * incrementMember) + memberCount));
 					SubscriptionCost = string.Format ("£ {0} {1}", (optionalPrice * SelectedOrgSizeIndex), AppResources.VATText);
 
-					if (sType == SubscriptionType.AnnuallyPerMember) 
+					if (sType == SubscriptionType.Annual) 
 					{
 						IsMonthly = true;
 						// The saving is the monthly baseline minus the chosen plan's total. Using

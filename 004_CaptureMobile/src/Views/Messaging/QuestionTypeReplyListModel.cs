@@ -202,7 +202,7 @@ namespace Capture.Mobile.Views.Messaging
         {
             switch(question.QuestionType)
             {
-                case QuestionType.FreeForm:
+                case QuestionType.Freeform:
                     // Guarantees a non-null collection for binding even when there are no
                     // free-text answers.
                     if(question.FreeFormResponseSummaries == null)
@@ -216,7 +216,7 @@ namespace Capture.Mobile.Views.Messaging
                         question.FreeFormResponseSummaries = new ObservableCollection<QuestionResponse_Freeform>(_message.Responses_Freeform);
                     }
                     break;
-                case QuestionType.SingleSelect:
+                case QuestionType.MultipleChoice:
                     // If no question in the set has this id, or it has no options, the summaries
                     // are left as they were.
                     var multipleChoicelist = _message?.Questionset?.MultipleChoiceQuestions?.FirstOrDefault(x => x.QuestionId == question.QuestionId)?.Options;
@@ -239,7 +239,7 @@ namespace Capture.Mobile.Views.Messaging
                         question.MultipleChoiceResponseSummaries = new ObservableCollection<MultipleChoiceResponseSummary>(multipleChoice);
                     }
                     break;
-                case QuestionType.MultiSelect:
+                case QuestionType.MultipleSelect:
                     var multipleSelectlist = _message.Questionset?.MultipleSelectQuestions?.FirstOrDefault(x => x.QuestionId == question.QuestionId)?.Options;
                     if(multipleSelectlist != null)
                     {

@@ -20,15 +20,15 @@ namespace Capture.Mobile.Views.Messaging
         {
             // The item is cast to IQuestion with no type check, so an item that isn't an IQuestion
             // throws InvalidCastException.
-            if (((IQuestion)item).QuestionType == QuestionType.FreeFormResponse)
+            if (((IQuestion)item).QuestionType == QuestionType.Freeform)
                 return FreeFormResponseTemplate;
-            else if (((IQuestion)item).QuestionType == QuestionType.NumericResponse)
+            else if (((IQuestion)item).QuestionType == QuestionType.Numeric)
                 return NumericResponseTemplate;
-            else if (((IQuestion)item).QuestionType == QuestionType.MultipleChoiceResponse)
+            else if (((IQuestion)item).QuestionType == QuestionType.MultipleChoice)
                 return MultipleChoiceResponseTemplate;
-            else if (((IQuestion)item).QuestionType == QuestionType.MultiSelectionResponse)
+            else if (((IQuestion)item).QuestionType == QuestionType.MultipleSelect)
                 return MultipleSelectResponseTemplate;
-            else if (((IQuestion)item).QuestionType == QuestionType.YesNoResponse)
+            else if (((IQuestion)item).QuestionType == QuestionType.YesNo)
                 return YesOrNoResponseTemplate;
 
             // Any other question type gets a new empty template rather than null, so the list

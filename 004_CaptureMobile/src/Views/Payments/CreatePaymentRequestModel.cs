@@ -33,7 +33,7 @@ namespace Capture.Mobile.Views.Payments
         public event EventHandler<string> UpdateAmount;
         private readonly ConfigService _configService;
         private readonly IOrganisationService _organisationService;
-        private PaymentInterval _recurringPaymentInterval = PaymentInterval.Never;
+        private PaymentInterval _recurringPaymentInterval = PaymentInterval.None;
 
         public CreatePaymentRequestModel()
         {
@@ -41,7 +41,7 @@ namespace Capture.Mobile.Views.Payments
             _configService = new ConfigService();
             _organisationService = new OrganisationService();
             var _recurringList =
-                WELVOTO.Mobile.Core.Utils.Common.ConvertEnumToReadableList<PaymentInterval>(PaymentInterval.Never);
+                WELVOTO.Mobile.Core.Utils.Common.ConvertEnumToReadableList<PaymentInterval>(PaymentInterval.None);
 
             RecurringPaymentOptions = new ObservableCollection<string>(_recurringList);
             SelectedMembers = new List<Guid>();
@@ -183,7 +183,7 @@ namespace Capture.Mobile.Views.Payments
             // throws if that text is not an exact PaymentInterval name.
             if (SelectedIndex == -1)
             {
-                _recurringPaymentInterval = PaymentInterval.Never;
+                _recurringPaymentInterval = PaymentInterval.None;
             }
             else
             {
@@ -375,7 +375,7 @@ namespace Capture.Mobile.Views.Payments
                         return;
                     }
 
-                    var _paymentInterval = PaymentInterval.Never;
+                    var _paymentInterval = PaymentInterval.None;
 
                     if (Request.IsRecurringPayment)
                     {
@@ -416,11 +416,11 @@ namespace Capture.Mobile.Views.Payments
                             // it, which the next check rejects.
                             if (!Enum.TryParse(RecurringPaymentOptions[SelectedIndex], out _paymentInterval))
                             {
-                                _paymentInterval = PaymentInterval.Never;
+                                _paymentInterval = PaymentInterval.None;
                             }
                         }
 
-                        if (_paymentInterval == PaymentInterval.Never)
+                        if (_paymentInterval == PaymentInterval.None)
                         {
                             await ((Page)this.GetCurrentPage<CreatePaymentRequestModel>()).DisplayAlert(AppResources.Attention,
                                 AppResources.PaymentIntervalValidation, AppResources.OkButton);

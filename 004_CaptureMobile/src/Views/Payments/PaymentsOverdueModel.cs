@@ -483,7 +483,7 @@ namespace Capture.Mobile.Views.Payments
                             paymentRequestItems = paymentRequestItems.Where(
                                                         x =>
                                                             x.PaymentRequestStatus ==
-                                                            PaymentRequestStatus.Open)
+                                                            PaymentRequestStatus.Pending)
                                                     .Where(
                                                         x =>
                                                             x.DatePaymentDue.HasValue && x.DatePaymentDue.Value <

@@ -371,7 +371,7 @@ namespace Capture.Mobile.Views.PhotoBook
         /// This defaults to NONE until a country is picked. It chooses which Stripe public key
         /// GetPaymentMethod asks for.
         /// </summary>
-        WELVOTO.Mobile.Models.Constants.Market _marketselected = WELVOTO.Mobile.Models.Constants.Market.NONE;
+        WELVOTO.Mobile.Models.Constants.Market _marketselected = WELVOTO.Mobile.Models.Constants.Market.None;
         /// <summary>
         /// Services are created here directly. The country list is built now, so it is ready before
         /// Init runs.
@@ -441,7 +441,7 @@ namespace Capture.Mobile.Views.PhotoBook
                         this.ShowLoading = false;
                         return;
                     }
-                    var propType = Shared.Enums.ProductType.Signature;
+                    var propType = Shared.Enums.ProductType.PhotoBook;
                     _orderId = Guid.NewGuid();
                     var newOrder = new Capture.Mobile.Services.LocalModels.PhotoBook.CreateNewOrder
                     (
@@ -523,7 +523,7 @@ namespace Capture.Mobile.Views.PhotoBook
                 this.Address.AddressCountry = countryName;
                 // The value is converted between the shared Market enum and the WELVOTO Market enum by
                 // cast, so both enums must keep matching underlying values.
-                _marketselected = (WELVOTO.Mobile.Models.Constants.Market)(country?.Market ?? Capture.Mobile.Shared.Enums.Market.NONE);
+                _marketselected = (WELVOTO.Mobile.Models.Constants.Market)(country?.Market ?? Capture.Mobile.Shared.Enums.Market.None);
 
             });
             MonthSelectedCommand = new BaseCommand((param) =>
@@ -734,7 +734,7 @@ namespace Capture.Mobile.Views.PhotoBook
         {
             string stripeKey = string.Empty;
             _stripeService = DependencyService.Get<WELVOTO.Mobile.Core.DependencyServices.ISCAStripeHelper>();
-            stripeKey = await this._configService.GetStripeApiPublicKey(_marketselected);
+            stripeKey = await this._configService.GetStripeApiPublicKey((Capture.Mobile.Shared.Enums.Market)_marketselected);
 
             string pmId = string.Empty;
             if (!string.IsNullOrEmpty(stripeKey))

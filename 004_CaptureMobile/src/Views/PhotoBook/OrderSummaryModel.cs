@@ -435,7 +435,7 @@ namespace Capture.Mobile.Views.PhotoBook
                         // Pay is only offered for a started order with a payment card
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            IsPayCommandVisible = !String.IsNullOrEmpty(_paymentMethodId) && orderSummary.OrderStatus == OrderStatus.Started;
+                            IsPayCommandVisible = !String.IsNullOrEmpty(_paymentMethodId) && orderSummary.OrderStatus == OrderStatus.Created;
                         });
 
                         // Price

@@ -113,7 +113,7 @@ namespace Capture.Mobile.Views.PhotoBook
                         {
                             // Only photo book products are counted. An order holding only other
                             // products still appears, with 0 books.
-                            var number = order.Products.Count > 0 ? order.Products.Count(p => p.ProductType == Shared.Enums.ProductType.PhotoBookProduct) : 0;
+                            var number = order.Products.Count > 0 ? order.Products.Count(p => p.ProductType == Shared.Enums.ProductType.PhotoBook) : 0;
                             // Total is net price plus VAT, e.g. 20.00 + 4.00 shows 24.00.
                             ordersDetailsCollection.Add(new OrdersDetails(order.Id, order.CreatedDate, number, order.PriceExcludingVat + order.Vat));
                         }

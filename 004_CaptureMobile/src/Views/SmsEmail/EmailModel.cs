@@ -395,7 +395,7 @@ namespace Capture.Mobile.Views.SmsEmail
                             Groups.Add(new GroupSummary()
                             {
                                 Id = Guid.Empty,
-                                GroupType = GroupType.Home,
+                                GroupType = GroupType.Standard,
                                 GroupName = "All",
                             });
                         }

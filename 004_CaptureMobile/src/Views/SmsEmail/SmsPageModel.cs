@@ -380,7 +380,7 @@ namespace Capture.Mobile.Views.SmsEmail
 						// at index 0. Picker indices are therefore shifted by one relative to the
 						// filtered list: with groups A and B, GroupNames is ["All", "A", "B"].
 						if (list.Any())
-							Groups.Add(new GroupSummary { Id = Guid.Empty, GroupType = GroupType.Class, GroupName = "All" });
+							Groups.Add(new GroupSummary { Id = Guid.Empty, GroupType = GroupType.Standard, GroupName = "All" });
 						
 						foreach (var item in list)
                             Groups.Add(item);

@@ -363,6 +363,12 @@ namespace Capture.Mobile.Resx {
             }
         }
         
+        internal static string AttachButton {
+            get {
+                return ResourceManager.GetString("AttachButton", resourceCulture);
+            }
+        }
+        
         internal static string AttainmentLevel {
             get {
                 return ResourceManager.GetString("AttainmentLevel", resourceCulture);
@@ -462,6 +468,12 @@ namespace Capture.Mobile.Resx {
         internal static string ClearAll {
             get {
                 return ResourceManager.GetString("ClearAll", resourceCulture);
+            }
+        }
+        
+        internal static string ClearAllButton {
+            get {
+                return ResourceManager.GetString("ClearAllButton", resourceCulture);
             }
         }
         
@@ -903,6 +915,12 @@ namespace Capture.Mobile.Resx {
             }
         }
         
+        internal static string FeedbackPublish {
+            get {
+                return ResourceManager.GetString("FeedbackPublish", resourceCulture);
+            }
+        }
+        
         internal static string FieldsRequired {
             get {
                 return ResourceManager.GetString("FieldsRequired", resourceCulture);
@@ -1182,6 +1200,12 @@ namespace Capture.Mobile.Resx {
         internal static string Message {
             get {
                 return ResourceManager.GetString("Message", resourceCulture);
+            }
+        }
+        
+        internal static string MessagePageCreateNewMessageHeading {
+            get {
+                return ResourceManager.GetString("MessagePageCreateNewMessageHeading", resourceCulture);
             }
         }
         
@@ -1494,6 +1518,18 @@ namespace Capture.Mobile.Resx {
         internal static string NurseryWillGet {
             get {
                 return ResourceManager.GetString("NurseryWillGet", resourceCulture);
+            }
+        }
+        
+        internal static string ObservationPublished {
+            get {
+                return ResourceManager.GetString("ObservationPublished", resourceCulture);
+            }
+        }
+        
+        internal static string ObservationSaved {
+            get {
+                return ResourceManager.GetString("ObservationSaved", resourceCulture);
             }
         }
         
@@ -1824,6 +1860,12 @@ namespace Capture.Mobile.Resx {
         internal static string PortalUrl {
             get {
                 return ResourceManager.GetString("PortalUrl", resourceCulture);
+            }
+        }
+        
+        internal static string PostAboutSpecFramework {
+            get {
+                return ResourceManager.GetString("PostAboutSpecFramework", resourceCulture);
             }
         }
         

@@ -166,7 +166,7 @@ namespace Capture.Mobile.Views
                 if (vm.Post.ObservationCurriculums.Count > 0)
                 {
                     vm.SavePost(true);
-                    await DisplayAlert(AppResources.Publish, AppResources.ObservationPublished, AppResources.OKButton);
+                    await DisplayAlert(AppResources.Publish, AppResources.ObservationPublished, AppResources.OkButton);
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         // Leave the screen only after the published alert has been dismissed.
@@ -182,7 +182,7 @@ namespace Capture.Mobile.Views
             else
             {
                 vm.SavePost();
-                await DisplayAlert(AppResources.Save, AppResources.ObservationSaved, AppResources.OKButton);
+                await DisplayAlert(AppResources.Save, AppResources.ObservationSaved, AppResources.OkButton);
             }
         }
     }

@@ -105,7 +105,10 @@ namespace Xamvvm
             return _canExecute == null || _canExecute();
         }
 
-        public async void Execute(object parameter)
+        /// <summary>
+        /// A plain delegate runs on the caller's stack; an async one runs like an async void handler.
+        /// </summary>
+        public void Execute(object parameter)
         {
             if (_execute != null)
             {
@@ -113,8 +116,13 @@ namespace Xamvvm
             }
             else
             {
-                await _executeAsync(parameter);
+                Run(_executeAsync(parameter));
             }
+        }
+
+        internal static async void Run(Task task)
+        {
+            await task;
         }
     }
 
@@ -144,7 +152,7 @@ namespace Xamvvm
             return true;
         }
 
-        public async void Execute(object parameter)
+        public void Execute(object parameter)
         {
             T value = parameter == null ? default(T) : (T)parameter;
             if (_execute != null)
@@ -153,7 +161,7 @@ namespace Xamvvm
             }
             else
             {
-                await _executeAsync(value);
+                BaseCommand.Run(_executeAsync(value));
             }
         }
     }

@@ -123,6 +123,12 @@ namespace Capture.Host
             {
                 return;
             }
+            var open = Shown().OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
+            if (open != null)
+            {
+                open.IsPresented = false;
+                return;
+            }
             var app = Application.Current;
             var modals = app.NavigationProxy.ModalStack;
             if ((modals.Count > 0 ? modals.Last() : app.MainPage).SendBackButtonPressed())

@@ -289,6 +289,16 @@ namespace Capture.Host
 
         static void TapRow(Item row)
         {
+            // A finger on the row lands on its view; where that view (or its only child, and so
+            // on) takes taps, it gets the tap instead of the list.
+            for (Element inner = (row.Target as ViewCell)?.View ?? row.Target as View; inner is View view; inner = Only(view))
+            {
+                if (TextRenderer.IsTappable(view))
+                {
+                    view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(view));
+                    return;
+                }
+            }
             if (row.Target is Cell cell && cell.Parent is ListView list)
             {
                 var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
@@ -312,12 +322,13 @@ namespace Capture.Host
                     carousel.CurrentItem = row.Value;
                     return;
             }
-            if (row.Target is View view && TextRenderer.IsTappable(view))
-            {
-                view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(view));
-                return;
-            }
             throw new TouchException("row " + row.Row + " does nothing when tapped");
+        }
+
+        static Element Only(View view)
+        {
+            var children = ((IElementController)view).LogicalChildren.OfType<View>().Where(c => c.IsVisible).ToList();
+            return children.Count == 1 ? children[0] : null;
         }
 
         static void Enabled(VisualElement element, string text) => Enabled(element.IsEnabled, text);

@@ -107,7 +107,7 @@ namespace Capture.Mobile
                 new MessagingMasterMenuItem
                 {
                     Command = new Command(async (param) => {
-                        await this.Navigate<MessagingViewModel, MessagingViewModel, MessagingAppModel>(new MessagingViewModel(MessageListType.Inbox));
+                        await this.Navigate<MessagingViewModel, MessagingViewModel, MessagingAppModel>(new MessagingViewModel(MessageListType.Received));
                         (Application.Current.MainPage as MasterDetailPage).IsPresented = false;
                     }),
                     Title = titleInbox,
@@ -125,7 +125,7 @@ namespace Capture.Mobile
                 new MessagingMasterMenuItem
                 {
                     Command = new Command(async (param) => {
-                        await this.Navigate<MessagingViewModel, MessagingViewModel, MessagingAppModel>(new MessagingViewModel(MessageListType.Unsent));
+                        await this.Navigate<MessagingViewModel, MessagingViewModel, MessagingAppModel>(new MessagingViewModel(MessageListType.Draft));
                         (Application.Current.MainPage as MasterDetailPage).IsPresented = false;
                     }),
                     Title = AppResources.Drafts,

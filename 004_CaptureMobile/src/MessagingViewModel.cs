@@ -438,7 +438,7 @@ namespace Capture.Mobile
 
             switch (this.ListType)
             {
-                case MessageListType.Inbox:
+                case MessageListType.Received:
                     filteredMessages = (from x in userMessages
                                         where x.AuthorUserId != DeviceSettings.Instance.UserId
                                         select x).ToList();
@@ -463,13 +463,13 @@ namespace Capture.Mobile
                         }
                     }
                     break;
-                case MessageListType.SentItems:
+                case MessageListType.Sent:
                     filteredMessages = (from x in userMessages
                                         where x.AuthorUserId == DeviceSettings.Instance.UserId && x.ReadOnly
                                         select x).ToList();
                     this.HeadingText = "Sent";
                     break;
-                case MessageListType.Drafts:
+                case MessageListType.Draft:
                     filteredMessages = (from x in userMessages
                                         where x.AuthorUserId == DeviceSettings.Instance.UserId && !x.ReadOnly
                                         select x).ToList();

@@ -26,6 +26,19 @@ namespace Capture.Common.Controls
 			}
 		}
 
+		/// <summary>
+		/// Text requested by the page model; each new value replaces the editor's Text.
+		/// </summary>
+		public static readonly BindableProperty RequestedTextProperty =
+			BindableProperty.Create("RequestedText", typeof(string), typeof(BorderedEditor), null,
+				propertyChanged: (b, o, n) => ((BorderedEditor)b).Text = (string)n);
+
+		public string RequestedText
+		{
+			get { return (string)GetValue(RequestedTextProperty); }
+			set { SetValue(RequestedTextProperty, value); }
+		}
+
 		public BorderedEditor()
 		{
 		}

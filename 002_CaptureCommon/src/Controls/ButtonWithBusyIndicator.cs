@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using System.Windows.Input;
-using Plugin.MediaManager.Forms;
 using System.Runtime.CompilerServices;
 
 

@@ -1,4 +1,3 @@
-using Capture.Mobile.Shared.Resources;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

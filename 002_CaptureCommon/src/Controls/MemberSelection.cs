@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using Capture.Common.Common;
 using Capture.Mobile.Shared.ReadModels;
-using Plugin.MediaManager.Abstractions.Implementations;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using AsNum.XFControls;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Capture.Common.Controls;
 using Xamarin.Forms;
 
 namespace Capture.Mobile.Controls

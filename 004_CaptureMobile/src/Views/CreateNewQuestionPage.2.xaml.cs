@@ -30,7 +30,7 @@ namespace Capture.Mobile.Views
 				{ "MultipleSelectTemplate", multipleSelectTemplate },
 				{ "YesNoTemplate", yesNoTemplate },
 				{
-					"templateSelector", new QuestionTemplateSelector
+					"templateSelector", new QuestionSummaryTemplateSelector
 					{
 						FreeformTemplate = freeformTemplate,
 						NumericTemplate = numericTemplate,

@@ -75,7 +75,7 @@ namespace Capture.Mobile.Views{
             ScrollView scrollView = new ScrollView();
             scrollView.SetValue(Layout.PaddingProperty, new Thickness(5D));
 
-            global::Capture.Mobile.Controls.StackList mainList = new global::Capture.Mobile.Controls.StackList();
+            global::Capture.Common.Controls.StackList mainList = new global::Capture.Common.Controls.StackList();
             mainList.SetValue(Layout.PaddingProperty, new Thickness(15D));
             mainList.SetValue(VisualElement.BackgroundColorProperty, Color.White);
             mainList.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
@@ -208,15 +208,15 @@ namespace Capture.Mobile.Views{
             mainList.Children.Add(nextStepsLabel);
 
             // Achievements
-            global::Capture.Mobile.Controls.StackList achievementsList = new global::Capture.Mobile.Controls.StackList();
-            achievementsList.SetBinding(global::Capture.Mobile.Controls.StackList.ItemsSourceProperty, new Binding("Post.Achievements"));
+            global::Capture.Common.Controls.StackList achievementsList = new global::Capture.Common.Controls.StackList();
+            achievementsList.SetBinding(global::Capture.Common.Controls.StackList.ItemsSourceProperty, new Binding("Post.Achievements"));
             achievementsList.SetValue(View.MarginProperty, new Thickness(0D, 0D, 0D, 8D));
             DataTemplate achievementTemplate = new DataTemplate();
             ((IDataTemplate)achievementTemplate).LoadTemplate = new Func<object>(new PostDetail.@__Xamarin_Forms_Xaml_DataTemplateProxy5 {
                 parentValues = new object[] { achievementTemplate, achievementsList, mainList, scrollView, this },
                 root = this
             }.LoadDataTemplate);
-            achievementsList.SetValue(global::Capture.Mobile.Controls.StackList.ItemTemplateProperty, achievementTemplate);
+            achievementsList.SetValue(global::Capture.Common.Controls.StackList.ItemTemplateProperty, achievementTemplate);
             mainList.Children.Add(achievementsList);
 
             // Artifacts carousel
@@ -269,10 +269,10 @@ namespace Capture.Mobile.Views{
             commentsLabel.Text = (string)((IMarkupExtension)new global::Capture.Mobile.Extensions.TranslateExtension { Text = "Comments" }).ProvideValue(null);
             mainList.Children.Add(commentsLabel);
 
-            global::Capture.Mobile.Controls.StackList commentsList = new global::Capture.Mobile.Controls.StackList();
+            global::Capture.Common.Controls.StackList commentsList = new global::Capture.Common.Controls.StackList();
             commentsList.SetValue(View.MarginProperty, new Thickness(5D));
             commentsList.SetValue(VisualElement.BackgroundColorProperty, Color.White);
-            commentsList.SetBinding(global::Capture.Mobile.Controls.StackList.ItemsSourceProperty, new Binding("Comments"));
+            commentsList.SetBinding(global::Capture.Common.Controls.StackList.ItemsSourceProperty, new Binding("Comments"));
             commentsList.ItemTemplate = (DataTemplate)resources["CommentTemplate"];
             mainList.Children.Add(commentsList);
 

@@ -13,7 +13,7 @@ namespace Capture.Mobile.Views
             {
                 // Builds one card per linked observation; a new tree is created on each call, so
                 // no view is shared between list items.
-                var _Frame = new global::Capture.Mobile.Controls.CardView();
+                var _Frame = new global::Capture.Common.Controls.CardView();
                 _Frame.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (5));
                 _Frame.SetValue (global::Xamarin.Forms.Frame.HasShadowProperty, false);
                 _Frame.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, 0, 0, 4));

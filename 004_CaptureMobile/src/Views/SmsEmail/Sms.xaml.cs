@@ -292,7 +292,7 @@ namespace Capture.Mobile.Views.SmsEmail
                     {
                         foreach (var item in response.Errors)
                         {
-                            if (item.Key == SmsError.BadPhoneNumber)
+                            if (item.Key == SmsError.InvalidNumber)
                             {
                                 foreach (var usrPhone in item.Value)
                                 {
@@ -324,7 +324,7 @@ namespace Capture.Mobile.Views.SmsEmail
 
                                 }
                             }
-                            else if (item.Key == SmsError.PhoneDNDNumber)
+                            else if (item.Key == SmsError.DoNotDisturb)
                             {
                                 foreach (var usrPhone in item.Value)
                                 {

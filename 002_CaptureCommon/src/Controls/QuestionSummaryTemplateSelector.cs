@@ -2,9 +2,9 @@ using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
 using Xamarin.Forms;
 
-namespace Capture.Mobile.Views
+namespace Capture.Common.Controls
 {
-    public class QuestionTemplateSelector : DataTemplateSelector
+    public class QuestionSummaryTemplateSelector : DataTemplateSelector
     {
         /// <summary>
         /// These templates are normally set from XAML. An unset one returns null for its question

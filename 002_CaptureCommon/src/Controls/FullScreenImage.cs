@@ -3,7 +3,7 @@ using System;
 using Xamarin.Forms;
 using FFImageLoading.Forms;
 
-namespace Capture.Mobile.Controls
+namespace Capture.Common.Controls
 {
    /// <summary>
    /// Image that zooms by pinch or double tap between MinScale and MaxScale, and pans only while

@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 
-namespace Capture.Mobile.Controls
+namespace Capture.Common.Controls
 {
     public class CardView : Frame
     {

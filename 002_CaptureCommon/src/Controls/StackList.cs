@@ -4,7 +4,7 @@ using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace Capture.Mobile.Controls
+namespace Capture.Common.Controls
 {
 	/// <summary>
 	/// Vertical stack made by creating one view per ItemsSource entry from ItemTemplate, not

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Capture.Common.Controls
+{
+    /// <summary>
+    /// Editor whose Placeholder and PlaceholderColor the platform renderer draws.
+    /// </summary>
+    public class PlaceholderEditor : Editor
+    {
+    }
+}

@@ -12,6 +12,7 @@ using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
 using Xamarin.Forms;
 using Xunit;
+using Avatar = Capture.Mobile.Shared.ReadModels.Avatar;
 
 namespace Capture.Tests
 {
@@ -228,6 +229,31 @@ namespace Capture.Tests
 
             Assert.Equal(new[] { true, false }, question.Options.Select(o => o.Selected));
             Assert.Equal(new object[] { question.Options[1], question.Options[0] }, ran);
+        }
+
+        [Fact]
+        public void MemberSelectionShowsTheChosenGroupsMembersAndTracksTicks()
+        {
+            var room = new GroupSummary { Id = Guid.NewGuid(), GroupName = "Room" };
+            var ann = new MemberSummary { Id = Guid.NewGuid(), ForeName = "Ann", IsEnabled = true };
+            var gone = new MemberSummary { Id = Guid.NewGuid(), ForeName = "Bob", IsEnabled = true, IsDeleted = true };
+            var added = new List<object>();
+            var selection = new MemberSelection
+            {
+                ItemSource = new List<MemberSummary>(),
+                SelectedMembers = new List<Guid>(),
+                MembersByGroup = new Dictionary<Guid, List<MemberSummary>> { { room.Id, new List<MemberSummary> { ann, gone } } },
+                GroupSource = new List<GroupSummary> { room },
+                OnMemberAdded = new Command(m => added.Add(m))
+            };
+            var picker = ((StackLayout)selection.Content).Children.OfType<CustomPicker>().Single();
+
+            picker.SelectedIndex = 0;
+            Assert.Equal(new[] { ann }, selection.WrappedItems.Select(w => w.Item));
+
+            selection.WrappedItems[0].IsSelected = true;
+            Assert.Equal(new[] { ann.Id }, selection.SelectedMembers);
+            Assert.Equal(new object[] { ann }, added);
         }
 
         static IEnumerable<Element> Descendants(Element element)

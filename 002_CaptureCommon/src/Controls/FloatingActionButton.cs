@@ -8,7 +8,7 @@ namespace Capture.Common.Controls
     public class FloatingActionButton : Button
     {
         public static readonly BindableProperty ButtonColorProperty =
-            BindableProperty.Create("ButtonColor", typeof(Color), typeof(FloatingActionButton), Color.Accent);
+            BindableProperty.Create("ButtonColor", typeof(Color), typeof(FloatingActionButton), Color.Default);
 
         public Color ButtonColor
         {

@@ -91,6 +91,7 @@ namespace Capture.Host
                 case Switch toggle: toggle.IsToggled = !toggle.IsToggled; break;
                 case CheckBox check: check.IsChecked = !check.IsChecked; break;
                 case SwitchCell cell: cell.On = !cell.On; break;
+                case AsNum.XFControls.CheckBox box: box.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(box)); break;
             }
         });
 

@@ -90,6 +90,10 @@ namespace Capture.Host
                 case CheckBox check:
                     Add(items, row, "switch", NameOf(check), (check.IsChecked ? "(x) " : "( ) ") + NameOf(check), check);
                     return;
+                case AsNum.XFControls.CheckBox box:
+                    var boxName = box.Text ?? NameOf(box);
+                    Add(items, row, "switch", boxName, (box.Checked ? "(x) " : "( ) ") + boxName, box);
+                    return;
                 case Picker picker:
                     var name = picker.Title ?? NameOf(picker);
                     Add(items, row, "picker", name, name + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-")

@@ -12,7 +12,6 @@ using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.Views.LoggedOutViews;
 using WELVOTO.Mobile.Core.Services.Models;
 using WELVOTO.Mobile.Core.Sync;
-using I18NPortable;
 using Plugin.DeviceInfo;
 using Xamarin.Forms;
 using Version.Plugin;

@@ -1,10 +1,7 @@
 using System.Linq;
 using Capture.Models;
-using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CarouselView.FormsPlugin.Abstractions;
-using Syncfusion.DataSource.Extensions;
 using System.Windows.Input;
 using AsNum.XFControls;
 using Capture.Services;

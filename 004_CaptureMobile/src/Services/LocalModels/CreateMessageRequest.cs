@@ -20,12 +20,10 @@ using Capture.Mobile.Managers;
 using Plugin.MediaManager;
 using Plugin.MediaManager.Abstractions;
 using Plugin.MediaManager.Abstractions.Enums;
-using Plugin.MediaManager.Abstractions.EventArguments;
 using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
 using Plugin.Connectivity.Abstractions;
 using Plugin.Media.Abstractions;
-using Plugin.Media.Abstractions.EventArguments;
 using Plugin.Media;
 
 namespace Capture.Mobile.Services.LocalModels {

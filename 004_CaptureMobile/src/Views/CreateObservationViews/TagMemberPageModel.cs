@@ -15,7 +15,6 @@ using Capture.Mobile.ViewModels;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Views.CreateObservationViews;
 using WELVOTO.Mobile.Core.State;
-using Syncfusion.SfListView.XForms;
 using Xamvvm;
 
 namespace Capture.Mobile.Views.CreateObservationViews

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Capture.Mobile.Common;
 using System.Windows.Input;
-using Syncfusion.SfDataGrid.XForms;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Shared.ReadModels;
 using Xamvvm;

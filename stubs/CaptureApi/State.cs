@@ -1,0 +1,147 @@
+// Stand-in for the app's backend: the state it keeps, in memory, seeded from seed.json at start.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Capture.Common.Models;
+using Capture.Mobile.Shared;
+using Capture.Mobile.Shared.Enums;
+using Capture.Mobile.Shared.ReadModels;
+using Capture.Mobile.Shared.Transport;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WELVOTO.Mobile.Models.Transport;
+
+namespace CaptureApi
+{
+    /// <summary>An error the app knows, sent as 4xx {"Message":"Area.Code"}.</summary>
+    public class Fail : Exception
+    {
+        public readonly int Status;
+        public Fail(string code, int status = 400) : base(code) { Status = status; }
+    }
+
+    /// <summary>A curriculum: its node tree (the root's TargetId is the tree id) and its attainment levels.</summary>
+    public class Tree
+    {
+        public TargetTransportSummary Root;
+        public TargetTreeInfo Info;
+        public Guid Id => Root.TargetTreeId.Value;
+    }
+
+    /// <summary>One organisation and everything its devices wrote.</summary>
+    public class Org
+    {
+        public Guid Id;
+        public string RegistrationCode;
+        public OrganisationDetails Details;
+        public OrganisationType OrganisationType;
+        public Market Market;
+        public Features Features = new Features();
+        public List<Guid> TargetTreeIds = new List<Guid>();
+        public List<EmployeeSummary> Employees = new List<EmployeeSummary>();
+        public List<MemberSummary> Members = new List<MemberSummary>();
+        public List<GroupSummary> Groups = new List<GroupSummary>();
+        public List<ProxySummary> Parents = new List<ProxySummary>();
+        public List<DocumentSummary> Documents = new List<DocumentSummary>();
+        public OrganisationPaymentProviderInfo PaymentProviderInfo = new OrganisationPaymentProviderInfo();
+        public bool? TransactionFeesInclusive;
+        public PaymentCard PaymentCard;
+        public JObject Subscription;
+        public List<PostDetail> Posts = new List<PostDetail>();
+        public List<DiaryEntryBase> Diary = new List<DiaryEntryBase>();
+        public List<MessageDetail> Messages = new List<MessageDetail>();
+        public List<PaymentRequestSummaryItem> PaymentRequests = new List<PaymentRequestSummaryItem>();
+        public List<JObject> Payments = new List<JObject>();
+        public List<PhotoBookDetail> PhotoBooks = new List<PhotoBookDetail>();
+        public List<OrderDetail> Orders = new List<OrderDetail>();
+        public List<JObject> SentEmails = new List<JObject>();
+        public List<JObject> SentSms = new List<JObject>();
+        public List<Message> Changes = new List<Message>();
+        /// <summary>Told of each change: the SignalR connections of this organisation's devices.</summary>
+        [JsonIgnore] public Action<Org, Message> Notify;
+
+        public EmployeeSummary Employee(Guid userId) => Employees.FirstOrDefault(e => e.UserId == userId);
+        public MemberSummary Member(Guid id) => Members.FirstOrDefault(m => m.Id == id) ?? throw new Fail("Member.NotFound", 404);
+
+        /// <summary>Appends the item's current state to the change log and tells the connected devices.</summary>
+        public void Changed(object item)
+        {
+            var id = (Guid)item.GetType().GetProperty("Id").GetValue(item);
+            var change = new Message(JToken.FromObject(item), item.GetType().Name, Guid.NewGuid().ToString(), id);
+            Changes.Add(change);
+            Notify?.Invoke(this, change);
+        }
+
+        /// <summary>The changes after the given one; for an unknown or empty marker, the latest state of everything.</summary>
+        public List<Message> ChangesAfter(Guid last)
+        {
+            var i = Changes.FindIndex(c => c.ChangeId == last.ToString());
+            if (i >= 0) return Changes.Skip(i + 1).ToList();
+            return Changes.GroupBy(c => (c.PayloadType, c.PayloadId)).Select(g => g.Last()).OrderBy(c => Changes.IndexOf(c)).ToList();
+        }
+    }
+
+    /// <summary>The server's state: organisations, curricula, plans, devices, tokens, PINs and uploads.</summary>
+    public class Store
+    {
+        public Config Config;
+        public List<Org> Organisations = new List<Org>();
+        public List<Tree> Trees = new List<Tree>();
+        /// <summary>Subscription options per market name; an empty list is the free plan.</summary>
+        public Dictionary<string, List<MemberSubscriptionOption>> Plans = new Dictionary<string, List<MemberSubscriptionOption>>();
+        public string StripePublicKey;
+        /// <summary>Seeded files (name: text), served under /files/ like the uploads.</summary>
+        public Dictionary<string, string> Files = new Dictionary<string, string>();
+        public Dictionary<Guid, Guid> Devices = new Dictionary<Guid, Guid>();
+        public Dictionary<string, Guid> Tokens = new Dictionary<string, Guid>();
+        public Dictionary<Guid, string> Pins = new Dictionary<Guid, string>();
+        public Dictionary<Guid, ArtifactSummary> Artifacts = new Dictionary<Guid, ArtifactSummary>();
+        public Dictionary<Guid, JObject> DeviceInfos = new Dictionary<Guid, JObject>();
+        public Dictionary<Guid, string> Passwords = new Dictionary<Guid, string>();
+        public decimal PhotoBookPrice, PhotoBookExtraPagesPrice, DeliveryFee;
+        public string Currency;
+        [JsonIgnore] public string BaseUrl;
+        [JsonIgnore] public string FilesDir;
+
+        public static Store Load(string seedFile, string baseUrl)
+        {
+            var s = JsonConvert.DeserializeObject<Store>(File.ReadAllText(seedFile));
+            s.BaseUrl = baseUrl.TrimEnd('/');
+            s.FilesDir = Path.Combine(Path.GetTempPath(), "CaptureApi-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(s.FilesDir);
+            s.Config.BaseUrl ??= s.BaseUrl + "/portal/{0}/";
+            foreach (var f in s.Files) File.WriteAllText(Path.Combine(s.FilesDir, f.Key), f.Value);
+            foreach (var o in s.Organisations)
+            {
+                foreach (var d in o.Documents.Where(d => d.Artifact != null))
+                {
+                    d.Artifact.FileSize = new FileInfo(Path.Combine(s.FilesDir, d.Artifact.Url)).Length;
+                    d.Artifact.Url = s.FileUrl(d.Artifact.Url);
+                    s.Artifacts[d.Artifact.Id] = d.Artifact;
+                }
+                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups)) o.Changed(x);
+            }
+            return s;
+        }
+
+        public string FileUrl(string name) => $"{BaseUrl}/files/{Uri.EscapeDataString(name)}";
+        public Org OrgOfDevice(Guid deviceId) => Devices.TryGetValue(deviceId, out var o) ? Organisations.First(x => x.Id == o) : null;
+        public Tree Tree(Guid id) => Trees.FirstOrDefault(t => t.Id == id) ?? throw new Fail("Target.NotFound", 404);
+
+        /// <summary>Binds a device to an organisation; a device is registered once.</summary>
+        public void Register(Guid deviceId, Org org)
+        {
+            if (deviceId == Guid.Empty) throw new Fail("DeviceRegistration.InvalidDeviceId");
+            if (Devices.ContainsKey(deviceId)) throw new Fail("DeviceRegistration.DeviceAlreadyRegistered");
+            Devices[deviceId] = org.Id;
+        }
+
+        public string NewToken(Guid userId)
+        {
+            var token = Guid.NewGuid().ToString("N");
+            Tokens[token] = userId;
+            return token;
+        }
+    }
+}

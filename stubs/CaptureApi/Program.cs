@@ -56,6 +56,7 @@ namespace CaptureApi
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
             var store = Store.Load(seedFile, urls.Split(';')[0]);
+            app.Lifetime.ApplicationStopped.Register(() => Directory.Delete(store.FilesDir, true));
             var hub = new SyncHub(store);
             foreach (var o in store.Organisations) o.Notify = hub.Push;
             app.MapGet("/files/{name}", (string name) =>

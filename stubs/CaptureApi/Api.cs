@@ -195,7 +195,14 @@ namespace CaptureApi
                 c.O.Changed(post);
                 return null;
             });
-            On("DELETE", "post/{id}", c => c.O.Posts.RemoveAll(p => p.Id == c.G("id")) > 0 ? null : throw new Fail("Post.NotCreated"));
+            On("DELETE", "post/{id}", c =>
+            {
+                var post = c.O.Posts.FirstOrDefault(p => p.Id == c.G("id")) ?? throw new Fail("Post.NotCreated");
+                c.O.Posts.Remove(post);
+                post.WorkflowStatus = PostWorkflowStatus.NoLongerRequired;
+                c.O.Changed(post);
+                return null;
+            });
             void Post(string verbs, string route, Action<Call, PostDetail> act) => On(verbs, "post/{id}/" + route, c =>
             {
                 var post = c.O.Posts.FirstOrDefault(p => p.Id == c.G("id")) ?? throw new Fail("Post.NotCreated");

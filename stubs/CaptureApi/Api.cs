@@ -253,6 +253,7 @@ namespace CaptureApi
                 (comment.Id, comment.UserId, comment.UserDisplayName, comment.CreatedByUserAvatar) = (c.G("cid"), c.U.UserId, c.U.DisplayName, c.U.Avatar);
                 comment.DateCreated = comment.DateUpdated = DateTime.UtcNow;
                 p.Comments.Add(comment);
+                Notify(c, p, p.CreatedByUserId, NotificationType.Commented);
             });
             Post("PUT", "comment/{cid}", (c, p) =>
             {
@@ -273,13 +274,26 @@ namespace CaptureApi
                 });
             });
             Post("DELETE", "achievements/target/{target}", (c, p) => p.Achievements.RemoveAll(a => a.TargetId == c.G("target")));
-            Post("POST", "sharewithemployees/employees/{eid}", (c, p) => { p.EmployeesToShareWith.Add(c.G("eid")); p.EmployeePublishOption |= EmployeePublishOption.IndividualEmployees; });
+            Post("POST", "sharewithemployees/employees/{eid}", (c, p) =>
+            {
+                var e = c.O.Employees.FirstOrDefault(x => x.Id == c.G("eid")) ?? throw new Fail("Post.EmployeeNotFound");
+                if (p.EmployeesToShareWith.Contains(e.Id)) throw new Fail("Post.EmployeeShareAlreadyAssigned");
+                p.EmployeesToShareWith.Add(e.Id);
+                p.EmployeePublishOption |= EmployeePublishOption.IndividualEmployees;
+                Notify(c, p, e.UserId, NotificationType.Shared);
+            });
             Post("DELETE", "sharewithemployees/employees/{eid}", (c, p) =>
             {
                 p.EmployeesToShareWith.Remove(c.G("eid"));
                 if (p.EmployeesToShareWith.Count == 0) p.EmployeePublishOption &= ~EmployeePublishOption.IndividualEmployees;
             });
-            Post("POST", "sharewithemployees/groups/{gid}", (c, p) => { p.EmployeeGroupsToShareWith.Add(c.G("gid")); p.EmployeePublishOption |= EmployeePublishOption.EmployeesInGroup; });
+            Post("POST", "sharewithemployees/groups/{gid}", (c, p) =>
+            {
+                if (p.EmployeeGroupsToShareWith.Contains(c.G("gid"))) throw new Fail("Post.GroupShareAlreadyAssigned");
+                p.EmployeeGroupsToShareWith.Add(c.G("gid"));
+                p.EmployeePublishOption |= EmployeePublishOption.EmployeesInGroup;
+                foreach (var e in c.O.Employees.Where(e => e.GroupIds.Contains(c.G("gid")))) Notify(c, p, e.UserId, NotificationType.Shared);
+            });
             Post("DELETE", "sharewithemployees/groups/{gid}", (c, p) =>
             {
                 p.EmployeeGroupsToShareWith.Remove(c.G("gid"));
@@ -574,6 +588,17 @@ namespace CaptureApi
             // Sync
             On("POST", "sync/GetLastChangeId", c => Guid.Parse(c.O.Changes.Last().ChangeId));
             On("POST", "sync/GetChanges", c => c.O.ChangesAfter(string.IsNullOrEmpty(c.Body) ? Guid.Empty : c.B<Guid>()));
+        }
+
+        /// <summary>Tells a user (not the one acting) that a post was shared with them or commented on.</summary>
+        static void Notify(Call c, PostDetail p, Guid userId, NotificationType type)
+        {
+            if (userId == c.U.UserId) return;
+            c.O.Changed(new Notification
+            {
+                Id = Guid.NewGuid(), Origin = c.U.DisplayName, OriginId = c.U.UserId, UserId = userId, NotificationType = type, Timestamp = DateTime.UtcNow.ToString("o"),
+                PostId = p.Id, EntityId = p.Id, Title = p.Title, NotificationEntityType = PushNotificationEntityType.Post
+            });
         }
 
         static OrderDetail Order(Call c) => c.O.Orders.FirstOrDefault(o => o.Id == c.G("id")) ?? throw new Fail("OrderError.NotCreated");

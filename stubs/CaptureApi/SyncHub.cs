@@ -1,6 +1,7 @@
 // Stand-in for the backend's SignalR 2 endpoint (/signalr, hub SyncHub) that ChangeListener connects to:
 // negotiate, connect over server-sent events, start, send (JoinGroup), abort and ping. Each change of an
-// organisation goes to the devices of that organisation that joined, as SyncHub.UpdateEntity(Message).
+// organisation goes to the devices of that organisation that joined, as SyncHub.UpdateEntity(Message), or
+// SyncHub.Notify(Message) for a notification.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -34,7 +35,7 @@ namespace CaptureApi
         public void Push(Org org, Message change)
         {
             foreach (var c in _connections.Values.Where(c => c.Org == org))
-                c.Queue.Writer.TryWrite(new { H = "SyncHub", M = "UpdateEntity", A = new[] { change } });
+                c.Queue.Writer.TryWrite(new { H = "SyncHub", M = change.PayloadType == "Notification" ? "Notify" : "UpdateEntity", A = new[] { change } });
         }
 
         public void Map(WebApplication app)

@@ -53,6 +53,9 @@ namespace CaptureApi
                 var r = c.J;
                 if (string.IsNullOrWhiteSpace((string)r["OrganisationName"])) throw new Fail("Organisation.OrganisationNameIsBlank");
                 if (string.IsNullOrWhiteSpace((string)r["Email"])) throw new Fail("Organisation.EmailIsBlank");
+                if (string.IsNullOrWhiteSpace((string)r["FirstName"])) throw new Fail("Organisation.ForenameIsBlank");
+                if (string.IsNullOrWhiteSpace((string)r["LastName"])) throw new Fail("Organisation.SurnameIsBlank");
+                if (string.IsNullOrEmpty((string)r["Password"])) throw new Fail("User.PasswordIsBlank");
                 if (s.Organisations.Any(o => string.Equals(o.Details.Url, (string)r["Url"], StringComparison.OrdinalIgnoreCase))) throw new Fail("Organisation.UrlAlreadyRegistered");
                 var org = new Org
                 {
@@ -535,7 +538,7 @@ namespace CaptureApi
                     var book = c.O.PhotoBooks.FirstOrDefault(b => b.Id == pair.Value) ?? new PhotoBookDetail { Id = pair.Value ?? Guid.NewGuid(), DateCreated = DateTime.UtcNow, CreatedByUserId = c.U.UserId };
                     (book.Title, book.MemberIds, book.DateFrom, book.DateTo, book.IncludeObservationTitle, book.IncludeObservationNotes) =
                         (r.Title, new List<Guid> { pair.Key }, r.DateFrom, r.DateTo, r.IncludeObservationTitle, r.IncludeObservationNotes);
-                    (book.PdfPageCount, book.BookPrice, book.ExtraPagesPrice, book.IsEditable, book.IsModifiable) = (images.Count, s.PhotoBookPrice, s.PhotoBookExtraPagesPrice, true, true);
+                    (book.PdfPageCount, book.BookPrice, book.ExtraPagesPrice, book.IsEditable, book.IsModifiable) = (images.Count, s.PhotoBookPrice, Math.Max(0, images.Count - s.PhotoBookPages) * s.PhotoBookExtraPagePrice, true, true);
                     book.PreviewImageArtifacts = images.Select((a, i) => new KeyValuePair<int, ArtifactSummary>(i + 1, a)).ToList();
                     if (!c.O.PhotoBooks.Contains(book)) c.O.PhotoBooks.Add(book);
                     c.O.Changed(book);
@@ -553,7 +556,7 @@ namespace CaptureApi
                 var type = r["ProductType"].ToObject<ProductType>();
                 var books = r["ProductIds"].ToObject<List<Guid>>().Select(p => c.O.PhotoBooks.FirstOrDefault(b => b.Id == p) ?? throw new Fail("OrderError.ProductNotFound")).ToList();
                 if (books.Count == 0) throw new Fail("OrderError.ProductNotSpecified");
-                var price = books.Sum(b => b.BookPrice);
+                var price = books.Sum(b => b.BookPrice + b.ExtraPagesPrice);
                 c.O.Orders.Add(new OrderDetail
                 {
                     Id = id, CreatedByUserId = c.U.UserId, CreatedDate = DateTime.UtcNow, OrderStatus = OrderStatus.Created, Products = books.Select(b => new ProductItem(b.Id, type, 1)).ToList(),

@@ -99,7 +99,9 @@ namespace CaptureApi
         public Dictionary<Guid, ArtifactSummary> Artifacts = new Dictionary<Guid, ArtifactSummary>();
         public Dictionary<Guid, JObject> DeviceInfos = new Dictionary<Guid, JObject>();
         public Dictionary<Guid, string> Passwords = new Dictionary<Guid, string>();
-        public decimal PhotoBookPrice, PhotoBookExtraPagesPrice, DeliveryFee;
+        /// <summary>A photo book's price covers PhotoBookPages pages; each page more costs PhotoBookExtraPagePrice.</summary>
+        public decimal PhotoBookPrice, PhotoBookExtraPagePrice, DeliveryFee;
+        public int PhotoBookPages;
         public string Currency;
         [JsonIgnore] public string BaseUrl;
         [JsonIgnore] public string FilesDir;

@@ -439,13 +439,22 @@ namespace CaptureApi
             Message("DELETE", "", (c, m) => m.IsDeleted = true);
             Message("PUT", "/{kind}question/{qid}/answer", (c, m) =>
             {
-                var kind = c.R("kind").ToLower();
-                var type = typeof(QuestionResponse_Base).Assembly.GetTypes().First(t => t.Name.ToLower() == "questionresponse_" + kind);
-                var answer = (QuestionResponse_Base)Activator.CreateInstance(type);
-                (answer.UserId, answer.ReplyId, answer.QuestionId, answer.QuestionType) = (c.U.UserId, m.Id, c.G("qid"), m.Questionset.QuestionList.First(q => q.Key == c.G("qid")).Value);
-                type.GetProperties().First(p => p.Name.StartsWith("Response")).SetValue(answer, JsonConvert.DeserializeObject(c.Body, type.GetProperties().First(p => p.Name.StartsWith("Response")).PropertyType));
-                var list = (System.Collections.IList)typeof(MessageDetail).GetProperties().First(p => p.PropertyType.GenericTypeArguments.FirstOrDefault() == type).GetValue(m);
-                list.Add(answer);
+                var question = m.Questionset.QuestionList.FirstOrDefault(q => q.Key == c.G("qid"));
+                if (question.Key != c.G("qid")) throw new Fail("Message.NotFound");
+                T Answer<T>(T a) where T : QuestionResponse_Base
+                {
+                    (a.UserId, a.ReplyId, a.QuestionId, a.QuestionType) = (c.U.UserId, m.Id, question.Key, question.Value);
+                    return a;
+                }
+                switch (c.R("kind").ToLower())
+                {
+                    case "freeform": m.Responses_Freeform.Add(Answer(new QuestionResponse_Freeform { ResponseText = c.B<string>() })); break;
+                    case "multiplechoice": m.Responses_MultipleChoice.Add(Answer(new QuestionResponse_MultipleChoice { ResponseId = c.B<Guid>() })); break;
+                    case "multipleselect": m.Responses_MultipleSelect.Add(Answer(new QuestionResponse_MultipleSelect { Responses = c.B<List<Guid>>() })); break;
+                    case "yesno": m.Responses_YesNo.Add(Answer(new QuestionResponse_YesNo { ResponseValue = c.B<bool>() })); break;
+                    case "numeric": m.Responses_Numeric.Add(Answer(new QuestionResponse_Numeric { ResponseValue = c.B<int>() })); break;
+                    default: throw new Fail("Message.NotFound");
+                }
             });
 
             // SMS and e-mail to parents and staff

@@ -17,7 +17,7 @@ namespace WELVOTO.Mobile.Core.Extensions
         /// Channels are scaled from 0–1 and truncated, e.g. 0.5 becomes 127, "7F". Alpha is
         /// dropped.
         /// </summary>
-        public static string GetHexString(Color color)
+        public static string GetHexString(this Color color)
         {
             int r = (int)(color.R * 255);
             int g = (int)(color.G * 255);

@@ -281,7 +281,7 @@ namespace WELVOTO.Mobile.Core.Services
                                             uri,
                                             HttpMethod.Post,
                                             task.ItemId,
-                                            values: task.ItemId.ToString());
+                                            urlParameters: task.ItemId.ToString());
                                         // If the post appeared in the meantime, the create request
                                         // is treated as done instead of failing.
                                         dependentTask.ErrorMessagesTreatAsSuccess = new[] { "Post.AlreadyCreated" };

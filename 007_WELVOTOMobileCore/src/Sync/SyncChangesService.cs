@@ -49,6 +49,25 @@ namespace WELVOTO.Mobile.Core.Sync
         }
 
 
+        /// <summary>
+        /// Reads up to 100 changes after the given one without applying them; the diagnostics
+        /// page times this call. A failed request gives null.
+        /// </summary>
+        public static async Task<List<Message>> ChangesSince(Guid changeId)
+        {
+            using (var client = new DefaultHttpClient())
+            {
+                try
+                {
+                    return await client.GetAsync<List<Message>>($"{DeviceSettings.Instance.ApiBaseUrl}sync/changes/{{0}}/100", HttpMethod.Get, changeId.ToString());
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            }
+        }
+
         private static async Task SyncChanges(ISyncService syncService, string syncUrl)
         {
             // Only one sync runs at a time; a call made while one is running returns at once

@@ -11,10 +11,10 @@ namespace WELVOTO.Mobile.Core.Services.Models
         : ITask
     {
         /// <summary>
-        /// Values comes last as params; filePaths must be passed, even as null, for positional
-        /// values to be used.
+        /// The URL parameters come last as params; isUpload and filePaths must be passed, filePaths
+        /// even as null, for positional parameters to be used.
         /// </summary>
-        public RestTaskInfo(Guid userId, string restUrl, HttpMethod method, Guid? itemId, bool isUpload, List<string> filePaths = null,  params string[] values)
+        public RestTaskInfo(Guid userId, string restUrl, HttpMethod method, Guid? itemId, bool isUpload = false, List<string> filePaths = null, params string[] urlParameters)
         {
             Id = System.Guid.NewGuid();
             UserId = userId;
@@ -23,7 +23,7 @@ namespace WELVOTO.Mobile.Core.Services.Models
             ItemId = itemId;
             IsUpload = isUpload;
             FilePaths = filePaths;
-            Values = values;
+            Values = urlParameters;
             ErrorMessages = string.Empty;
             // Headers are captured when the task is created and persist with it, not read again
             // when it runs.

@@ -1,0 +1,9 @@
+namespace WELVOTO.Mobile.Core.Localisation
+{
+    public interface IResourceContainer
+    {
+        string ResourceId { get; }
+
+        string GetString(string key);
+    }
+}

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,8 +13,6 @@ using WELVOTO.Mobile.Core.Services.Models;
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.Sync;
 using WELVOTO.Mobile.Models.Transport;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace Capture.Tests
@@ -106,7 +103,8 @@ namespace Capture.Tests
         [Fact]
         public async Task WriteQueueRetriesKeepsOrdersAndAcceptsListedErrors()
         {
-            UsePlatform();
+            // DependencyService, which the HTTP layer uses, needs a Xamarin.Forms platform.
+            TestPlatform.Init();
             var sent = new ConcurrentQueue<string>();
             int tries = 0;
             var busy = true;
@@ -173,33 +171,6 @@ namespace Capture.Tests
                 await Task.Delay(50);
             }
             Assert.True(await condition());
-        }
-
-        // DependencyService, which the HTTP layer uses, needs Xamarin.Forms' platform services.
-        static void UsePlatform()
-        {
-            try { _ = Device.PlatformServices; }
-            catch (InvalidOperationException) { Device.PlatformServices = new TestPlatform(); }
-        }
-
-        class TestPlatform : IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-            public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
-            public string RuntimePlatform => "Test";
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public void BeginInvokeOnMainThread(Action action) => action();
-            public Ticker CreateTicker() => throw new NotSupportedException();
-            public string GetHash(string input) => throw new NotSupportedException();
-            public string GetMD5Hash(string input) => throw new NotSupportedException();
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => throw new NotSupportedException();
-            public Color GetNamedColor(string name) => throw new NotSupportedException();
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
-            public void QuitApplication() => throw new NotSupportedException();
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
         }
     }
 }

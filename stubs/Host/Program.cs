@@ -3,12 +3,17 @@
 // platform's services, loads the app and passes typed commands in as touches.
 using System;
 using System.IO;
+using System.Threading;
+using WELVOTO.Mobile.Core.DependencyServices;
+using WELVOTO.Mobile.Core.Services;
 using Xamarin.Forms;
 
 namespace Capture.Host
 {
     public static class Program
     {
+        static Timer _periodic;
+
         /// <summary>
         /// Sets up Forms and the platform's services, then creates and starts the app. Settings come
         /// from the environment: CAPTURE_DATA_DIR (the app's files; a fresh folder is a fresh
@@ -27,7 +32,9 @@ namespace Capture.Host
 
             var loop = new MainLoop();
             Platform.Init(loop);
-            // App: MainActivity.SetIoc registers IImageHelper and IStripeHelper here, with ILocalise.
+            DependencyService.Register<IImageHelper, ImageHelper>();
+            DependencyService.Register<IStripeHelper, StripeHelper>();
+            DependencyService.Register<ILocalise, Localise>();
 
             var screen = new Screen(loop);
             if (changed != null)
@@ -37,8 +44,10 @@ namespace Capture.Host
             // App: MainActivity.OnBackPressed's own part (a page's CustomBackButtonAction) goes in
             // screen.BackPressed.
             screen.Load(createApp);
-            // App: every 90 s, what the periodic service does for the write queue
-            // (RestTaskProcessor.Instance.Process()).
+
+            // The periodic service's alarm: at once, then every 90 s, it works through the write queue.
+            _periodic?.Dispose();
+            _periodic = new Timer(_ => RestTaskProcessor.Instance.Process(), null, TimeSpan.Zero, TimeSpan.FromSeconds(90));
             return screen;
         }
 

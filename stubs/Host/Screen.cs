@@ -21,9 +21,9 @@ namespace Capture.Host
         public Screen(MainLoop loop)
         {
             Loop = loop;
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => _dialogs.Add(alert));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => _dialogs.Add(sheet));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) => _dialogs.Add(prompt));
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => Open(alert));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => Open(sheet));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) => Open(prompt));
             Loop.WaitsForUser = () => _dialogs.Count > 0;
             Loop.Drained += Refresh;
         }
@@ -215,6 +215,19 @@ namespace Capture.Host
             Loop.Dispose();
         }
 
+        // An alert opens on the main thread, whichever thread asked for it.
+        void Open(object dialog)
+        {
+            if (Loop.IsMainThread)
+            {
+                _dialogs.Add(dialog);
+            }
+            else
+            {
+                Loop.Post(() => _dialogs.Add(dialog));
+            }
+        }
+
         // A touch runs on the main thread on the screen as it is now, then the app settles. While
         // an alert is open, it alone takes touches.
         void Do(Action touch) => Do(false, touch);
@@ -379,18 +392,16 @@ namespace Capture.Host
         // On the main thread after the app's work: lifecycle, then the text, then Changed.
         void Refresh()
         {
+            // A page that changes the pages in front while it appears gets another round.
             var shown = Shown();
-            var live = new List<Page>();
-            Live(shown.FirstOrDefault(), live);
-            foreach (var gone in _live.Except(live).Reverse())
+            for (var round = 0; round < 10; round++)
             {
-                gone.SendDisappearing();
-            }
-            _live = live;
-            foreach (var page in live)
-            {
-                ((IVisualElementController)page).IsPlatformEnabled = true;
-                page.SendAppearing();
+                var after = Lifecycle(shown);
+                if (after.SequenceEqual(shown))
+                {
+                    break;
+                }
+                shown = after;
             }
             _items = shown.Count > 0 ? TextRenderer.Render(shown) : new List<Item>();
             var lines = _items.Select(i => i.Line).Where(l => l != null).ToList();
@@ -404,6 +415,25 @@ namespace Capture.Host
                 _text = text;
                 Changed?.Invoke(text);
             }
+        }
+
+        // Disappearing for the pages no longer live (the one in front first), then appearing for
+        // the live ones (containers first); returns the pages in front afterwards.
+        List<Page> Lifecycle(List<Page> shown)
+        {
+            var live = new List<Page>();
+            Live(shown.FirstOrDefault(), live);
+            foreach (var gone in _live.Except(live).Reverse())
+            {
+                gone.SendDisappearing();
+            }
+            _live = live;
+            foreach (var page in live)
+            {
+                ((IVisualElementController)page).IsPlatformEnabled = true;
+                page.SendAppearing();
+            }
+            return Shown();
         }
 
         static IEnumerable<string> Lines(object dialog)

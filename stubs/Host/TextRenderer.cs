@@ -122,18 +122,17 @@ namespace Capture.Host
                     WalkItems(itemsView, items);
                     return;
             }
-            var children = ((IElementController)element).LogicalChildren;
-            if (children.Count == 0 && element is View leaf && IsTappable(leaf))
-            {
-                // A tappable image or shape: named by its id, else by its image file.
-                var source = leaf.GetType().GetProperty("Source")?.GetValue(leaf) as FileImageSource;
-                var name = leaf.AutomationId ?? leaf.StyleId ?? source?.File ?? "image";
-                Add(items, row, "image", name, "[" + name + "]", leaf);
-                return;
-            }
-            foreach (var child in children.ToList())
+            var before = items.Count;
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
             {
                 Walk(child, items, row);
+            }
+            if (items.Count == before && element is View view && IsTappable(view))
+            {
+                // A tappable image or shape with no text: named by its id, else by its image file.
+                var image = view as Image ?? view.Descendants().OfType<Image>().FirstOrDefault();
+                var name = view.AutomationId ?? view.StyleId ?? (image?.Source as FileImageSource)?.File ?? "image";
+                Add(items, row, "image", name, "[" + name + "]", view);
             }
         }
 

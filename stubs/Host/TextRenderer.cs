@@ -73,7 +73,8 @@ namespace Capture.Host
                     Add(items, row, "label", text, text, label);
                     return;
                 case Button button:
-                    Add(items, row, "button", button.Text, "[" + button.Text + "]" + (button.IsEnabled ? "" : " (disabled)"), button);
+                    var caption = button.Text ?? button.AutomationId ?? button.StyleId ?? (button.ImageSource as FileImageSource)?.File ?? "button";
+                    Add(items, row, "button", caption, "[" + caption + "]" + (button.IsEnabled ? "" : " (disabled)"), button);
                     return;
                 case Entry entry:
                     AddField(items, row, entry.Placeholder, entry.Text, entry.IsPassword, entry);

@@ -5,7 +5,6 @@ using WELVOTO.Mobile.Core.Sync;
 using WELVOTO.Mobile.Core.Utils;
 using Capture.Mobile.Services;
 using Capture.Mobile.Shared;
-using Capture.Mobile.Shared.Models.Types;
 using Capture.Mobile.Shared.ReadModels;
 using Xamvvm;
 using Xamarin.Essentials;

@@ -1,6 +1,4 @@
 using Capture.Mobile.Common;
-using Capture.Mobile.Models;
-using Capture.Mobile.PageModel;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 

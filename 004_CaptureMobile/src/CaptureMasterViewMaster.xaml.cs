@@ -3,6 +3,7 @@ using Capture.Mobile.Common;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamvvm;
 
 namespace Capture.Mobile
 {

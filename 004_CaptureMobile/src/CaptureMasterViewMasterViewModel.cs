@@ -1,17 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using Capture.Common;
-using	Capture.Common.Common.Crud;
-using	Capture.Common.Common.Crud.UserPermissions;
 using Capture.Common.Models;
 using Xamarin.Forms.Xaml;
-using Capture.Common.Common.AzureCommunication;
 using Xamarin.Forms;
 using Capture.Mobile.Common;
 using Capture.Mobile.ViewModels;
 using Capture.Mobile.ViewModels.LoggedOutViewModels;
 using Capture.Mobile.Views;
-using Capture.Mobile.Views.MenuContent;
 using Capture.Mobile.Views.PhotoBook;
 using Capture.Mobile.Views.SmsEmail;
 using Capture.Mobile.Views.Payments;
@@ -25,19 +21,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Capture.Mobile.Resx;
-using Capture.Mobile.Shared.AzureAPI.Methods;
-using Capture.Mobile.Shared.Logics;
-using Capture.Common.Common.Event;
-using Capture.Mobile.Common.Utils;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.State;
 using WELVOTO.Mobile.Core.Extensions;
 using WELVOTO.Mobile.Core.Sync;
 using Plugin.DeviceInfo;
 using Capture.Mobile.Shared.ReadModels;
-using Capture.Mobile.Shared.RequestModels;
 using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile
 {
@@ -290,7 +282,7 @@ namespace Capture.Mobile
 			if (stack.Count > 1)
 				await masterDetail.Detail.Navigation.PopToRootAsync(false);
 
-			await this.Navigate<T2>(vm, avoidUi: avoidUi);
+			await this.Navigate<T2>(vm, avoidUiThread: avoidUi);
 
 			((MasterDetailPage)Xamarin.Forms.Application.Current.MainPage).IsPresented = false;
 		}

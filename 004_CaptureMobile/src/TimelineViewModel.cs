@@ -2,7 +2,6 @@ using System;
 using System.Reactive.Disposables;
 
 using System.Threading.Tasks;
-using WELVOTO.Mobile.Core.Contracts;
 using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Extensions;
 using WELVOTO.Mobile.Core.State;
@@ -22,12 +21,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Capture.Mobile.Resx;
 using Plugin.Connectivity;
-using WELVOTO.Mobile.Core.State.Extensions;
 using Version.Plugin;
 using Capture.Mobile.ViewModels.Extensions;
 using Capture.Mobile.State.Posts.Events;
 using Capture.Mobile.State.Posts;
-using Capture.Mobile.Shared.Extensions;
 using System.Windows.Input;
 using Xamarin.Essentials;
 

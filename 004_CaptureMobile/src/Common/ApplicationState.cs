@@ -12,6 +12,7 @@ using Capture.Mobile.State.Posts;
 using Capture.Mobile.Shared.Transport;
 using Capture.Mobile.State.PhotoBooks;
 using Capture.Mobile.ViewModels;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile.Common
 {

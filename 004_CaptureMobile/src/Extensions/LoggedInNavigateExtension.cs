@@ -5,13 +5,12 @@ using Capture.Mobile.Common;
 using Capture.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamvvm;
-using Xamvvm.Forms;
 
 namespace Capture.Mobile.Extensions
 {
     public static class LoggedInNavigateExtension
     {
-        public static async Task SetNewRoot<T>(this CaptureBasePageModel pageModel, bool clearCache) where T : class, IBasePageModel
+        public static async Task SetNewRoot<T>(this CaptureBasePageModel pageModel, bool clearCache = true) where T : class, IBasePageModel
         {
             try
             {
@@ -33,7 +32,7 @@ namespace Capture.Mobile.Extensions
             await Task.FromResult(0);
         }
 
-        public static async Task SetNewRootWithPage<T>(this CaptureBasePageModel pageModel, IBasePage<T> page, bool clearCache) where T : class, IBasePageModel
+        public static async Task SetNewRootWithPage<T>(this CaptureBasePageModel pageModel, IBasePage<T> page, bool clearCache = true) where T : class, IBasePageModel
         {
             try
             {

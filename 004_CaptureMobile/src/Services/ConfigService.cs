@@ -8,6 +8,7 @@ using WELVOTO.Mobile.Core.Extensions;
 using Capture.Mobile.Shared.Enums;
 using PCLStorage;
 using Capture.Mobile.Services.LocalModels;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile.Services
 {

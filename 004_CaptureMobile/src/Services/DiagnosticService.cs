@@ -6,7 +6,6 @@ using Capture.Mobile.Shared.ReadModels;
 using WELVOTO.Mobile.Core;
 using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Extensions;
-using WELVOTO.Mobile.Core.Helpers;
 using WELVOTO.Mobile.Core.Services;
 using WELVOTO.Mobile.Core.Services.Models;
 using WELVOTO.Mobile.Core.State;

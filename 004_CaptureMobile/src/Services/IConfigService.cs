@@ -2,6 +2,7 @@ using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile.Services
 {

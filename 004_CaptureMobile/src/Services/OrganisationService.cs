@@ -8,9 +8,7 @@ using WELVOTO.Mobile.Core;
 using WELVOTO.Mobile.Core.Extensions;
 using WELVOTO.Mobile.Core.Sync;
 using WELVOTO.Mobile.Core.Utils;
-using Capture.Common.Utils;
 using Capture.Mobile.Shared.ReadModels;
-using Capture.Mobile.Shared.ReadModels.Targets;
 using Capture.Mobile.Shared.Transport;
 
 using Capture.Mobile.Services.LocalModels;

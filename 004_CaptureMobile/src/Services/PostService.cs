@@ -8,7 +8,6 @@ using Capture.Mobile.Common;
 using Capture.Mobile.State.Posts;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
-using Capture.Mobile.Shared.ReadModels.Serialize;
 using Capture.Mobile.ViewModels;
 using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Extensions;

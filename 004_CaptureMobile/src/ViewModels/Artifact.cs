@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Input;
-using WELVOTO.Mobile.Models.Entities;
 using Xamarin.Forms;
 
 namespace Capture.Mobile.ViewModels

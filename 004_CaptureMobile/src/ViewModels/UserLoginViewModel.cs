@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
 using WELVOTO.Mobile.Models.BaseClasses;
-using WELVOTO.Mobile.Models.Entities;
 
 namespace Capture.Mobile.ViewModels
 {

@@ -1,10 +1,8 @@
 using Capture.Mobile.Common;
 using Capture.Mobile.ViewModels;
-using Capture.Common.ViewModels;
 
 using Xamvvm;
 using Capture.Common.Models;
-using Capture.Common.Managers;
 using Capture.Mobile.Controls;
 
 using System.ComponentModel;

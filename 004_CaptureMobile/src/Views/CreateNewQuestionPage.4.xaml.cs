@@ -1,10 +1,7 @@
 using Capture.Common.Controls;
-using Capture.Common.Settings;
-using Capture.Common.ViewModels;
 using Capture.Mobile.Common;
 using Capture.Mobile.Controls;
 using Capture.Mobile.Extensions;
-using WELVOTO.Apis.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,6 @@
 using Capture.Common.Controls;
 using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
-using Capture.Mobile.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Capture.Common.Common;
 using Capture.Mobile.Resx;
 using WELVOTO.Mobile.Core.State;
-using WELVOTO.Mobile.Models.MediaService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Capture.Mobile.Common;

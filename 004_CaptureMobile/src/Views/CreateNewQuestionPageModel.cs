@@ -24,7 +24,6 @@ using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using Xamarin.Forms;
 using Xamvvm;
-using Question = Capture.Mobile.Shared.Models.Question;
 using ResourceImage = Capture.Mobile.Common.ResourceImage;
 
 namespace Capture.Mobile.Views {

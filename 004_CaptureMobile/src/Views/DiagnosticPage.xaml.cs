@@ -11,13 +11,9 @@ using Plugin.Connectivity;
 using Xamvvm;
 using Xamarin.Forms;
 using Capture.Mobile.State.Posts;
-using Capture.Mobile.State.Server;
 using System.Reactive.Linq;
 using System.Windows.Input;
-using Capture.Mobile.Models;
-using Capture.Mobile.Services.TestServices;
 using WELVOTO.Mobile.Core.Sync;
-using WELVOTO.Mobile.Core.Services.DataAccess;
 using Xamarin.Essentials;
 
 namespace Capture.Mobile.Views

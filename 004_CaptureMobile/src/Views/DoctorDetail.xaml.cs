@@ -3,15 +3,8 @@ using Capture.Mobile.Common;
 using Com.OneSignal;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Capture.Mobile.Shared.Models;
-using Capture.Mobile.Shared.Request;
-using Capture.Mobile.Shared.Response;
-using Capture.Mobile.Facilities;
-using Capture.Mobile.Shared.Facilities;
 using Capture.Mobile.Shared;
-using Capture.Common.Constants;
 using Capture.Mobile.ViewModels;
-using Capture.Mobile.Facilities.Retrofit;
 
 namespace Capture.Mobile.Views
 {

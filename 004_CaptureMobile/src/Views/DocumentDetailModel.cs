@@ -3,11 +3,7 @@ using System.Windows.Input;
 using System.Threading.Tasks;
 using Xamvvm;
 using Capture.Mobile.ViewModels;
-using Capture.Mobile.Utils;
 using Capture.Mobile.Common;
-using Capture.Mobile.Common.Extensions;
-using Capture.Mobile.Data;
-using Capture.Mobile.Models.Enums;
 
 namespace Capture.Mobile.Views
 {

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Capture.Mobile.ViewModels;
-using Capture.Mobile.Shared.RequestModels;
 using Xamarin.Forms;
 using Capture.Mobile.Shared.ReadModels;
 using Xamvvm;
@@ -119,7 +118,7 @@ namespace Capture.Mobile.Views
                         // The page type is dropped from the cache before going back, so the next
                         // visit builds a fresh page and page model.
                         this.RemovePageTypeFromCache<EditAccountPageModel>();
-                        ((EditAccount)GetCurrentPage<EditAccountPageModel>()).SendBackButtonPressed();
+                        ((EditAccount)this.GetCurrentPage<EditAccountPageModel>()).SendBackButtonPressed();
                     }                
                 }
             }); 

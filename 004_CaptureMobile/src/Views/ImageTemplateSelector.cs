@@ -1,4 +1,3 @@
-using Capture.Mobile.Helpers;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.ViewModels;
 using Xamarin.Forms;

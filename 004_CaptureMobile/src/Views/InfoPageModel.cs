@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using AsNum.XFControls;
 using Capture.Mobile.Exceptions;
-using Capture.Mobile.LabelResources.CaptureGlobal;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Services;
 using Capture.Mobile.Shared.ReadModels;

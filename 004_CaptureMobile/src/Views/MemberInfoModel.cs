@@ -9,13 +9,11 @@ namespace Capture.Mobile.Views
 	using System.Linq;
 	using System.Runtime.CompilerServices;
 	using System.Threading.Tasks;
-	using Capture.Mobile.Models;
 	using Capture.Mobile.Resx;
 	using Capture.Mobile.Shared.Enums;
 	using Capture.Mobile.Shared.ReadModels;
 	using Capture.Mobile.ViewModels;
 	using Capture.Mobile.Views.DailyDiary;
-	using WELVOTO.Mobile.Core.Annotations;
 	using WELVOTO.Mobile.Core.Utils;
 
 	/// <summary>

@@ -3,7 +3,6 @@ using Capture.Mobile.Shared.Transport;
 using Capture.Mobile.State.Notifications;
 using Capture.Mobile.State.Notifications.Events;
 using Capture.Mobile.State.Posts;
-using WELVOTO.Core.Utils.Extensions;
 using WELVOTO.Mobile.Core;
 using WELVOTO.Mobile.Core.Extensions;
 using WELVOTO.Mobile.Core.State;
@@ -18,7 +17,6 @@ using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Colors = Capture.Mobile.Common.Colors;
 
 namespace Capture.Mobile.Views {
 	public class NotificationViewModel {

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Capture.Mobile.Resx;
 using Xamarin.Forms;
 using Xamvvm;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile.Views
 {

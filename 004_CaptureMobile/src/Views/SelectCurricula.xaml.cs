@@ -3,11 +3,9 @@ using Plugin.Connectivity;
 using Xamvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Capture.Mobile.Dialogs;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using Capture.Mobile.Services;
-using Capture.Mobile.Models.Media;
 
 namespace Capture.Mobile.Views
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WELVOTO.Mobile.Core.Utils;
 using Xamvvm;
-using Capture.Mobile.Resources;
 
 using Capture.Mobile.Common;
 using Capture.Mobile.Services;

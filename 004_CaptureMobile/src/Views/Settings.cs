@@ -1,10 +1,8 @@
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.Sync;
-using Capture.Mobile.Contracts;
 using Capture.Mobile.Resx;
 using Xamarin.Essentials;
 using Xamvvm;
-using Xamvvm.Forms;
 
 namespace Capture.Mobile.Views
 {
@@ -113,8 +111,8 @@ namespace Capture.Mobile.Views
 				{
 					// The page type is dropped from the cache before going back, so a later visit
 					// builds a fresh Settings page.
-					RemovePageTypeFromCache<Settings>();
-					GetCurrentPage<Settings>().SendBackButtonPressed();
+					this.RemovePageTypeFromCache<Settings>();
+					((Xamarin.Forms.Page)this.GetCurrentPage<Settings>()).SendBackButtonPressed();
 				});
 		}
 		internal override System.Threading.Tasks.Task Init()

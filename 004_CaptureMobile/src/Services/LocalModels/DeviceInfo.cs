@@ -4,8 +4,6 @@ using System.Net.Http;
 using System.Reactive.Linq;
 using Akavache;
 using WELVOTO.Mobile.Models;
-using WELVOTO.Mobile.Models.ApiResponses;
-using WELVOTO.Mobile.Services.ApiRequests;
 using Capture.Mobile.Services.LocalModels;
 using Capture.Mobile.Services.LocalModels.PhotoBook;
 using Newtonsoft.Json;

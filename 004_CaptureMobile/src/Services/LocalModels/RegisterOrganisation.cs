@@ -4,17 +4,13 @@ using System.Net.Http;
 using System.Reactive.Linq;
 using Akavache;
 using WELVOTO.Mobile.Models;
-using WELVOTO.Mobile.Models.ApiResponses;
-using WELVOTO.Mobile.Services.ApiRequests;
 using Capture.Mobile.Services.LocalModels;
 using Capture.Mobile.Services.LocalModels.PhotoBook;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Plugin.DeviceInfo;
-using WELVOTO.Mobile.ViewModels;
 
-using WELVOTO.Mobile.Services.FileManager;
 using WELVOTO.Mobile.Models.Constants;
 
 namespace Capture.Mobile.Services.LocalModels {

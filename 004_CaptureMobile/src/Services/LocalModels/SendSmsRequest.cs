@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Reactive.Linq;
-using WELVOTO.Mobile.Services.FileManager;
 using WELVOTO.Mobile.Models.Constants;
 
 namespace Capture.Mobile.Services.LocalModels {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Capture.Mobile.Common.Utils;
 using Capture.Mobile.Services;
 using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.Views;

@@ -7,35 +7,21 @@ using Capture.Mobile.Exceptions;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
-using Capture.Mobile.State.Achievements;
-using Capture.Mobile.State.Achievements.Events;
 using Capture.Mobile.State.Employees;
 using Capture.Mobile.State.Employees.Events;
-using Capture.Mobile.State.Participants;
-using Capture.Mobile.State.Participants.Events;
 using Capture.Mobile.State.Posts;
 using Capture.Mobile.State.Posts.Events;
-using Capture.Mobile.Utils;
 using Xamarin.Forms;
 using Plugin.DeviceInfo;
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Extensions;
-using WELVOTO.Mobile.Core.ViewModels.Base;
-using WELVOTO.Mobile.Core.State.Auth.Events;
 using Capture.Common;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Capture.Mobile.InstanceState.Accounts;
 using AsNum.XFControls;
-using WELVOTO.Mobile.Core.State.Entitlement;
-using Capture.Mobile.State.LinkedPosts.Events;
-using Capture.Mobile.State.PostAudience.Events;
-using Capture.Mobile.State.Syncing.Events;
 using Capture.Mobile.Extensions;
 using Capture.Mobile.Shared;
-using Capture.Mobile.ViewModels.Achievements;
-using Capture.Mobile.ViewModels.Artifacts;
 
 namespace Capture.Mobile.ViewModels.Extensions
 {
@@ -74,7 +60,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 					Category = achievement.TargetSummary,
 					Subcategory = achievement.TargetSubcategory,
 					Tag = achievement.TargetTag,
-					Colour = Color.FromHex(Utils.Utils.GetColourForCurriculumId(achievement.TargetCategoryId))
+					Colour = Color.FromHex(Utils.GetColourForCurriculumId(achievement.TargetCategoryId))
 				}
 			};
 		}
@@ -204,7 +190,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 
 				p = new Post
 				{
-					FormattedSummaryText = Utils.Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName, post.EmployeePublishOption, post.WorkflowStatus, false),
+					FormattedSummaryText = Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName, post.EmployeePublishOption, post.WorkflowStatus, false),
 					Achievements = FormatAchievements(post.Achievements),
 					CreatedByUserDisplayName = post.CreatedByUserDisplayName,
 					CreatedByUserId = post.CreatedByUserId,
@@ -394,7 +380,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 						post.CreatedByUserDisplayName = AppResources.DeletedEmployeeDisplayName;
 					}
 				}
-				p.FormattedSummaryText = Utils.Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName,
+				p.FormattedSummaryText = Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName,
 						post.EmployeePublishOption, post.WorkflowStatus, false);
 				p.Achievements = EnumerateAchievements(FormatAchievements(post.Achievements));
 				p.AchievementsEnabled = post.Achievements.Count > 0;

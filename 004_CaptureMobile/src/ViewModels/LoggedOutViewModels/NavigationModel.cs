@@ -1,6 +1,3 @@
-using Capture.Mobile.Common.Utils;
-using Capture.Mobile.MessageEmitter;
-using WELVOTO.Mobile.Core.MessageEmitter;
 using Xamvvm;
 
 namespace Capture.Mobile.ViewModels.LoggedOutViewModels

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Capture.Mobile.Common;
-using Capture.Mobile.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;

@@ -11,7 +11,6 @@ using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.ViewModels;
 using Capture.Mobile.ViewModels.Extensions;
 using WELVOTO.Mobile.Core.DependencyServices;
-using Capture.Mobile.Views.Member;
 using DLToolkit.Forms.Controls;
 using Plugin.Connectivity;
 using Xamarin.Forms;
@@ -320,7 +319,7 @@ namespace Capture.Mobile.Views.DailyDiary
                     if (attachment.FileType == FileType.Image || attachment.FileType == FileType.Video)
                     {
                         Guid preselectedId = attachment.Id;
-                        IBasePage<FullScreenModel> newPage = GetPageFromCache(
+                        IBasePage<FullScreenModel> newPage = this.GetPageFromCache(
                             new FullScreenModel(preselectedId, new ObservableCollection<Artifact> {attachment}));
 
                         await this.PushModalPageAsync(newPage);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Capture.Mobile.Common;
-using Capture.Common.Interfaces;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml.Internals;
 

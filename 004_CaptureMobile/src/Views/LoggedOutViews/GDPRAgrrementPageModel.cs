@@ -1,4 +1,3 @@
-using WELVOTO.Mobile.Core.UI.State;
 using Capture.Mobile.State.Employees;
 using Xamvvm;
 using System.Windows.Input;
@@ -9,7 +8,6 @@ using Capture.Mobile.Common;
 using Capture.Mobile.State.Employees.Events;
 using System.Threading.Tasks;
 using Capture.Mobile.Services;
-using Capture.Mobile.Utility;
 
 namespace Capture.Mobile.Views.LoggedOutViews
 {

@@ -5,7 +5,6 @@ using Xamvvm;
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.Sync;
 using Capture.Mobile.Common;
-using Capture.Mobile.Models.Sync;
 using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.Services;
 
@@ -143,16 +142,16 @@ namespace Capture.Mobile.Views.LoggedOutViews
                 // splash page.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    var pageModel = GetPageFromCache<LoginPageModel>();
-                    PushPageAsync<LoggedOutAppModel, LoginPageModel>(pageModel, animate: true);
+                    var pageModel = this.GetPageFromCache<LoginPageModel>();
+                    this.PushPageAsync<LoggedOutAppModel, LoginPageModel>(pageModel, animate: true);
                 });
             }
             else
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var pageModel = GetPageFromCache<SplashPageModel>();
-                    await PushPageAsync<LoggedOutAppModel, SplashPageModel>(pageModel, animate: true);
+                    var pageModel = this.GetPageFromCache<SplashPageModel>();
+                    await this.PushPageAsync<LoggedOutAppModel, SplashPageModel>(pageModel, animate: true);
                 });
             }
         }

@@ -13,7 +13,6 @@ using Xamarin.Essentials;
 using Xamvvm;
 using Capture.Mobile.ViewModels;
 using Plugin.DeviceInfo;
-using Capture.Mobile.Config;
 using WELVOTO.Mobile.Models;
 
 namespace Capture.Mobile.Views.LoggedOutViews

@@ -1,10 +1,8 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Capture.Common.Models.Member;
 using Capture.Mobile.Extensions;
 using Capture.Mobile.Resx;
-using Capture.Mobile.Utilities;
 using Capture.Mobile.ViewModels;
 using WELVOTO.Mobile.Models;
 using Xamvvm;

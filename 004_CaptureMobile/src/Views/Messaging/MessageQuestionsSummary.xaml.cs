@@ -4,10 +4,7 @@ using Xamarin.Forms;
 using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
 
-using Capture.Common.Enumerators;
 using Capture.Common.Controls;
-using Capture.Common.Resources;
-using Capture.Common.Controls.Items;
 
 namespace Capture.Mobile.Views.Messaging
 {

@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Linq;
 using Capture.Mobile.Common;
 using Capture.Mobile.Controls;
-using Capture.Mobile.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;

@@ -18,6 +18,7 @@ using Xamvvm;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using WELVOTO.Mobile.Core.Utils;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile.Views.Payments
 {

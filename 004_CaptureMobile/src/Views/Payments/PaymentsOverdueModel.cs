@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Capture.Mobile.Common;
-using Capture.Mobile.Model;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Services;
 using Capture.Mobile.Services.LocalModels.Payments;

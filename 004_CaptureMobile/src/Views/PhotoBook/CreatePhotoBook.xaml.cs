@@ -4,7 +4,6 @@ using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
 using Capture.Common.Controls;
 using Capture.Mobile.Shared.ReadModels;
-using Capture.Mobile.Views.Common;
 using Xamarin.Forms;
 
 namespace Capture.Mobile.Views.PhotoBook
@@ -35,9 +34,9 @@ namespace Capture.Mobile.Views.PhotoBook
         {
             // These handlers are added on every appearance, but only DisplayAlertRequest is
             // removed on disappearing.
-            GetPageModel().HideAndDisplayPhotoBookScreen += HideAndDisplayPhotoBook;
-            GetPageModel().ModelReady += ModelReady;
-            GetPageModel().DisplayAlertRequest += PhotoBook_DisplayAlertRequest;
+            this.GetPageModel().HideAndDisplayPhotoBookScreen += HideAndDisplayPhotoBook;
+            this.GetPageModel().ModelReady += ModelReady;
+            this.GetPageModel().DisplayAlertRequest += PhotoBook_DisplayAlertRequest;
 
             base.OnAppearing();
         }
@@ -49,7 +48,7 @@ namespace Capture.Mobile.Views.PhotoBook
 
         protected override void OnDisappearing()
         {
-            GetPageModel().DisplayAlertRequest -= PhotoBook_DisplayAlertRequest;
+            this.GetPageModel().DisplayAlertRequest -= PhotoBook_DisplayAlertRequest;
 
             base.OnDisappearing();
         }
@@ -63,7 +62,7 @@ namespace Capture.Mobile.Views.PhotoBook
 
         private void InitializeMultiSelect()
         {
-            var vm = GetPageModel();
+            var vm = this.GetPageModel();
 
             foreach (var ws in vm.WrappedItems)
             {
@@ -112,7 +111,7 @@ namespace Capture.Mobile.Views.PhotoBook
             var doneButtonToolBarItem = new ToolbarItem(Resx.AppResources.Done, null, () => HideAndDisplayPhotoBook(null, false),
                 ToolbarItemOrder.Primary, 0);
 
-            var vm = GetPageModel();
+            var vm = this.GetPageModel();
 
             // UI changes are posted to the main thread because this handler can be raised by the
             // page model off the UI thread.

@@ -10,7 +10,6 @@ namespace Capture.Mobile.Views.PhotoBook {
     using Capture.Mobile.Common;
     using Capture.Mobile.Services;
     using Capture.Mobile.Services.LocalModels.PhotoBook;
-    using Capture.Mobile.Services.LocalModels.Shared;
     using Capture.Mobile.Shared.ReadModels;
     using Capture.Mobile.State.PhotoBooks;
     using Plugin.Connectivity;

@@ -1,6 +1,5 @@
 using Capture.Common.Controls;
 using Capture.Mobile.Common;
-using Capture.Mobile.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Capture.Mobile.Extensions;

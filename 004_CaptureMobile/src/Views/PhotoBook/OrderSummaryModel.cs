@@ -317,7 +317,7 @@ namespace Capture.Mobile.Views.PhotoBook
                 // Payment goes ahead only for a user in an organisation who confirms the dialog.
                 // Declining just clears the spinner below.
                 if (user != null && user.OrganisationId != Guid.Empty && 
-                    await this.GetCurrentPage().DisplayAlert(AppResources.YesToConfirm, AppResources.OrderConfrimation, AppResources.YesButton, AppResources.NoButton))
+                    await ((Page)this.GetCurrentPage()).DisplayAlert(AppResources.YesToConfirm, AppResources.OrderConfrimation, AppResources.YesButton, AppResources.NoButton))
                 {
                     // The order is finalised before the card key is checked. If the key or card
                     // turns out to be missing, the order stays finalised even though a failure is
@@ -463,7 +463,7 @@ namespace Capture.Mobile.Views.PhotoBook
                             ShippingAddress = orderSummary.AddressDetails;
                             // A missing first or last name still leaves the separating space.
                             FullName = ShippingAddress.FirstName + " " + ShippingAddress.LastName;
-                            var countryDetails = Constants.Countries.Get().FirstOrDefault(c => c.Name == ShippingAddress?.AddressCountry);
+                            var countryDetails = Capture.Mobile.Shared.Constants.Countries.Get().FirstOrDefault(c => c.Name == ShippingAddress?.AddressCountry);
                             // The market only changes when the address country matches a known
                             // country by exact name. Otherwise it keeps its previous value, which
                             // is what the pay command passes when looking up the card key.

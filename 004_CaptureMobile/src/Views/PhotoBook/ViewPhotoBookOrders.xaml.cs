@@ -1,4 +1,3 @@
-using Capture.Mobile.Models;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -8,7 +8,6 @@ using Capture.Mobile.Common;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Services;
 using Xamvvm;
-using Xamvvm.Forms;
 
 namespace Capture.Mobile.Views.PhotoBook
 {

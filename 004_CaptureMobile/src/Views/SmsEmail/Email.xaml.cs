@@ -19,6 +19,7 @@ using Capture.Mobile.Resx;
 using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.Services.LocalModels;
 using Capture.Mobile.Extensions;
+using Xamvvm;
 
 namespace Capture.Mobile.Views.SmsEmail
 {

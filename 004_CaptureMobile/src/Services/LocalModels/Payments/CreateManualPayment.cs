@@ -1,6 +1,5 @@
 using System;
 using System.Reactive.Linq;
-using WELVOTO.Mobile.Services.FileManager;
 using WELVOTO.Mobile.Models.Constants;
 
 namespace Capture.Mobile.Services.LocalModels.Payments {

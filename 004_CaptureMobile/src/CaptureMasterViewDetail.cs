@@ -64,7 +64,7 @@ namespace Capture.Mobile
             stackLayout.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsSyncingPosts"));
             // Both banners share this same blue so they read as one status area.
             stackLayout.SetValue (VisualElement.BackgroundColorProperty, new Color (0.003921568859368563, 0.5921568870544434, 1, 1));
-            stackLayout.SetValue (Layout.PaddingProperty, new Thickness (10));
+            stackLayout.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness (10));
             stackLayout.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
             label.SetDynamicResource (VisualElement.StyleProperty, "Title");
             label.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
@@ -91,7 +91,7 @@ namespace Capture.Mobile
 
             stackLayout2.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsPendingPosts"));
             stackLayout2.SetValue (VisualElement.BackgroundColorProperty, new Color (0.003921568859368563, 0.5921568870544434, 1, 1));
-            stackLayout2.SetValue (Layout.PaddingProperty, new Thickness (10));
+            stackLayout2.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness (10));
             stackLayout2.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
             // The whole banner is the tap target, not just its text.
             tapGestureRecognizer.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("ShowPendingPostsCommand"));

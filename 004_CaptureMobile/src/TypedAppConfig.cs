@@ -6,8 +6,8 @@ namespace Capture.Mobile
         public static TypedAppConfig Current => _current ?? (_current = new TypedAppConfig());
 
 
-        public string BaseApiUrl => @"https://api.nursery-service.example/api/";
-        public string SyncUrl => @"https://api.nursery-service.example/";
+        public string BaseApiUrl => System.Environment.GetEnvironmentVariable("CAPTURE_BASE_API_URL") ?? @"https://api.nursery-service.example/api/";
+        public string SyncUrl => System.Environment.GetEnvironmentVariable("CAPTURE_SYNC_URL") ?? @"https://api.nursery-service.example/";
 
         public string AppId => @"CaptureForNurseries";
 

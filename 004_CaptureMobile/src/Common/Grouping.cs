@@ -22,7 +22,7 @@ namespace Capture.Mobile.Common
                 if (Equals(_key, value))
                     return;
                 _key = value;
-                OnPropertyChanged(nameof(Key));
+                OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs(nameof(Key)));
             }
         }
 

@@ -29,7 +29,7 @@ namespace Capture.Mobile.Services
         /// </summary>
         public async Task<RegisterOrganisationResponse> RegisterOrganisation(RegisterOrganisation command)
         {
-            string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "organisation";
+            string url = TypedAppConfig.Current.BaseApiUrl + "organisation";
 
             using (var client = new DefaultHttpClient())
             {
@@ -55,7 +55,7 @@ namespace Capture.Mobile.Services
             UserLoginViewModel response = null;
             using (var client = new DefaultHttpClient())
             {
-                string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "account/Login?pin={0}";
+                string url = TypedAppConfig.Current.BaseApiUrl + "account/Login?pin={0}";
                 try
                 {
                     response = await client.GetAsync<UserLoginViewModel>(url, HttpMethod.Post, pin);
@@ -144,7 +144,7 @@ namespace Capture.Mobile.Services
             UserLoginViewModel response;
             using (var client = new DefaultHttpClient())
             {
-                string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "account/SetPin?pin={0}";
+                string url = TypedAppConfig.Current.BaseApiUrl + "account/SetPin?pin={0}";
                 try
                 {
                     response = await client.GetAsync<UserLoginViewModel>(url, HttpMethod.Post, pin);

@@ -36,7 +36,7 @@ namespace Capture.Mobile.Services
                         {
                             // Each group is cached under its own id, so a group missing from a
                             // later response stays in local storage.
-                            await response.ForEach(async gs =>
+                            await LinqUtils.ForEach(response, async gs =>
                             {
                                 if (gs != null)
                                 {

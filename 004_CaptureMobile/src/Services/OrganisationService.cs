@@ -233,7 +233,7 @@ namespace Capture.Mobile.Services
                     {
                         members = await client.GetAsync<List<MemberSummary>>(url, HttpMethod.Get);
 
-                        await members.ForEach(async m =>
+                        await LinqUtils.ForEach(members, async m =>
                         {
                             await LocalStorage.SaveAsync(m.Id.ToString(), m);
                         });
@@ -278,7 +278,7 @@ namespace Capture.Mobile.Services
         /// <param name="organisation">Organisation.</param>
         public async Task<RegisterOrganisationResponse> AddCardAndCreateOrganisation(RegisterOrganisation organisation)
         {
-            string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "organisation/createwithstripe";
+            string url = TypedAppConfig.Current.BaseApiUrl + "organisation/createwithstripe";
             using (var client = new DefaultHttpClient())
             {
                 return await client.GetAsync<RegisterOrganisationResponse, RegisterOrganisation>(url, HttpMethod.Post, organisation, organisation.DeviceId);
@@ -298,7 +298,7 @@ namespace Capture.Mobile.Services
 
             using (var client = new DefaultHttpClient())
             {
-                string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "organisation/createsubscription?userid={0}&deviceid={1}&organisationid={2}&subscriptiontype={3}&membercount={4}&paymentMethod=1";
+                string url = TypedAppConfig.Current.BaseApiUrl + "organisation/createsubscription?userid={0}&deviceid={1}&organisationid={2}&subscriptiontype={3}&membercount={4}&paymentMethod=1";
                 try
                 {
                     response = await client.GetAsync<bool>(url, HttpMethod.Post, registerOrganisationResponse.UserId.ToString(), organisation.DeviceId.ToString(), registerOrganisationResponse.OrganisationId.ToString(), organisation.SubscriptionReference, Convert.ToString(organisation.MemberCount));

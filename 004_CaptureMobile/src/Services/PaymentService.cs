@@ -22,7 +22,7 @@ namespace Capture.Mobile.Services
 
             using (var client = new DefaultHttpClient())
             {
-                string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "paymentrequest/members";
+                string url = TypedAppConfig.Current.BaseApiUrl + "paymentrequest/members";
                 try
                 {
                     response = await client.GetAsync<Response, Payments.CreatePaymentRequestForMembers>(url, HttpMethod.Post, createPaymentRequest);
@@ -46,7 +46,7 @@ namespace Capture.Mobile.Services
 
             using (var client = new DefaultHttpClient())
             {
-                string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "paymentrequest/members/recurring";
+                string url = TypedAppConfig.Current.BaseApiUrl + "paymentrequest/members/recurring";
                 try
                 {
                     response = await client.GetAsync<Response, Payments.CreateRecurringPaymentRequestForMembers>(url, HttpMethod.Post, createPaymentRequest);
@@ -66,7 +66,7 @@ namespace Capture.Mobile.Services
         /// </summary>
         public async Task<List<PaymentRequestSummaryItem>> GetOrganisationPaymentRequests()
         {
-            var url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "paymentrequest/organisation";
+            var url = TypedAppConfig.Current.BaseApiUrl + "paymentrequest/organisation";
             var response = new List<PaymentRequestSummaryItem>();
 
             using (var client = new DefaultHttpClient())
@@ -89,7 +89,7 @@ namespace Capture.Mobile.Services
         /// </summary>
         public async Task<PaymentRequestSummary> GetOrderPaymentRequest(Guid paymentRequestId)
         {
-            string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "payment/getorderpaymentrequest/{0}";
+            string url = TypedAppConfig.Current.BaseApiUrl + "payment/getorderpaymentrequest/{0}";
             PaymentRequestSummary response = null;
 
             using (var client = new DefaultHttpClient())
@@ -115,7 +115,7 @@ namespace Capture.Mobile.Services
 
             using (var client = new DefaultHttpClient())
             {
-                string url = WELVOTO.Mobile.Core.TypedAppConfig.Current.BaseApiUrl + "payment/memberManualPayment";
+                string url = TypedAppConfig.Current.BaseApiUrl + "payment/memberManualPayment";
                 try
                 {
                     response = await client.GetAsync<Response, Payments.CreateManualPayment>(url, HttpMethod.Post, createPayment);

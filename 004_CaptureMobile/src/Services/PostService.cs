@@ -107,22 +107,22 @@ namespace Capture.Mobile.Services
 
         public async Task<Guid> RemovePost(Guid postId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask("post/{0}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> UpdateTitle(Guid postId, string title, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask<string>("post/{0}/title", HttpMethod.Put, postId, title, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask<string>("post/{0}/title", HttpMethod.Put, postId, title, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> UpdateNotes(Guid postId, string notes, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask<string>("post/{0}/notes", HttpMethod.Put, postId, notes, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask<string>("post/{0}/notes", HttpMethod.Put, postId, notes, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> UpdateNextSteps(Guid postId, string nextSteps, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask<string>("post/{0}/nextSteps", HttpMethod.Put, postId, nextSteps, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask<string>("post/{0}/nextSteps", HttpMethod.Put, postId, nextSteps, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> UpdateDateRecorded(Guid postId, DateTime dateRecorded, List<Guid> dependentTaskIds)
@@ -130,12 +130,12 @@ namespace Capture.Mobile.Services
             // Round-trip "o" format keeps the DateTime Kind and offset, e.g.
             // "2020-01-02T03:04:05.0000000Z".
             var item = dateRecorded.ToString("o");
-            return await AddRestTask<string>("post/{0}/dateRecorded", HttpMethod.Put, postId, item, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask<string>("post/{0}/dateRecorded", HttpMethod.Put, postId, item, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> UpdateWorkflowStatus(Guid postId, PostWorkflowStatus postWorkflowStatus, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/workflowstatus/{1}", HttpMethod.Put, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), Convert.ToInt32(postWorkflowStatus).ToString() });
+            return await AddRestTask("post/{0}/workflowstatus/{1}", HttpMethod.Put, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), Convert.ToInt32(postWorkflowStatus).ToString() });
         }
 
         public async Task<Guid> UploadArtifact(Guid postId, Guid artifactId, string imageLocation, FileType artifactType, List<Guid> dependentTaskIds)
@@ -146,7 +146,7 @@ namespace Capture.Mobile.Services
             // Both errors are listed as accepted, so re-sending an upload that the server already
             // has is not treated as a failure.
             var exceptions = new[] { "Post.ArtifactAlreadyAssigned", "Artifact.AlreadyCreated" };
-            return await AddRestTask<object>(url, HttpMethod.Post, postId, item, locations, dependentTaskIds, exceptions, methodArgs: new[] { postId.ToString(), artifactId.ToString() });
+            return await AddRestTask<object>(url, HttpMethod.Post, postId, item, locations, dependentTaskIds, exceptions, urlParameters: new[] { postId.ToString(), artifactId.ToString() });
         }
 
         public async Task<Guid> UploadVideoArtifact(Guid postId, Guid artifactId, string snapShotImageLocation, string videoLocation, List<Guid> dependentTaskIds)
@@ -156,111 +156,111 @@ namespace Capture.Mobile.Services
             // Order matters: the video comes first, then its snapshot image.
             var locations = new List<string>() { videoLocation, snapShotImageLocation };
             var exceptions = new[] { "Post.ArtifactAlreadyAssigned", "Artifact.AlreadyCreated" };
-            return await AddRestTask<object>(url, HttpMethod.Post, postId, item, locations, dependentTaskIds, exceptions, methodArgs: new[] { postId.ToString(), artifactId.ToString() });
+            return await AddRestTask<object>(url, HttpMethod.Post, postId, item, locations, dependentTaskIds, exceptions, urlParameters: new[] { postId.ToString(), artifactId.ToString() });
         }
 
         public async Task<Guid> RemoveArtifact(Guid postId, Guid artifactId, FileType artifactType, List<Guid> dependentTaskIds)
         {
             var url = GetArtifactUrl(artifactType);
-            return await AddRestTask(url, HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), artifactId.ToString() });
+            return await AddRestTask(url, HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), artifactId.ToString() });
         }
 
         public async Task<Guid> AddMember(Guid postId, Guid memberId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/members/{1}", HttpMethod.Post, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), memberId.ToString() });
+            return await AddRestTask("post/{0}/members/{1}", HttpMethod.Post, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), memberId.ToString() });
         }
 
         public async Task<Guid> RemoveMember(Guid postId, Guid memberId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/members/{1}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), memberId.ToString() });
+            return await AddRestTask("post/{0}/members/{1}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), memberId.ToString() });
         }
 
         public async Task<Guid> ConvertToEmployeePost(Guid postId, Guid employeeUserId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/employeeUserId/{1}/ConvertToEmployeePost", HttpMethod.Put, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), employeeUserId.ToString() });
+            return await AddRestTask("post/{0}/employeeUserId/{1}/ConvertToEmployeePost", HttpMethod.Put, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), employeeUserId.ToString() });
         }
 
         public async Task<Guid> LinkPost(Guid postId, Guid postToLink, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/LinkPost/{1}", HttpMethod.Post, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), postToLink.ToString() });
+            return await AddRestTask("post/{0}/LinkPost/{1}", HttpMethod.Post, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), postToLink.ToString() });
         }
 
         public async Task<Guid> UnLinkPost(Guid postId, Guid postToLink, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/LinkPost/{1}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), postToLink.ToString() });
+            return await AddRestTask("post/{0}/LinkPost/{1}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), postToLink.ToString() });
         }
 
         public async Task<Guid> AddComment(Guid postId, Comment comment, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/comment/{1}", HttpMethod.Post, postId, comment, dependentTaskIds, methodArgs: new[] { postId.ToString(), comment.Id.ToString() });
+            return await AddRestTask("post/{0}/comment/{1}", HttpMethod.Post, postId, comment, dependentTaskIds, urlParameters: new[] { postId.ToString(), comment.Id.ToString() });
         }
 
         public async Task<Guid> UpdateComment(Guid postId, Comment comment, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/comment/{1}", HttpMethod.Put, postId, comment, dependentTaskIds, methodArgs: new[] { postId.ToString(), comment.Id.ToString() });
+            return await AddRestTask("post/{0}/comment/{1}", HttpMethod.Put, postId, comment, dependentTaskIds, urlParameters: new[] { postId.ToString(), comment.Id.ToString() });
         }
 
         public async Task<Guid> RemoveComment(Guid postId, Comment comment, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/comment/{1}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), comment.Id.ToString() });
+            return await AddRestTask("post/{0}/comment/{1}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), comment.Id.ToString() });
         }
 
         public async Task<Guid> AddAchievement(Guid postId, Guid targetId, Guid attainmentId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/achievement/{1}/{2}", HttpMethod.Post, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), targetId.ToString(), attainmentId.ToString() });
+            return await AddRestTask("post/{0}/achievement/{1}/{2}", HttpMethod.Post, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), targetId.ToString(), attainmentId.ToString() });
         }
 
         public async Task<Guid> RemoveAchievementsForTarget(Guid postId, Guid targetId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/achievements/target/{1}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), targetId.ToString() });
+            return await AddRestTask("post/{0}/achievements/target/{1}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), targetId.ToString() });
         }
 
         public async Task<Guid> ShareWithEmployee(Guid postId, Guid employeeId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithemployees/employees/{1}", HttpMethod.Post, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), employeeId.ToString() });
+            return await AddRestTask("post/{0}/sharewithemployees/employees/{1}", HttpMethod.Post, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), employeeId.ToString() });
         }
 
         public async Task<Guid> UnshareWithEmployee(Guid postId, Guid employeeId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithemployees/employees/{1}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), employeeId.ToString() });
+            return await AddRestTask("post/{0}/sharewithemployees/employees/{1}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), employeeId.ToString() });
         }
 
         public async Task<Guid> ShareWithGroupEmployees(Guid postId, Guid groupId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithemployees/groups/{1}", HttpMethod.Post, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), groupId.ToString() });
+            return await AddRestTask("post/{0}/sharewithemployees/groups/{1}", HttpMethod.Post, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), groupId.ToString() });
         }
 
         public async Task<Guid> UnShareWithGroupEmployees(Guid postId, Guid groupId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithemployees/groups/{1}", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), groupId.ToString() });
+            return await AddRestTask("post/{0}/sharewithemployees/groups/{1}", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), groupId.ToString() });
         }
 
         public async Task<Guid> ShareWithAllEmployees(Guid postId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithemployees/allemployees", HttpMethod.Post, postId, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask("post/{0}/sharewithemployees/allemployees", HttpMethod.Post, postId, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> ShareWithProxies(Guid postId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithproxies", HttpMethod.Put, postId, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask("post/{0}/sharewithproxies", HttpMethod.Put, postId, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> UnShareWithProxies(Guid postId, List<Guid> dependentTaskIds)
         {
-            return await AddRestTask("post/{0}/sharewithproxies", HttpMethod.Delete, postId, dependentTaskIds, methodArgs: postId.ToString());
+            return await AddRestTask("post/{0}/sharewithproxies", HttpMethod.Delete, postId, dependentTaskIds, urlParameters: postId.ToString());
         }
 
         public async Task<Guid> AddUserLike(Guid postId, List<Guid> dependentTaskIds)
         {
             var typeStr = Convert.ToInt32(ItemType.Post).ToString();
             // The item type is sent as its integer value.
-            return await AddRestTask("user/AddUserLike/{0}/{1}", HttpMethod.Put, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), typeStr });
+            return await AddRestTask("user/AddUserLike/{0}/{1}", HttpMethod.Put, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), typeStr });
         }
 
         public async Task<Guid> RemoveUserLike(Guid postId, List<Guid> dependentTaskIds)
         {
             var typeStr = Convert.ToInt32(ItemType.Post).ToString();
-            return await AddRestTask("user/RemoveUserLike/{0}/{1}", HttpMethod.Put, postId, dependentTaskIds, methodArgs: new[] { postId.ToString(), typeStr });
+            return await AddRestTask("user/RemoveUserLike/{0}/{1}", HttpMethod.Put, postId, dependentTaskIds, urlParameters: new[] { postId.ToString(), typeStr });
         }
 
         private static string GetArtifactUrl(FileType artifactType)

@@ -7,7 +7,7 @@ namespace Capture.Mobile.ViewModels
     /// </summary>
     public class FileItem
     {
-        public FileItem(string fileName, string fullFilePath)
+        public FileItem(string fileName, string fullFilePath = null)
         {
             this.FileName = fileName;
             this.FullPath = fullFilePath;

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Capture.Common.Models;
-using Capture.Common.Models.Extensions;
+using Capture.Mobile.ViewModels.Extensions;
 using Capture.Mobile.Common;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Services;

@@ -643,7 +643,7 @@ namespace Capture.Mobile.Views
                             // refresh before giving up.
                             if (_groups == null || _groups.Count == 0)
                             {
-                                await DataUtils.ForceOrgDataRefresh(includeUserData: false, merge: true);
+                                await DataUtils.ForceOrgDataRefresh(membersAndGroups: true);
                                 _groups = App.State.GroupSummaries.ToList();
 
                                 if (_groups == null || _groups.Count == 0)
@@ -1170,7 +1170,7 @@ namespace Capture.Mobile.Views
                     CaptureSettings.Instance.Roles != null &&
                     CaptureSettings.Instance.Roles.Contains(OrganisationRole.SchoolUser))
                 {
-                    await DataUtils.ForceOrgDataRefresh(includeUserData: true, merge: false);
+                    await DataUtils.ForceOrgDataRefresh(targets: true, membersAndGroups: true);
                     Curricula = new ObservableCollection<KeyValuePair<Guid, string>>(App.State.AllTargetNames);
                     
                     if (Curricula == null || Curricula.Count == 0)

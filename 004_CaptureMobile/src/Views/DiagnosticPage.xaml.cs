@@ -342,7 +342,7 @@ namespace Capture.Mobile.Views
                 var timer = new System.Diagnostics.Stopwatch();
 
                 timer.Restart();
-                await _diagnosticService.CheckPing();
+                await _diagnosticService.RequestHello();
                 timer.Stop();
                 // This row is always reported as a pass, because the ping call's result is not
                 // checked.
@@ -350,7 +350,7 @@ namespace Capture.Mobile.Views
 
                 timer.Restart();
 
-                var org = await _diagnosticService.FetchOrg();
+                var org = await _diagnosticService.Get();
                 timer.Stop();
                 AdvancedTestResults.Add(new TestResult("organisation/my endpoint", 1500, 2000, timer.ElapsedMilliseconds, org != null));
 
@@ -367,7 +367,7 @@ namespace Capture.Mobile.Views
                     , timer.ElapsedMilliseconds, true));
 
                 timer.Restart();
-                var speed = await _diagnosticService.TestSpeed();
+                var speed = await _diagnosticService.DownloadSpeed();
                 timer.Stop();
                 // The speed figure is a fixed 3799 bytes turned into megabits per second over the
                 // elapsed time. For example, 3799 bytes in 0.01 s is about 0.0036 MB, which gives

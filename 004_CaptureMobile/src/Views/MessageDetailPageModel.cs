@@ -13,6 +13,7 @@ using Xamarin.Forms;
 using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
 using Capture.Mobile.ViewModels;
+using Capture.Mobile.ViewModels.Extensions;
 using Capture.Mobile.Shared.ReadModels;
 using Plugin.Media.Abstractions;
 using SkiaSharp;
@@ -220,7 +221,7 @@ namespace Capture.Mobile.Views
                             // The questions are built from the message itself, using its author
                             // id. Other message types keep the empty list created in the
                             // constructor.
-                            var observableQuestions = Message.GetObservableQuestions(false, Message.AuthorUserId);
+                            var observableQuestions = Message.GetObservableQuestions();
                             QuestionsList = new ObservableCollection<ObservableQuestion>(observableQuestions);
                         }
 

@@ -147,9 +147,9 @@ namespace Capture.Mobile.Views
                 });
 
                 // Adds are awaited before removes start, so every add has been issued first.
-                await targetsToAdd.ForEach(async t => await _organisationService.AddTargetTree(t));
+                await LinqUtils.ForEach(targetsToAdd, async t => await _organisationService.AddTargetTree(t));
 
-                await targetsToRemove.ForEach(async t => await _organisationService.RemoveTargetTree(t));
+                await LinqUtils.ForEach(targetsToRemove, async t => await _organisationService.RemoveTargetTree(t));
 
                 Utils.SendDataToAmplitude("SelectCurriculaPage_Save_Click");
 

@@ -14,7 +14,7 @@ namespace Capture.Mobile.ViewModels.Extensions
     /// </summary>
     public static class MessageDetailExtensions
     {
-        public static List<QuestionOptionModel> GetOptionModels(ObservableCollection<ObservableOption> options)
+        public static List<QuestionOptionModel> GetOptionModels(this ObservableCollection<ObservableOption> options)
         {
             return options
                 .Select(x => new QuestionOptionModel() { OptionId = x.OptionId, OptionText = x.OptionText })
@@ -26,7 +26,7 @@ namespace Capture.Mobile.ViewModels.Extensions
         /// typed list for its kind is skipped, and a null message or questionset gives an empty
         /// list.
         /// </summary>
-        public static List<ObservableQuestion> GetObservableQuestions(MessageDetail message)
+        public static List<ObservableQuestion> GetObservableQuestions(this MessageDetail message)
         {
             if (message?.Questionset == null)
                 return new List<ObservableQuestion>();

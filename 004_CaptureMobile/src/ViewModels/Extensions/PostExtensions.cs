@@ -81,7 +81,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 		/// Picks the thumbnail, medium and high quality URLs from the reduced images. If a video
 		/// has no thumbnail URL, it makes a local thumbnail instead.
 		/// </summary>
-		public static async Task<Artifact> MapArtifactReadModelToViewModel(Capture.Mobile.Shared.ReadModels.ArtifactSummary artifact, IImageHelper imageHelper)
+		public static async Task<Artifact> MapArtifactReadModelToViewModel(this Capture.Mobile.Shared.ReadModels.ArtifactSummary artifact, IImageHelper imageHelper)
 		{
 			if (artifact == null) return null;
 
@@ -467,7 +467,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 		/// file type. Photos and other types use a placeholder, which comes from the drawable
 		/// folder on Android.
 		/// </summary>
-		public static ImageSource GetThumbnail(Artifact a)
+		public static ImageSource GetThumbnail(this Artifact a)
 		{
 			if(!string.IsNullOrEmpty(a.ThumbnailLocalPath))
 			{

@@ -119,7 +119,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
                             (
                                 forename: Forename, surname: Surname,
                                 email: Email, username: Email,
-                                isEmailAddress: true, salutation: SalutationType.None,
+                                isEnabled: true, salutation: SalutationType.None,
                                 roles: new[] { OrganisationRole.ClockOnOff }
                             )
                         ); 

@@ -14,7 +14,7 @@ using Capture.Mobile.State.Messages;
 using WELVOTO.Mobile.Core.State;
 using Capture.Mobile.Shared.Enums;
 using Capture.Common.Models;
-using Capture.Common.Models.Extensions;
+using Capture.Mobile.ViewModels.Extensions;
 
 namespace Capture.Mobile.Views.Messaging
 {
@@ -165,7 +165,7 @@ namespace Capture.Mobile.Views.Messaging
                     {
                         // Assigning a new collection, rather than filling the old one, raises
                         // QuestionsList change notification once.
-                        QuestionsList = new ObservableCollection<ObservableQuestion>(_message.GetObservableQuestions(false, _message.AuthorUserId));
+                        QuestionsList = new ObservableCollection<ObservableQuestion>(_message.GetObservableQuestions());
                         foreach(var question in QuestionsList)
                         {
                             GetResponsesList(question);

@@ -311,7 +311,7 @@ namespace Capture.Mobile.Views.Payments
                                     AppResources.NoMembers,
                                     AppResources.NoMembersBody, AppResources.YesButton, AppResources.NoButton))
                             {
-                                await this.SafeNavigate<ReportsPageModel>(new ReportsPageModel("#children"));
+                                await this.SafeNavigate<ReportsPageModel>(new ReportsPageModel("#children", false));
                             }
                         }
                     }

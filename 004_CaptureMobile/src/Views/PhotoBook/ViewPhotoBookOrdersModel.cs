@@ -86,7 +86,7 @@ namespace Capture.Mobile.Views.PhotoBook
             ViewOderDetails = new BaseCommand<Guid>(async p =>
             {
                 Guid orderId = Guid.Parse(p.ToString());
-                await SafeNavigate(new OrderSummaryModel(orderId));
+                await SafeNavigate(new OrderSummaryModel(orderId, null));
             });
             BackButton = new BaseCommand(async p =>
             {

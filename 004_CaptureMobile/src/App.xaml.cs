@@ -24,6 +24,7 @@ using WELVOTO.Mobile.Core.Services;
 using Capture.Mobile.Views.LoggedOutViews;
 using Capture.Mobile.ViewModels.LoggedOutViewModels;
 using Capture.Mobile.ViewModels;
+using UserSummary = Capture.Mobile.Shared.ReadModels.UserSummary;
 
 namespace Capture.Mobile
 {

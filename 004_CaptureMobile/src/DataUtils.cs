@@ -18,6 +18,8 @@ using Plugin.MediaManager.Abstractions.Enums;
 using Capture.Mobile.Shared.Enums;
 using Xamarin.Forms;
 using Xamvvm;
+using TargetSummary = Capture.Mobile.ViewModels.TargetSummary;
+using Colours = Capture.Mobile.ViewModels.Colours;
 
 namespace Capture.Mobile
 {

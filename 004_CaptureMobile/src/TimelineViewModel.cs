@@ -27,6 +27,7 @@ using Capture.Mobile.State.Posts.Events;
 using Capture.Mobile.State.Posts;
 using System.Windows.Input;
 using Xamarin.Essentials;
+using PostDetail = Capture.Mobile.Shared.ReadModels.PostDetail;
 
 namespace Capture.Mobile
 {

@@ -13,6 +13,8 @@ using Capture.Mobile.Shared.Transport;
 using Capture.Mobile.State.PhotoBooks;
 using Capture.Mobile.ViewModels;
 using Capture.Mobile.Shared;
+using TargetSummary = Capture.Mobile.ViewModels.TargetSummary;
+using UserSummary = Capture.Mobile.Shared.ReadModels.UserSummary;
 
 namespace Capture.Mobile.Common
 {

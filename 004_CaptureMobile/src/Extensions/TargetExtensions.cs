@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Capture.Mobile.Shared.Transport;
 using Capture.Mobile.ViewModels;
+using TargetSummary = Capture.Mobile.ViewModels.TargetSummary;
 
 namespace Capture.Mobile.Extensions
 {

@@ -14,7 +14,7 @@ namespace Capture.Mobile.Services
     {
         public async Task<bool> RegisterDevice(string registrationCode, Guid deviceId, string deviceName)
         {
-            var info = new DeviceInfo
+            var info = new Shared.ReadModels.DeviceInfo
             {
                 Description = deviceName,
                 Version = Plugin.DeviceInfo.CrossDeviceInfo.Current.Version,

@@ -17,6 +17,7 @@ using WELVOTO.Mobile.Core.Utils;
 using Plugin.DeviceInfo;
 using Xamarin.Forms;
 using WELVOTO.Mobile.Core.Services;
+using ArtifactSummary = Capture.Mobile.Shared.ReadModels.ArtifactSummary;
 
 namespace Capture.Mobile.Services
 {

@@ -31,7 +31,7 @@ namespace Capture.Mobile.ViewModels
         /// The list reference is kept as passed, not copied, so later changes by the caller show
         /// here.
         /// </summary>
-        public List<KeyValuePair<int, ArtifactSummary>> PreviewImageArtifacts { get; set; }
+        public List<KeyValuePair<int, Shared.ReadModels.ArtifactSummary>> PreviewImageArtifacts { get; set; }
 
         /// <summary>
         /// Declared but never raised; IsSelected changes do not notify bindings.
@@ -39,7 +39,7 @@ namespace Capture.Mobile.ViewModels
         public event PropertyChangedEventHandler PropertyChanged;
 
         public PhotoBookDetails(Guid id, string title, string childName, DateTime? dateFrom, DateTime? dateTo, int numberOfPages, decimal totalPrice, DateTime dateCreated,
-            decimal bookPrice, decimal extraPagesPrice, decimal vat, List<KeyValuePair<int, ArtifactSummary>> previewImageArtifacts)
+            decimal bookPrice, decimal extraPagesPrice, decimal vat, List<KeyValuePair<int, Shared.ReadModels.ArtifactSummary>> previewImageArtifacts)
         {
             Id = id;
             Title = title;

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamvvm;
+using TargetSummary = Capture.Mobile.ViewModels.TargetSummary;
 
 namespace Capture.Mobile.Views
 {

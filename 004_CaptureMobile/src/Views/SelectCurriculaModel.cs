@@ -12,6 +12,7 @@ using Capture.Mobile.Services;
 using Capture.Mobile.ViewModels;
 using Capture.Mobile.Shared.Transport;
 using Xamarin.Forms;
+using TargetTreeSelection = Capture.Mobile.ViewModels.TargetTreeSelection;
 
 namespace Capture.Mobile.Views
 {

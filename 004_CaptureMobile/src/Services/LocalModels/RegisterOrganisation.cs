@@ -35,7 +35,7 @@ namespace Capture.Mobile.Services.LocalModels {
 		/// </summary>
 		private String _ReferralCode;
 		private string _Password;
-		private DeviceInfo _DeviceInfo;
+		private Shared.ReadModels.DeviceInfo _DeviceInfo;
 		private Market _Market;
 		private string _AppId;
 		/// <summary>
@@ -270,7 +270,7 @@ namespace Capture.Mobile.Services.LocalModels {
 		/// Gets or sets the device information.
 		/// </summary>
 		/// <value>The device information.</value>
-		public DeviceInfo DeviceInfo {
+		public Shared.ReadModels.DeviceInfo DeviceInfo {
 			get {
 				return _DeviceInfo;
 			}

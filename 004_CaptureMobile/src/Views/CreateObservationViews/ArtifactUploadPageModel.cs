@@ -23,6 +23,7 @@ using Plugin.DeviceInfo;
 using Plugin.Media;
 using Xamarin.Forms;
 using PhotoSize = Plugin.Media.Abstractions.PhotoSize;
+using ArtifactSummary = Capture.Mobile.Shared.ReadModels.ArtifactSummary;
 
 namespace Capture.Mobile.Views.CreateObservationViews
 {

@@ -11,7 +11,7 @@ using WELVOTO.Mobile.Core.State;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;
-using Capture.Common.Controls;
+using ExtendedPicker = Capture.Common.Controls.ExtendedPicker;
 
 namespace Capture.Mobile.Views.CreateObservationViews
 {

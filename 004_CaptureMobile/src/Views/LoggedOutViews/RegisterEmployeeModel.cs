@@ -14,6 +14,7 @@ using Xamvvm;
 using Capture.Mobile.ViewModels;
 using Plugin.DeviceInfo;
 using WELVOTO.Mobile.Models;
+using SalutationType = Capture.Mobile.Shared.Enums.SalutationType;
 
 namespace Capture.Mobile.Views.LoggedOutViews
 {

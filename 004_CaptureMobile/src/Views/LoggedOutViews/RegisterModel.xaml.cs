@@ -1013,7 +1013,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
 
 							RegisterInfo.CountryCode = CountryCode;
 							RegisterInfo.Market = (WELVOTO.Mobile.Models.Constants.Market)(Countries.Get(CountryCode)?.Market).Value;
-							RegisterInfo.DeviceInfo = new DeviceInfo()
+							RegisterInfo.DeviceInfo = new Shared.ReadModels.DeviceInfo()
 							{
 								Version = CrossDeviceInfo.Current.Version,
 								Model = CrossDeviceInfo.Current.Model,

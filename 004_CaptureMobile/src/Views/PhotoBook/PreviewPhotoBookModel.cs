@@ -10,6 +10,7 @@ using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamvvm;
+using ArtifactSummary = Capture.Mobile.Shared.ReadModels.ArtifactSummary;
 
 namespace Capture.Mobile.Views.PhotoBook
 {

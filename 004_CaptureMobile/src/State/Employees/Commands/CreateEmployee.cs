@@ -2,6 +2,7 @@ using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.State.Employees;
 using Capture.Mobile.ViewModels;
 using WELVOTO.Mobile.Core.State;
+using SalutationType = Capture.Mobile.Shared.Enums.SalutationType;
 
 namespace Capture.Mobile.State.Employees.Commands
 {

@@ -33,7 +33,6 @@ using Plugin.Connectivity.Abstractions;
 using ArtifactSummary = Capture.Mobile.Shared.ReadModels.ArtifactSummary;
 using MemberSummary = Capture.Mobile.Shared.ReadModels.MemberSummary;
 using ReducedImageSummary = Capture.Mobile.Shared.ReadModels.ReducedImageSummary;
-using ArtifactSummary = Capture.Mobile.Shared.ReadModels.ArtifactSummary;
 
 namespace Capture.Mobile.Views
 {

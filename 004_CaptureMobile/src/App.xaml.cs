@@ -25,6 +25,7 @@ using Capture.Mobile.Views.LoggedOutViews;
 using Capture.Mobile.ViewModels.LoggedOutViewModels;
 using Capture.Mobile.ViewModels;
 using UserSummary = Capture.Mobile.Shared.ReadModels.UserSummary;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace Capture.Mobile
 {

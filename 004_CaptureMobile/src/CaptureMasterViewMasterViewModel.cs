@@ -100,9 +100,9 @@ namespace Capture.Mobile
 				{
 					Avatar profileAvatar = null;
 					string initials = null;
-					// Fills the avatar and the initials through ref parameters; either may come
+					// Fills the avatar and the initials through out parameters; either may come
 					// back null.
-					Capture.Common.Common.Utils.GetInitialsAvatarDisplayNameToProfile(emp.Avatar, emp.DisplayName, ref profileAvatar, ref initials);
+					Capture.Common.Common.Utils.GetInitialsAvatarDisplayNameToProfile(emp.Avatar, emp.DisplayName, out profileAvatar, out initials);
 					this.ProfileAvatar = profileAvatar;
 					this.Initials = initials;
 				}

@@ -29,7 +29,7 @@ namespace Capture.Mobile.Services
                 // The registration code fills the {0} in the endpoint; the device id and info
                 // travel with the POST. Any failure surfaces as an exception rather than a false
                 // result.
-                await client.GetAsync<string, DeviceInfo>(endpoint, HttpMethod.Post, info, deviceId, registrationCode);
+                await client.GetAsync<string, Shared.ReadModels.DeviceInfo>(endpoint, HttpMethod.Post, info, deviceId, registrationCode);
             }
 
             return true;

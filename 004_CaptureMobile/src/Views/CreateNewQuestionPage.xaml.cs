@@ -211,7 +211,7 @@ namespace Capture.Mobile.Views
             {
                 // Words are capitalised before saving so the model stores exactly what the entry
                 // shows.
-                Subject.Text = Utils.UppercaseWords(Subject.Text);
+                Subject.Text = Capture.Common.Common.Utils.UppercaseWords(Subject.Text);
                 this.GetPageModel<CreateNewQuestionPageModel>().UpdateSubject(Subject.Text);
             }
         }

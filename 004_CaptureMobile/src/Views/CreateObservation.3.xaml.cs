@@ -138,8 +138,8 @@ namespace Capture.Mobile.Views
                 };
                 // The icon strip is hidden when ChildItems is null or empty.
                 childItems.SetBinding(VisualElement.IsVisibleProperty, new Binding("ChildItems", converter: new Capture.Common.ValueConverters.NotNullOrEmptyCollectionToBooleanConverter()));
-                childItems.SetBinding(Capture.Common.Extensions.BindableLayout.ItemsSourceProperty, "ChildItems");
-                childItems.SetValue(Capture.Common.Extensions.BindableLayout.ItemTemplateProperty, new DataTemplate(() =>
+                childItems.SetBinding(Xamarin.Forms.BindableLayout.ItemsSourceProperty, "ChildItems");
+                childItems.SetValue(Xamarin.Forms.BindableLayout.ItemTemplateProperty, new DataTemplate(() =>
                 {
                     var childImage = new CachedImage
                     {

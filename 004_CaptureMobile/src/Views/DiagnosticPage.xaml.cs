@@ -376,7 +376,7 @@ namespace Capture.Mobile.Views
                     , 1000
                     , 3000
                     , ((3799 / 1024d / 1024d) / timer.Elapsed.TotalSeconds) * 8
-                    , speed != null
+                    , speed.SpeedInKb > 0
                     , "Mb/s"
                     , true));
                 // This is reached only if every awaited call completes. If one throws,

@@ -508,7 +508,7 @@ namespace Capture.Mobile.Views
 
             if (Post.Artifacts is {} artifacts)
             {
-                artifacts.AssignArtifactCommands(this);
+                artifacts.AssignArtifactCommands<PostDetailModel>(this);
             }
 
             EditPostCommand = this.GetNavigationCommand(param =>

@@ -884,7 +884,7 @@ namespace Capture.Mobile.State.Posts
         /// </summary>
         public override async Task SynchroniseAll()
         {
-			var posts = await _postService.ListPaginatedPosts(null, PostSortField.DateModified, descending: true);
+			var posts = await _postService.ListPaginatedPosts(null, PostSortField.DateModified, sortDirectionDescending: true, pageSize: 10);
 
             await ClearState();
 

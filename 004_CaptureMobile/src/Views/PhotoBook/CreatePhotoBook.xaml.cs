@@ -5,6 +5,7 @@ using Capture.Mobile.Extensions;
 using Capture.Common.Controls;
 using Capture.Mobile.Shared.ReadModels;
 using Xamarin.Forms;
+using Xamvvm;
 
 namespace Capture.Mobile.Views.PhotoBook
 {

@@ -16,7 +16,7 @@ using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Models;
 using Xamarin.Forms;
 using Xamvvm;
-using AddressDetails = Capture.Mobile.ViewModels.AddressDetails;
+using AddressDetails = Capture.Mobile.Shared.ReadModels.AddressDetails;
 
 namespace Capture.Mobile.Views.PhotoBook
 {

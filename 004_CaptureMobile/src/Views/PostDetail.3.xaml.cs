@@ -1,4 +1,5 @@
 using System.Linq;
+using Capture.Models;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -6,6 +7,8 @@ using CarouselView.FormsPlugin.Abstractions;
 using Syncfusion.DataSource.Extensions;
 using System.Windows.Input;
 using AsNum.XFControls;
+using Capture.Services;
+using Capture.Models.Shared;
 using Capture.Mobile.Common;
 using FFImageLoading.Forms;
 

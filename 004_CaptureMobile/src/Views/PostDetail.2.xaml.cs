@@ -73,10 +73,10 @@ namespace Capture.Mobile.Views{
             this.SetValue(Page.PaddingProperty, (Thickness)pagePadding);
 
             ScrollView scrollView = new ScrollView();
-            scrollView.SetValue(Layout.PaddingProperty, new Thickness(5D));
+            scrollView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5D));
 
             global::Capture.Common.Controls.StackList mainList = new global::Capture.Common.Controls.StackList();
-            mainList.SetValue(Layout.PaddingProperty, new Thickness(15D));
+            mainList.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15D));
             mainList.SetValue(VisualElement.BackgroundColorProperty, Color.White);
             mainList.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
 
@@ -103,7 +103,7 @@ namespace Capture.Mobile.Views{
             convertStack.SetValue(StackLayout.OrientationProperty, StackOrientation.Vertical);
             convertStack.SetValue(VisualElement.BackgroundColorProperty, new Color(0.8784313797950745D, 0.8784313797950745D, 0.8784313797950745D, 1D));
             convertStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPostToConvert"));
-            convertStack.SetValue(Layout.PaddingProperty, new Thickness(10D));
+            convertStack.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10D));
 
             StackLayout convertHeaderStack = new StackLayout();
             convertHeaderStack.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
@@ -171,7 +171,7 @@ namespace Capture.Mobile.Views{
             StackLayout createdStack = new StackLayout();
             createdStack.SetValue(StackLayout.OrientationProperty, StackOrientation.Horizontal);
             createdStack.SetValue(StackLayout.SpacingProperty, 0D);
-            createdStack.SetValue(Layout.PaddingProperty, new Thickness(0D));
+            createdStack.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D));
             createdStack.SetValue(View.MarginProperty, new Thickness(-12D, -4D, -10D, 0D));
             createdStack.SetValue(View.HorizontalOptionsProperty, LayoutOptions.StartAndExpand);
             Label createdLabel = new Label();

@@ -5,7 +5,6 @@ using WELVOTO.Mobile.Core.Sync;
 using WELVOTO.Mobile.Core.Utils;
 using Capture.Mobile.Services;
 using Capture.Mobile.Shared;
-using Capture.Mobile.Shared.Models.Types;
 using Capture.Mobile.Shared.ReadModels;
 using Xamvvm;
 using Xamarin.Essentials;
@@ -25,6 +24,8 @@ using WELVOTO.Mobile.Core.Services;
 using Capture.Mobile.Views.LoggedOutViews;
 using Capture.Mobile.ViewModels.LoggedOutViewModels;
 using Capture.Mobile.ViewModels;
+using UserSummary = Capture.Mobile.Shared.ReadModels.UserSummary;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace Capture.Mobile
 {

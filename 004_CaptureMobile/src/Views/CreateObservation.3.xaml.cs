@@ -5,11 +5,7 @@ using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using System.Linq;
 using Capture.Mobile.Resx;
-using Capture.Mobile.Commands;
-using Capture.Mobile.NotificationServices;
 using System.Threading.Tasks;
-using Capture.Mobile.Models.NotificationMessages;
-using Capture.Mobile.Models;
 using Capture.Mobile.Controls;
 using Capture.Mobile.Services;
 using FFImageLoading.Forms;
@@ -142,8 +138,8 @@ namespace Capture.Mobile.Views
                 };
                 // The icon strip is hidden when ChildItems is null or empty.
                 childItems.SetBinding(VisualElement.IsVisibleProperty, new Binding("ChildItems", converter: new Capture.Common.ValueConverters.NotNullOrEmptyCollectionToBooleanConverter()));
-                childItems.SetBinding(Capture.Common.Extensions.BindableLayout.ItemsSourceProperty, "ChildItems");
-                childItems.SetValue(Capture.Common.Extensions.BindableLayout.ItemTemplateProperty, new DataTemplate(() =>
+                childItems.SetBinding(Xamarin.Forms.BindableLayout.ItemsSourceProperty, "ChildItems");
+                childItems.SetValue(Xamarin.Forms.BindableLayout.ItemTemplateProperty, new DataTemplate(() =>
                 {
                     var childImage = new CachedImage
                     {

@@ -15,8 +15,6 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
-using Capture.Mobile.Logging;
-using Capture.Mobile.Common.Utils;
 using WELVOTO.Mobile.Core.DependencyServices;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Shared.ReadModels;
@@ -26,7 +24,6 @@ using Capture.Mobile.ViewModels.Extensions;
 using Capture.Mobile.Views.CreateObservationViews;
 using Plugin.DeviceInfo;
 using Xamarin.Forms;
-using WELVOTO.Mobile.Core.State.Actions;
 using Plugin.DeviceInfo.Abstractions;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.State.Posts;
@@ -646,7 +643,7 @@ namespace Capture.Mobile.Views
                             // refresh before giving up.
                             if (_groups == null || _groups.Count == 0)
                             {
-                                await DataUtils.ForceOrgDataRefresh(includeUserData: false, merge: true);
+                                await DataUtils.ForceOrgDataRefresh(membersAndGroups: true);
                                 _groups = App.State.GroupSummaries.ToList();
 
                                 if (_groups == null || _groups.Count == 0)
@@ -1173,7 +1170,7 @@ namespace Capture.Mobile.Views
                     CaptureSettings.Instance.Roles != null &&
                     CaptureSettings.Instance.Roles.Contains(OrganisationRole.SchoolUser))
                 {
-                    await DataUtils.ForceOrgDataRefresh(includeUserData: true, merge: false);
+                    await DataUtils.ForceOrgDataRefresh(targets: true, membersAndGroups: true);
                     Curricula = new ObservableCollection<KeyValuePair<Guid, string>>(App.State.AllTargetNames);
                     
                     if (Curricula == null || Curricula.Count == 0)

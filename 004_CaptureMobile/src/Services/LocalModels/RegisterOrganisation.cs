@@ -4,17 +4,13 @@ using System.Net.Http;
 using System.Reactive.Linq;
 using Akavache;
 using WELVOTO.Mobile.Models;
-using WELVOTO.Mobile.Models.ApiResponses;
-using WELVOTO.Mobile.Services.ApiRequests;
 using Capture.Mobile.Services.LocalModels;
 using Capture.Mobile.Services.LocalModels.PhotoBook;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Plugin.DeviceInfo;
-using WELVOTO.Mobile.ViewModels;
 
-using WELVOTO.Mobile.Services.FileManager;
 using WELVOTO.Mobile.Models.Constants;
 
 namespace Capture.Mobile.Services.LocalModels {
@@ -39,7 +35,7 @@ namespace Capture.Mobile.Services.LocalModels {
 		/// </summary>
 		private String _ReferralCode;
 		private string _Password;
-		private DeviceInfo _DeviceInfo;
+		private Shared.ReadModels.DeviceInfo _DeviceInfo;
 		private Market _Market;
 		private string _AppId;
 		/// <summary>
@@ -274,7 +270,7 @@ namespace Capture.Mobile.Services.LocalModels {
 		/// Gets or sets the device information.
 		/// </summary>
 		/// <value>The device information.</value>
-		public DeviceInfo DeviceInfo {
+		public Shared.ReadModels.DeviceInfo DeviceInfo {
 			get {
 				return _DeviceInfo;
 			}

@@ -7,35 +7,21 @@ using Capture.Mobile.Exceptions;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
-using Capture.Mobile.State.Achievements;
-using Capture.Mobile.State.Achievements.Events;
 using Capture.Mobile.State.Employees;
 using Capture.Mobile.State.Employees.Events;
-using Capture.Mobile.State.Participants;
-using Capture.Mobile.State.Participants.Events;
 using Capture.Mobile.State.Posts;
 using Capture.Mobile.State.Posts.Events;
-using Capture.Mobile.Utils;
 using Xamarin.Forms;
 using Plugin.DeviceInfo;
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Extensions;
-using WELVOTO.Mobile.Core.ViewModels.Base;
-using WELVOTO.Mobile.Core.State.Auth.Events;
 using Capture.Common;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Capture.Mobile.InstanceState.Accounts;
 using AsNum.XFControls;
-using WELVOTO.Mobile.Core.State.Entitlement;
-using Capture.Mobile.State.LinkedPosts.Events;
-using Capture.Mobile.State.PostAudience.Events;
-using Capture.Mobile.State.Syncing.Events;
 using Capture.Mobile.Extensions;
 using Capture.Mobile.Shared;
-using Capture.Mobile.ViewModels.Achievements;
-using Capture.Mobile.ViewModels.Artifacts;
 
 namespace Capture.Mobile.ViewModels.Extensions
 {
@@ -74,7 +60,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 					Category = achievement.TargetSummary,
 					Subcategory = achievement.TargetSubcategory,
 					Tag = achievement.TargetTag,
-					Colour = Color.FromHex(Utils.Utils.GetColourForCurriculumId(achievement.TargetCategoryId))
+					Colour = Color.FromHex(Utils.GetColourForCurriculumId(achievement.TargetCategoryId))
 				}
 			};
 		}
@@ -95,7 +81,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 		/// Picks the thumbnail, medium and high quality URLs from the reduced images. If a video
 		/// has no thumbnail URL, it makes a local thumbnail instead.
 		/// </summary>
-		public static async Task<Artifact> MapArtifactReadModelToViewModel(Capture.Mobile.Shared.ReadModels.ArtifactSummary artifact, IImageHelper imageHelper)
+		public static async Task<Artifact> MapArtifactReadModelToViewModel(this Capture.Mobile.Shared.ReadModels.ArtifactSummary artifact, IImageHelper imageHelper)
 		{
 			if (artifact == null) return null;
 
@@ -204,7 +190,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 
 				p = new Post
 				{
-					FormattedSummaryText = Utils.Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName, post.EmployeePublishOption, post.WorkflowStatus, false),
+					FormattedSummaryText = Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName, post.EmployeePublishOption, post.WorkflowStatus, false),
 					Achievements = FormatAchievements(post.Achievements),
 					CreatedByUserDisplayName = post.CreatedByUserDisplayName,
 					CreatedByUserId = post.CreatedByUserId,
@@ -394,7 +380,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 						post.CreatedByUserDisplayName = AppResources.DeletedEmployeeDisplayName;
 					}
 				}
-				p.FormattedSummaryText = Utils.Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName,
+				p.FormattedSummaryText = Utils.GetFormattedPostSummaryText(members, post.CreatedByUserDisplayName,
 						post.EmployeePublishOption, post.WorkflowStatus, false);
 				p.Achievements = EnumerateAchievements(FormatAchievements(post.Achievements));
 				p.AchievementsEnabled = post.Achievements.Count > 0;
@@ -481,7 +467,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 		/// file type. Photos and other types use a placeholder, which comes from the drawable
 		/// folder on Android.
 		/// </summary>
-		public static ImageSource GetThumbnail(Artifact a)
+		public static ImageSource GetThumbnail(this Artifact a)
 		{
 			if(!string.IsNullOrEmpty(a.ThumbnailLocalPath))
 			{

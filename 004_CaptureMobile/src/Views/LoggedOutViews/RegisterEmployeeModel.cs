@@ -13,8 +13,8 @@ using Xamarin.Essentials;
 using Xamvvm;
 using Capture.Mobile.ViewModels;
 using Plugin.DeviceInfo;
-using Capture.Mobile.Config;
 using WELVOTO.Mobile.Models;
+using SalutationType = Capture.Mobile.Shared.Enums.SalutationType;
 
 namespace Capture.Mobile.Views.LoggedOutViews
 {
@@ -120,7 +120,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
                             (
                                 forename: Forename, surname: Surname,
                                 email: Email, username: Email,
-                                isEmailAddress: true, salutation: SalutationType.None,
+                                isEnabled: true, salutation: SalutationType.None,
                                 roles: new[] { OrganisationRole.ClockOnOff }
                             )
                         ); 

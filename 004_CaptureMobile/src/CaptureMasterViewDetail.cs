@@ -8,6 +8,8 @@ namespace Capture.Mobile
 {
     public partial class CaptureMasterViewDetail : global::Capture.Mobile.Common.CaptureBasePage<TimelineViewModel>
     {
+        private ListView LstPosts;
+
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
         private void InitializeComponent ()
         {
@@ -160,6 +162,84 @@ namespace Capture.Mobile
             listView.SetValue (ListView.ItemTemplateProperty, dataTemplate);
             // The list is the page's only content; everything else lives in its header.
             page.SetValue (ContentPage.ContentProperty, listView);
+        }
+
+        /// <summary>
+        /// One timeline row: author avatar, summary, date and notes; tapping the card opens the
+        /// post, and the action bar of a published post likes it or opens its comments. The
+        /// commands live on the page's model and take the post's Id.
+        /// </summary>
+        private sealed class PostItemTemplate
+        {
+            internal object[] parentValues;
+            internal CaptureMasterViewDetail root;
+
+            internal object LoadDataTemplate ()
+            {
+                var card = new global::Capture.Mobile.Controls.CardView ();
+                card.SetValue (View.MarginProperty, new Thickness (0, 0, 0, 5));
+                card.SetValue (Layout.PaddingProperty, new Thickness (5));
+                var openTap = new TapGestureRecognizer ();
+                openTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.ViewDetailCommand", source: root));
+                openTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("Id"));
+                card.GestureRecognizers.Add (openTap);
+
+                var grid = new Grid ();
+                grid.ColumnDefinitions.Add (new ColumnDefinition { Width = new GridLength (40) });
+                grid.ColumnDefinitions.Add (new ColumnDefinition { Width = new GridLength (1, GridUnitType.Star) });
+                var avatar = new global::Capture.Common.Controls.Avatar { WidthRequest = 35, VerticalOptions = LayoutOptions.Start };
+                avatar.SetBinding (global::Capture.Common.Controls.Avatar.InitialsProperty, new Binding ("Initials"));
+                avatar.SetBinding (global::Capture.Common.Controls.Avatar.ProfileAvatarProperty, new Binding ("ProfileAvatar"));
+                avatar.SetBinding (VisualElement.BackgroundColorProperty, new Binding ("AvatarBackground"));
+                grid.Children.Add (avatar, 0, 0);
+
+                var texts = new StackLayout { Spacing = 2 };
+                var summary = new Label ();
+                summary.SetDynamicResource (VisualElement.StyleProperty, "SmallText");
+                summary.SetBinding (Label.FormattedTextProperty, new Binding ("FormattedSummaryText"));
+                texts.Children.Add (summary);
+                var date = new Label ();
+                date.SetDynamicResource (VisualElement.StyleProperty, "TinyAndLightText");
+                date.SetBinding (Label.TextProperty, new Binding ("DateRecorded", converter: new global::Capture.Common.ValueConverters.RelativeDateConverter ()));
+                texts.Children.Add (date);
+                var notes = new Label { LineBreakMode = LineBreakMode.TailTruncation, MaxLines = 3 };
+                notes.SetDynamicResource (VisualElement.StyleProperty, "SmallText");
+                notes.SetBinding (Label.TextProperty, new Binding ("Notes"));
+                texts.Children.Add (notes);
+                var diagnostic = new Label ();
+                diagnostic.SetDynamicResource (VisualElement.StyleProperty, "TinyText");
+                diagnostic.SetBinding (VisualElement.IsVisibleProperty, new Binding ("BindingContext.DiagnosticsEnabled", source: root));
+                diagnostic.SetBinding (Label.TextProperty, new Binding ("DiagnosticInfo"));
+                texts.Children.Add (diagnostic);
+
+                var actionBar = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 15 };
+                actionBar.SetBinding (VisualElement.IsVisibleProperty, new Binding ("DisplayActionBar"));
+                var like = new Image { HeightRequest = 20, WidthRequest = 20 };
+                like.SetBinding (Image.SourceProperty, new Binding ("LikeIcon"));
+                var likeTap = new TapGestureRecognizer ();
+                likeTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.LikeCommand", source: root));
+                likeTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("Id"));
+                like.GestureRecognizers.Add (likeTap);
+                actionBar.Children.Add (like);
+                var comments = new StackLayout { Orientation = StackOrientation.Horizontal };
+                var commentIcon = new Image { HeightRequest = 20, WidthRequest = 20 };
+                commentIcon.SetBinding (Image.SourceProperty, new Binding ("BindingContext.CommentIcon", source: root));
+                comments.Children.Add (commentIcon);
+                var commentCount = new Label { VerticalOptions = LayoutOptions.Center };
+                commentCount.SetDynamicResource (VisualElement.StyleProperty, "TinyText");
+                commentCount.SetBinding (Label.TextProperty, new Binding ("CommentCount"));
+                comments.Children.Add (commentCount);
+                var commentTap = new TapGestureRecognizer ();
+                commentTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.AddCommentsCommand", source: root));
+                commentTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("Id"));
+                comments.GestureRecognizers.Add (commentTap);
+                actionBar.Children.Add (comments);
+                texts.Children.Add (actionBar);
+                grid.Children.Add (texts, 1, 0);
+
+                card.Content = grid;
+                return new ViewCell { View = card };
+            }
         }
     }
 }

@@ -1,19 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using AsNum.XFControls;
-using Capture.Common.Dtos;
-using Capture.Common.Types;
 using Capture.Mobile.Common;
-using Capture.Mobile.Helpers;
-using Capture.Mobile.ViewModels.Shared;
 using Capture.Mobile.ViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;
-using Capture.Mobile.Shared.Common;
-using Capture.Mobile.Shared.ViewModels;
 
 namespace Capture.Mobile
 {

@@ -6,7 +6,6 @@ namespace Capture.Mobile.Views
 	using Xamarin.Forms.Xaml;
 	using Extensions;
 
-	[XamlCompilation( XamlCompilationOptions.Compile )]
 	public partial class AddQuestion : CaptureBasePage<AddQuestionModel>
 	{
 		/// <summary>

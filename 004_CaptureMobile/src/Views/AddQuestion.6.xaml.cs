@@ -6,7 +6,6 @@ using Capture.Mobile.Common;
 
 namespace Capture.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AddQuestion : CaptureBasePage<AddQuestionModel>
 	{
 		/// <summary>
@@ -29,9 +28,9 @@ namespace Capture.Mobile.Views
 			choicesList.SetBinding(StackList.ItemsSourceProperty, "Options");
 			choicesList.SetValue(StackList.ItemTemplateProperty, new DataTemplate(() => {
 				var choiceEntry = new Entry();
-				// "." binds each entry to the choice item itself; the check box in each row has no
+				// Each entry edits its choice's OptionText; the check box in each row has no
 				// binding, so its state is never stored.
-				choiceEntry.SetBinding(Entry.TextProperty, ".");
+				choiceEntry.SetBinding(Entry.TextProperty, "OptionText");
 				return new StackLayout{
 					Children = {
 						new CheckBox { IsChecked = false},

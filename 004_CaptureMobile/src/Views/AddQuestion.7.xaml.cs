@@ -1,15 +1,12 @@
 namespace Capture.Mobile.Views
 {
     using Capture.Mobile.Common;
-    using Capture.Models;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using Capture.Common;
     using Capture.Common.Controls;
-    using Capture.Common.Db;
     using Plugin.Media;
     
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class AddQuestion : CaptureBasePage<AddQuestionModel>
     {
         private DataTemplate CreateOptionTemplate()

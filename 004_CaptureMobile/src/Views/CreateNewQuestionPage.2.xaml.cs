@@ -1,46 +1,25 @@
 using Capture.Common.Controls;
 using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
+using Capture.Mobile.Resx;
 using WELVOTO.Mobile.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Capture.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CreateNewQuestionPage : CaptureBasePage<CreateNewQuestionPageModel>
 	{
+		BorderedEntry To, Subject;
+		BorderedEditor Message;
+		ListView QuestionsList, LstFile;
+
 		/// <summary>
-		/// Builds the page in code, registering each question template both by key and on the
-		/// selector.
+		/// Builds the page in code.
 		/// </summary>
 		private void InitializeComponent()
 		{
-			var freeformTemplate = new DataTemplate(CreateFreeformTemplate);
-			var numericTemplate = new DataTemplate(CreateNumericTemplate);
-			var multipleChoiceTemplate = new DataTemplate(CreateMultipleChoiceTemplate);
-			var multipleSelectTemplate = new DataTemplate(CreateMultipleSelectTemplate);
-			var yesNoTemplate = new DataTemplate(CreateYesNoTemplate);
-
-			Resources = new ResourceDictionary
-			{
-				{ "FreeformTemplate", freeformTemplate },
-				{ "NumericTemplate", numericTemplate },
-				{ "MultipleChoiceTemplate", multipleChoiceTemplate },
-				{ "MultipleSelectTemplate", multipleSelectTemplate },
-				{ "YesNoTemplate", yesNoTemplate },
-				{
-					"templateSelector", new QuestionTemplateSelector
-					{
-						FreeformTemplate = freeformTemplate,
-						NumericTemplate = numericTemplate,
-						MultipleChoiceTemplate = multipleChoiceTemplate,
-						MultipleSelectTemplate = multipleSelectTemplate,
-						YesNoTemplate = yesNoTemplate
-					}
-				}
-			};
-
+			Title = AppResources.MessagePageCreateNewMessageHeading;
 			Padding = new OnIdiom<Thickness> { Phone = new Thickness(5), Tablet = new Thickness(15) };
 
 			var root = new StackLayout
@@ -120,7 +99,7 @@ namespace Capture.Mobile.Views
 				HasUnevenRows = true,
 				SeparatorVisibility = SeparatorVisibility.None,
 				VerticalOptions = LayoutOptions.FillAndExpand,
-				ItemTemplate = new DataTemplate(CreateQuestionTemplate)
+				ItemTemplate = CreateQuestionItemTemplate()
 			};
 			QuestionsList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "QuestionsList");
 			lists.Children.Add(QuestionsList);
@@ -170,6 +149,41 @@ namespace Capture.Mobile.Views
 			// ProvideValue receives a null service provider, so this only works while
 			// TranslateExtension never reads it.
 			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+		}
+
+		private object CreateFileTemplate()
+		{
+			var layout = new StackLayout { Orientation = StackOrientation.Horizontal };
+
+			var fileNameLabel = new Label();
+			// Dynamic, so the label follows later changes to the "TimeLineItem" resource.
+			fileNameLabel.SetDynamicResource(VisualElement.StyleProperty, "TimeLineItem");
+			fileNameLabel.VerticalOptions = LayoutOptions.Center;
+			fileNameLabel.SetBinding(Label.TextProperty, new Binding("FileName"));
+			fileNameLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
+			layout.Children.Add(fileNameLabel);
+
+			var removeImage = new Image
+			{
+				WidthRequest = 20d,
+				HeightRequest = 20d
+			};
+			// One icon shared by every row, read from the page model instead of each file item.
+			removeImage.SetBinding(Image.SourceProperty, new Binding("BindingContext.RemoveNotificationIcon", source: this));
+			removeImage.HorizontalOptions = LayoutOptions.End;
+			removeImage.VerticalOptions = LayoutOptions.Center;
+
+			var removeTap = new TapGestureRecognizer();
+			removeTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+			// Same as the save button: the command lives on the page model, so the source is the
+			// page, while the parameter binding above hands over the tapped file item.
+			removeTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.RemoveFile", source: this));
+			removeImage.GestureRecognizers.Add(removeTap);
+			layout.Children.Add(removeImage);
+
+			// The file rows need a ViewCell wrapper, while the question template returns its Grid
+			// directly.
+			return new ViewCell { View = layout };
 		}
 	}
 }

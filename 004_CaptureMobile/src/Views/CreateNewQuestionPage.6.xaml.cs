@@ -1,7 +1,6 @@
 using Capture.Common.Controls;
 using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
-using Capture.Mobile.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -42,7 +41,7 @@ namespace Capture.Mobile.Views
                 // because each row is bound to a single question item, which has no EditQuestion.
                 editButton.SetBinding(
                     ButtonWithBusyIndicator.BtnClickProperty,
-                    new Binding("BindingContext.EditQuestion", source: this.FindByName<object>("CreateNewQuestion")));
+                    new Binding("BindingContext.EditQuestion", source: this));
                 // The parameter is bound against the row's own item, so the edit action receives
                 // that question's QuestionId.
                 editButton.SetBinding(ButtonWithBusyIndicator.BtnParamProperty, ".QuestionId");

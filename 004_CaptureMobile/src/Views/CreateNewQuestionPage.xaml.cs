@@ -40,7 +40,7 @@ namespace Capture.Mobile.Views
                 ((ListView)sender).SelectedItem = null;
             };
 
-            ToolbarItems.Add(new ToolbarItem(string.Empty, "attachment.png", OnAttachFiles, ToolbarItemOrder.Primary, 0));
+            ToolbarItems.Add(new ToolbarItem(string.Empty, "attachment.png", () => UploadFile(this, EventArgs.Empty), ToolbarItemOrder.Primary, 0));
             // Delete is offered only for an existing message whose author is the signed-in user
             // and which is not read-only.
             if (model.CurrentMessage != null
@@ -90,6 +90,18 @@ namespace Capture.Mobile.Views
                     // The file panel is shown only while at least one file is listed.
                     pm.IsFileListVisible = pm.FilesList != null && pm.FilesList.Any();
                 });
+            }
+        }
+
+        async void UploadFile(object sender, System.EventArgs e)
+        {
+            var pm = this.GetPageModel<CreateNewQuestionPageModel>();
+            await pm.UploadDocs();
+            // A null or empty list leaves the visibility flag as it was. It is never set back to
+            // false here.
+            if (pm?.FilesList?.Count > 0)
+            {
+                pm.IsFileListVisible = true;
             }
         }
 

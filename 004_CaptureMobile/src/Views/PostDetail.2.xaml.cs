@@ -7,29 +7,13 @@ namespace Capture.Mobile.Views{
     
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("C:\\Work\\GitHub\\Capture\\MobileApp\\PractitionerApp\\Capture.Mobile\\Capture.Mobile\\V" +
         "iews\\PostDetail.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class PostDetail : Capture.Mobile.Common.CaptureBasePage<PostDetailModel> {
         
         /// <summary>
-        /// Falls back to runtime XAML loading when a resource or file provider supplies the XAML;
-        /// otherwise builds the page in code. Resource keys must exist before the selector reads
-        /// them.
+        /// Builds the page in code. Resource keys must exist before the selector reads them.
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
         private void InitializeComponent() {
-            if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider != null)) {
-                if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider("Capture.Mobile.Views.PostDetail.xaml") != null)) {
-                    this.__InitComponentRuntime();
-                    return;
-                }
-            }
-            if ((global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null)) {
-                if ((global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(this.GetType()) != null)) {
-                    this.__InitComponentRuntime();
-                    return;
-                }
-            }
-
             NameScope nameScope = new NameScope();
             NameScope.SetNameScope(this, nameScope);
             ((INameScope)nameScope).RegisterName("PostDetailPage", this);
@@ -38,25 +22,13 @@ namespace Capture.Mobile.Views{
             ResourceDictionary resources = new ResourceDictionary();
             this.Resources = resources;
 
-            DataTemplate imageTemplate = new DataTemplate();
-            ((IDataTemplate)imageTemplate).LoadTemplate = new Func<object>(new PostDetail.@__Xamarin_Forms_Xaml_DataTemplateProxy2 {
-                parentValues = new object[] { imageTemplate, resources, this },
-                root = this
-            }.LoadDataTemplate);
+            DataTemplate imageTemplate = CreateImageTemplate();
             resources.Add("ImageTemplate", imageTemplate);
 
-            DataTemplate videoTemplate = new DataTemplate();
-            ((IDataTemplate)videoTemplate).LoadTemplate = new Func<object>(new PostDetail.@__Xamarin_Forms_Xaml_DataTemplateProxy3 {
-                parentValues = new object[] { videoTemplate, resources, this },
-                root = this
-            }.LoadDataTemplate);
+            DataTemplate videoTemplate = CreateVideoTemplate();
             resources.Add("VideoTemplate", videoTemplate);
 
-            DataTemplate commentTemplate = new DataTemplate();
-            ((IDataTemplate)commentTemplate).LoadTemplate = new Func<object>(new PostDetail.@__Xamarin_Forms_Xaml_DataTemplateProxy4 {
-                parentValues = new object[] { commentTemplate, resources, this },
-                root = this
-            }.LoadDataTemplate);
+            DataTemplate commentTemplate = new DataTemplate(LoadDataTemplate);
             resources.Add("CommentTemplate", commentTemplate);
 
             global::Capture.Mobile.Views.ImageTemplateSelector imageTemplateSelector = new global::Capture.Mobile.Views.ImageTemplateSelector();
@@ -211,11 +183,7 @@ namespace Capture.Mobile.Views{
             global::Capture.Mobile.Controls.StackList achievementsList = new global::Capture.Mobile.Controls.StackList();
             achievementsList.SetBinding(global::Capture.Mobile.Controls.StackList.ItemsSourceProperty, new Binding("Post.Achievements"));
             achievementsList.SetValue(View.MarginProperty, new Thickness(0D, 0D, 0D, 8D));
-            DataTemplate achievementTemplate = new DataTemplate();
-            ((IDataTemplate)achievementTemplate).LoadTemplate = new Func<object>(new PostDetail.@__Xamarin_Forms_Xaml_DataTemplateProxy5 {
-                parentValues = new object[] { achievementTemplate, achievementsList, mainList, scrollView, this },
-                root = this
-            }.LoadDataTemplate);
+            DataTemplate achievementTemplate = new DataTemplate(new PostHeaderTemplate().LoadDataTemplate);
             achievementsList.SetValue(global::Capture.Mobile.Controls.StackList.ItemTemplateProperty, achievementTemplate);
             mainList.Children.Add(achievementsList);
 
@@ -254,10 +222,8 @@ namespace Capture.Mobile.Views{
 
             StackLayout linkedPostsLayout = new StackLayout();
             linkedPostsLayout.SetBinding(global::Capture.Common.Extensions.BindableLayout.ItemsSourceProperty, new Binding("LinkedPosts"));
-            DataTemplate linkedPostTemplate = new DataTemplate();
-            ((IDataTemplate)linkedPostTemplate).LoadTemplate = new Func<object>(new PostDetail.@__Xamarin_Forms_Xaml_DataTemplateProxy6 {
-                parentValues = new object[] { linkedPostTemplate, linkedPostsLayout, linkedStack, mainList, scrollView, this },
-                root = this
+            DataTemplate linkedPostTemplate = new DataTemplate(new LinkedObservationTemplate {
+                parentValues = new object[] { linkedPostsLayout, linkedStack, mainList, scrollView, this }
             }.LoadDataTemplate);
             linkedPostsLayout.SetValue(global::Capture.Common.Extensions.BindableLayout.ItemTemplateProperty, linkedPostTemplate);
             linkedStack.Children.Add(linkedPostsLayout);

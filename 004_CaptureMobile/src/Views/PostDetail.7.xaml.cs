@@ -9,6 +9,8 @@ namespace Capture.Mobile.Views
     {
         private sealed partial class LinkedObservationTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 // Builds one card per linked observation; a new tree is created on each call, so
@@ -86,9 +88,9 @@ namespace Capture.Mobile.Views
                 // offsetting the 4-unit top margin given to the summary label.
                 _Label0.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, -4, 0, 0));
                 _Label0.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "TinyText");
-                // Created is shown through RelativeDateConverter as a relative age rather than a
+                // DateCreated is shown through RelativeDateConverter as a relative age rather than a
                 // raw date.
-                _Label0.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding ("Created", converter: new global::Capture.Common.ValueConverters.RelativeDateConverter ()));
+                _Label0.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding ("DateCreated", converter: new global::Capture.Common.ValueConverters.RelativeDateConverter ()));
                 _StackLayout2.Children.Add (_Label0);
                 _Grid.Children.Add (_StackLayout2);
                 _StackLayout0.Children.Add (_Grid);

@@ -1,9 +1,7 @@
 using Capture.Mobile.Common;
 using Capture.Mobile.Extensions;
-using Capture.Mobile.Models;
 using Capture.Mobile.Resx;
 using Capture.Mobile.ViewModels;
-using Capture.Mobile.ViewModels.Items;
 using System;
 using System.ComponentModel;
 using Xamarin.Essentials;

@@ -1,11 +1,11 @@
 using Capture.Common.Controls;
+using Capture.Mobile.Controls;
 using Capture.Mobile.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Capture.Mobile.Views.PhotoBook
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class OrderSummary : Common.CaptureBasePage<OrderSummaryModel>
 	{
 		private StackLayout SlOrderSummaryList;
@@ -241,6 +241,29 @@ namespace Capture.Mobile.Views.PhotoBook
 			Grid.SetColumn(label, column);
 			Grid.SetRow(label, row);
 			return label;
+		}
+
+		/// <summary>
+		/// One order line: child, book title, book price, extra pages price and line total.
+		/// </summary>
+		private static object CreateOrderSummaryItem()
+		{
+			var grid = new Grid { HorizontalOptions = LayoutOptions.FillAndExpand, Padding = new Thickness(5) };
+			grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(25, GridUnitType.Star) });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(25, GridUnitType.Star) });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20, GridUnitType.Star) });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20, GridUnitType.Star) });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20, GridUnitType.Star) });
+
+			string[] paths = { "ChildName", "Title", "BookPrice", "ExtraPagesPrice", "TotalPrice" };
+			for (int column = 0; column < paths.Length; column++)
+			{
+				var label = CreateGridLabel("ListItemText", column, 0);
+				label.SetBinding(Label.TextProperty, new Binding(paths[column], stringFormat: column < 2 ? null : "£{0:N}"));
+				grid.Children.Add(label);
+			}
+			return grid;
 		}
 
 		private static Label CreateBoundLabel(string path)

@@ -176,7 +176,7 @@ namespace Capture.Mobile
 
             internal object LoadDataTemplate ()
             {
-                var card = new global::Capture.Mobile.Controls.CardView ();
+                var card = new global::Capture.Common.Controls.CardView ();
                 card.SetValue (View.MarginProperty, new Thickness (0, 0, 0, 5));
                 card.SetValue (Layout.PaddingProperty, new Thickness (5));
                 var openTap = new TapGestureRecognizer ();

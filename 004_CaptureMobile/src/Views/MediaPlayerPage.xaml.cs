@@ -16,7 +16,6 @@ using Plugin.MediaManager.Abstractions.Enums;
 
 using Xamvvm;
 
-using static Capture.Mobile.Constants;
 
 namespace Capture.Mobile.Views
 {

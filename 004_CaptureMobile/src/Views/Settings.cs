@@ -1,6 +1,5 @@
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.Sync;
-using Capture.Mobile.Contracts;
 using Capture.Mobile.Resx;
 using Xamarin.Essentials;
 using Xamvvm;

@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Linq;
 using Capture.Mobile.Common;
 using Capture.Mobile.Controls;
-using Capture.Mobile.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;
@@ -16,6 +15,7 @@ namespace Capture.Mobile.Views.Payments
 		public CreatePaymentRequest()
 		{
 			InitializeComponent();
+			SListItems.ItemTemplate = CreateItemisedEntryTemplate();
 
 			_layout = new StackLayout { Padding = 10, BackgroundColor = Color.White };
 		}

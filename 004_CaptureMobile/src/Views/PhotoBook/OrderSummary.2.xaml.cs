@@ -1,5 +1,4 @@
 using Capture.Common.Controls;
-using Capture.Mobile.Controls;
 using Capture.Mobile.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using Capture.Mobile.Controls;
 using Capture.Mobile.Extensions;
 using Capture.Mobile.Resx;
 using Capture.Common.Common;
-using Capture.Common.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;

@@ -1,5 +1,4 @@
 using Capture.Mobile.Common;
-using Capture.Mobile.Models;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

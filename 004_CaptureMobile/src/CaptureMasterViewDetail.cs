@@ -178,7 +178,7 @@ namespace Capture.Mobile
             {
                 var card = new global::Capture.Common.Controls.CardView ();
                 card.SetValue (View.MarginProperty, new Thickness (0, 0, 0, 5));
-                card.SetValue (Layout.PaddingProperty, new Thickness (5));
+                card.Padding = new Thickness (5);
                 var openTap = new TapGestureRecognizer ();
                 openTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.ViewDetailCommand", source: root));
                 openTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("Id"));

@@ -161,21 +161,21 @@ namespace Capture.Mobile.Views
             //Only publish if curriculums are set. Else just save.
             if (publish)
             {
-                // Publishing needs at least one linked curriculum item; with none, an error toast
-                // is shown and nothing is saved.
-                if (vm.Post.ObservationCurriculums.Count > 0)
+                // Publishing needs at least one curriculum achievement; with none, an alert is
+                // shown and nothing is saved.
+                if (vm.Post.Achievements.Count > 0)
                 {
                     vm.SavePost(true);
                     await DisplayAlert(AppResources.Publish, AppResources.ObservationPublished, AppResources.OkButton);
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         // Leave the screen only after the published alert has been dismissed.
-                        vm.OnBackButtonCommand?.Execute(null);
+                        OnBackButtonPressed();
                     });
                 }
                 else
                 {
-                    ErrorToast.MakeText(this, AppResources.PostAboutSpecFramework);
+                    await DisplayAlert(AppResources.Publish, AppResources.PostAboutSpecFramework, AppResources.OkButton);
                     return;
                 }
             }

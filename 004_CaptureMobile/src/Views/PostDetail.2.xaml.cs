@@ -221,11 +221,11 @@ namespace Capture.Mobile.Views{
             linkedStack.Children.Add(linkedLabel);
 
             StackLayout linkedPostsLayout = new StackLayout();
-            linkedPostsLayout.SetBinding(global::Capture.Common.Extensions.BindableLayout.ItemsSourceProperty, new Binding("LinkedPosts"));
+            linkedPostsLayout.SetBinding(global::Xamarin.Forms.BindableLayout.ItemsSourceProperty, new Binding("LinkedPosts"));
             DataTemplate linkedPostTemplate = new DataTemplate(new LinkedObservationTemplate {
                 parentValues = new object[] { linkedPostsLayout, linkedStack, mainList, scrollView, this }
             }.LoadDataTemplate);
-            linkedPostsLayout.SetValue(global::Capture.Common.Extensions.BindableLayout.ItemTemplateProperty, linkedPostTemplate);
+            linkedPostsLayout.SetValue(global::Xamarin.Forms.BindableLayout.ItemTemplateProperty, linkedPostTemplate);
             linkedStack.Children.Add(linkedPostsLayout);
             mainList.Children.Add(linkedStack);
 

@@ -31,7 +31,7 @@ namespace Capture.Mobile.Views.DailyDiary
             DatePicker.Focus();
         }
 
-        private async Task DatePicker_DateSelected(object sender, DateChangedEventArgs e)
+        private async void DatePicker_DateSelected(object sender, DateChangedEventArgs e)
         {
             var pagemodel = this.GetPageModel();
             // Update the forward button before awaiting the entry load.

@@ -15,6 +15,7 @@ namespace Capture.Mobile.Views.Payments
 		public CreatePaymentRequest()
 		{
 			InitializeComponent();
+			SListItems.ItemTemplate = CreateItemisedEntryTemplate();
 
 			_layout = new StackLayout { Padding = 10, BackgroundColor = Color.White };
 		}

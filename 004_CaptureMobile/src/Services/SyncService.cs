@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Reactive.Linq;
 using Capture.Mobile.Common;
 using WELVOTO.Mobile.Core.State;
 using WELVOTO.Mobile.Core.Sync;

@@ -69,7 +69,7 @@ namespace Capture.Mobile.Views.Payments
 					BackgroundColour = "#0197FF",
 					Icon = ResourceImage.AddPayment,
 					Label = "Create Payment Request",
-					NavigationCommand = new Command(async delegate {
+					NavigationCommand = new Command(async () => {
 						await SafeNavigate(new CreatePaymentRequestModel());
 					})
 				});
@@ -82,7 +82,7 @@ namespace Capture.Mobile.Views.Payments
 				BackgroundColour = "#0197FF",
 				Icon = ResourceImage.PaymentOverdue,
 				Label = "Overdue",
-				NavigationCommand = new Command(async delegate { await SafeNavigate(new PaymentsOverdueModel()); })
+				NavigationCommand = new Command(async () => { await SafeNavigate(new PaymentsOverdueModel()); })
 			});
 
 			NavigationItems.Add(new NavigationItem
@@ -90,7 +90,7 @@ namespace Capture.Mobile.Views.Payments
 				BackgroundColour = "#0197FF",
 				Icon = ResourceImage.PyamentHistory,
 				Label = "History",
-				NavigationCommand = new Command(async delegate { await SafeNavigate(new PaymentsHistoryModel()); })
+				NavigationCommand = new Command(async () => { await SafeNavigate(new PaymentsHistoryModel()); })
 			});
 		}
 

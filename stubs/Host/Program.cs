@@ -3,6 +3,10 @@
 // platform's services, loads the app and passes typed commands in as touches.
 using System;
 using System.IO;
+using System.Linq;
+using Capture.Mobile;
+using Capture.Mobile.CustomPages;
+using Capture.Mobile.Views.LoggedOutViews;
 using System.Threading;
 using WELVOTO.Mobile.Core.DependencyServices;
 using WELVOTO.Mobile.Core.Services;
@@ -41,8 +45,7 @@ namespace Capture.Host
             {
                 screen.Changed += changed;
             }
-            // App: MainActivity.OnBackPressed's own part (a page's CustomBackButtonAction) goes in
-            // screen.BackPressed.
+            screen.BackPressed = BackPressed;
             screen.Load(createApp);
 
             // The periodic service's alarm: at once, then every 90 s, it works through the write queue.
@@ -51,16 +54,24 @@ namespace Capture.Host
             return screen;
         }
 
+        /// <summary>
+        /// MainActivity.OnBackPressed: a page's own back action takes the press, and on the splash and
+        /// login pages the back button is ignored.
+        /// </summary>
+        static bool BackPressed()
+        {
+            var lastPage = Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault();
+            if (lastPage is CaptureContentPage currentPage)
+            {
+                currentPage.CustomBackButtonAction?.Invoke();
+                return currentPage.CustomBackButtonAction != null;
+            }
+            return lastPage is SplashPage || lastPage is Login;
+        }
+
         static int Main()
         {
-            // App: the app is created here (new App()) once 004 builds it.
-            Func<Application> createApp = null;
-            if (createApp == null)
-            {
-                Console.Error.WriteLine("The app (Capture.Mobile.App) is not in the build yet.");
-                return 1;
-            }
-            using (var screen = Start(createApp, text => Console.WriteLine(Environment.NewLine + text)))
+            using (var screen = Start(() => new App(), text => Console.WriteLine(Environment.NewLine + text)))
             {
                 string line;
                 while ((line = Console.ReadLine()) != null)

@@ -308,5 +308,16 @@ namespace Capture.Mobile.Services
             catch (Exception)
             { }
         }
+
+        /// <summary>
+        /// A change's payload arrives as the JSON of its read model; this reads it as T.
+        /// </summary>
+        private static T MessageToPayloadState<T>(Message msg)
+        {
+            if (msg.Payload is T state)
+                return state;
+            var json = msg.Payload as Newtonsoft.Json.Linq.JToken;
+            return json != null ? json.ToObject<T>() : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(msg.Payload.ToString());
+        }
     }
 }

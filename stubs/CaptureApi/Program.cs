@@ -54,8 +54,9 @@ namespace CaptureApi
             builder.WebHost.ConfigureKestrel(k => k.Limits.MaxRequestBodySize = null);
             builder.Services.Configure<Microsoft.AspNetCore.Http.Features.FormOptions>(f => f.MultipartBodyLengthLimit = long.MaxValue);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var app = builder.Build();
             var store = Store.Load(seedFile, urls.Split(';')[0]);
+            builder.Services.AddSingleton(store);
+            var app = builder.Build();
             app.Lifetime.ApplicationStopped.Register(() => Directory.Delete(store.FilesDir, true));
             var hub = new SyncHub(store);
             foreach (var o in store.Organisations) o.Notify = hub.Push;
@@ -84,6 +85,7 @@ namespace CaptureApi
                 else c.Body = await new StreamReader(h.Request.Body).ReadToEndAsync();
                 lock (s)
                 {
+                    s.Served.Add(h.Request.Method + " " + route);
                     if (access != Access.None)
                     {
                         var token = h.Request.Headers["auth-token"].FirstOrDefault();

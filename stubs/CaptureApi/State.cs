@@ -87,6 +87,8 @@ namespace CaptureApi
     {
         public Config Config;
         public List<Org> Organisations = new List<Org>();
+        /// <summary>The routes called, in order ("GET config"), as a server's request log has them.</summary>
+        [JsonIgnore] public List<string> Served = new List<string>();
         public List<Tree> Trees = new List<Tree>();
         /// <summary>Subscription options per market name; an empty list is the free plan.</summary>
         public Dictionary<string, List<MemberSubscriptionOption>> Plans = new Dictionary<string, List<MemberSubscriptionOption>>();

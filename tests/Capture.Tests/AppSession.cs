@@ -1,0 +1,148 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using CaptureApi;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Capture.Tests
+{
+    /// <summary>
+    /// One run of the app as the README starts it: the backend stand-in on a loopback address of its own
+    /// (127.0.0.N:80, held in this process so that tests can read what it holds), then the host stand-in in a
+    /// child process with a fresh data folder, driven by the host's typed commands.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        static int _lastAddress = 20;
+        readonly Process _host;
+        readonly StringBuilder _output = new StringBuilder();
+        readonly string _dataDir;
+
+        public AppSession(string pickDir = null)
+        {
+            var address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
+            Server = Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            Store = Server.Services.GetRequiredService<Store>();
+            _dataDir = Directory.CreateTempSubdirectory("capture-").FullName;
+
+            var config = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
+            var hostDll = Path.Combine(Root, "stubs", "Host", "bin", config, "net10.0", "Capture.Host.dll");
+            var start = new ProcessStartInfo("dotnet", "\"" + hostDll + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            start.Environment["CAPTURE_DATA_DIR"] = _dataDir;
+            start.Environment["CAPTURE_BASE_API_URL"] = $"http://{address}/api/";
+            start.Environment["CAPTURE_SYNC_URL"] = $"http://{address}/";
+            if (pickDir != null)
+                start.Environment["CAPTURE_PICK_DIR"] = pickDir;
+            _host = Process.Start(start);
+            _host.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _host.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _host.BeginOutputReadLine();
+            _host.BeginErrorReadLine();
+        }
+
+        public WebApplication Server { get; }
+
+        /// <summary>What the server holds.</summary>
+        public Store Store { get; }
+
+        /// <summary>Everything the host printed so far.</summary>
+        public string Output { get { lock (_output) return _output.ToString(); } }
+
+        /// <summary>The last screen the host printed: from its last title line on.</summary>
+        public string Screen
+        {
+            get
+            {
+                var text = Output;
+                var start = text.LastIndexOf("\n== ", StringComparison.Ordinal);
+                return start < 0 ? text : text.Substring(start + 1);
+            }
+        }
+
+        /// <summary>Sends one command line, as a user types it into the host.</summary>
+        public AppSession Send(string command)
+        {
+            _host.StandardInput.WriteLine(command);
+            return this;
+        }
+
+        /// <summary>Waits until the last screen shows every one of the texts; fails with what it shows.</summary>
+        public string WaitFor(params string[] texts)
+        {
+            var until = DateTime.UtcNow.AddSeconds(60);
+            while (DateTime.UtcNow < until)
+            {
+                var screen = Screen;
+                if (texts.All(screen.Contains))
+                    return screen;
+                if (_host.HasExited)
+                    break;
+                Thread.Sleep(100);
+            }
+            throw new Xunit.Sdk.XunitException($"The screen never showed '{string.Join("', '", texts)}'. Output:\n{Output}");
+        }
+
+        /// <summary>Sends a command and waits for the texts.</summary>
+        public string Do(string command, params string[] texts) => Send(command).WaitFor(texts);
+
+        /// <summary>A fresh install registers this device with the seeded code and comes to the staff picker.</summary>
+        public AppSession Register()
+        {
+            WaitFor("[Register device]");
+            Do("tap Register device", "[Ready]");
+            Do("tap Ready", "Registration code");
+            Send("type Device name = Front desk");
+            Send("type Registration code = " + Store.Organisations[0].RegistrationCode);
+            Do("tap Register", "SG", "TB");
+            return this;
+        }
+
+        /// <summary>Registers the device, then signs in as the staff member with these initials (first PIN set).</summary>
+        public AppSession SignIn(string initials = "SG", string pin = "1234")
+        {
+            Register();
+            Do("tap " + initials, "PIN number");
+            Send("type UserPin = " + pin);
+            Do("tap Confirm PIN", "(menu)");
+            return this;
+        }
+
+        static string Root
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "Capture.sln")))
+                    dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!_host.HasExited)
+                {
+                    Send("quit");
+                    if (!_host.WaitForExit(5000))
+                        _host.Kill(true);
+                }
+            }
+            catch (IOException)
+            {
+            }
+            Server.DisposeAsync().AsTask().Wait();
+            Directory.Delete(_dataDir, true);
+        }
+    }
+}

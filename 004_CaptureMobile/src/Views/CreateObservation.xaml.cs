@@ -15,6 +15,8 @@ namespace Capture.Mobile.Views
         public CreateObservation()
         {
             InitializeComponent();
+            // The action rows (photos, tags, curriculum, link) are built by the action item template.
+            ActionItemsView.ItemTemplate = CreateActionItemTemplate();
 
             NavigationPage.SetHasBackButton(this, false);
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Capture.Common.Common;
 using Capture.Mobile.Resx;
 using WELVOTO.Mobile.Core.State;
-using WELVOTO.Mobile.Models.MediaService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Capture.Mobile.Common;
@@ -224,7 +223,7 @@ namespace Capture.Mobile.Views
             {
                 // Words are capitalised before saving so the model stores exactly what the entry
                 // shows.
-                Subject.Text = Utils.UppercaseWords(Subject.Text);
+                Subject.Text = Capture.Common.Common.Utils.UppercaseWords(Subject.Text);
                 this.GetPageModel<CreateNewQuestionPageModel>().UpdateSubject(Subject.Text);
             }
         }

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Capture.Common.Models;
-using Capture.Common.Models.Extensions;
+using Capture.Mobile.ViewModels.Extensions;
 using Capture.Mobile.Common;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Services;
@@ -24,7 +24,6 @@ using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using Xamarin.Forms;
 using Xamvvm;
-using Question = Capture.Mobile.Shared.Models.Question;
 using ResourceImage = Capture.Mobile.Common.ResourceImage;
 
 namespace Capture.Mobile.Views {

@@ -11,13 +11,9 @@ using Plugin.Connectivity;
 using Xamvvm;
 using Xamarin.Forms;
 using Capture.Mobile.State.Posts;
-using Capture.Mobile.State.Server;
 using System.Reactive.Linq;
 using System.Windows.Input;
-using Capture.Mobile.Models;
-using Capture.Mobile.Services.TestServices;
 using WELVOTO.Mobile.Core.Sync;
-using WELVOTO.Mobile.Core.Services.DataAccess;
 using Xamarin.Essentials;
 
 namespace Capture.Mobile.Views
@@ -346,7 +342,7 @@ namespace Capture.Mobile.Views
                 var timer = new System.Diagnostics.Stopwatch();
 
                 timer.Restart();
-                await _diagnosticService.CheckPing();
+                await _diagnosticService.RequestHello();
                 timer.Stop();
                 // This row is always reported as a pass, because the ping call's result is not
                 // checked.
@@ -354,7 +350,7 @@ namespace Capture.Mobile.Views
 
                 timer.Restart();
 
-                var org = await _diagnosticService.FetchOrg();
+                var org = await _diagnosticService.Get();
                 timer.Stop();
                 AdvancedTestResults.Add(new TestResult("organisation/my endpoint", 1500, 2000, timer.ElapsedMilliseconds, org != null));
 
@@ -371,7 +367,7 @@ namespace Capture.Mobile.Views
                     , timer.ElapsedMilliseconds, true));
 
                 timer.Restart();
-                var speed = await _diagnosticService.TestSpeed();
+                var speed = await _diagnosticService.DownloadSpeed();
                 timer.Stop();
                 // The speed figure is a fixed 3799 bytes turned into megabits per second over the
                 // elapsed time. For example, 3799 bytes in 0.01 s is about 0.0036 MB, which gives
@@ -380,7 +376,7 @@ namespace Capture.Mobile.Views
                     , 1000
                     , 3000
                     , ((3799 / 1024d / 1024d) / timer.Elapsed.TotalSeconds) * 8
-                    , speed != null
+                    , speed.SpeedInKb > 0
                     , "Mb/s"
                     , true));
                 // This is reached only if every awaited call completes. If one throws,

@@ -6,13 +6,13 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WELVOTO.Mobile.Core.Utils;
 using Xamvvm;
-using Capture.Mobile.Resources;
 
 using Capture.Mobile.Common;
 using Capture.Mobile.Services;
 using Capture.Mobile.ViewModels;
 using Capture.Mobile.Shared.Transport;
 using Xamarin.Forms;
+using TargetTreeSelection = Capture.Mobile.ViewModels.TargetTreeSelection;
 
 namespace Capture.Mobile.Views
 {
@@ -148,9 +148,9 @@ namespace Capture.Mobile.Views
                 });
 
                 // Adds are awaited before removes start, so every add has been issued first.
-                await targetsToAdd.ForEach(async t => await _organisationService.AddTargetTree(t));
+                await LinqUtils.ForEach(targetsToAdd, async t => await _organisationService.AddTargetTree(t));
 
-                await targetsToRemove.ForEach(async t => await _organisationService.RemoveTargetTree(t));
+                await LinqUtils.ForEach(targetsToRemove, async t => await _organisationService.RemoveTargetTree(t));
 
                 Utils.SendDataToAmplitude("SelectCurriculaPage_Save_Click");
 

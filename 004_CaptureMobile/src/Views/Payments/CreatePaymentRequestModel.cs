@@ -18,6 +18,7 @@ using Xamvvm;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using WELVOTO.Mobile.Core.Utils;
+using Capture.Mobile.Shared;
 
 namespace Capture.Mobile.Views.Payments
 {
@@ -310,7 +311,7 @@ namespace Capture.Mobile.Views.Payments
                                     AppResources.NoMembers,
                                     AppResources.NoMembersBody, AppResources.YesButton, AppResources.NoButton))
                             {
-                                await this.SafeNavigate<ReportsPageModel>(new ReportsPageModel("#children"));
+                                await this.SafeNavigate<ReportsPageModel>(new ReportsPageModel("#children", false));
                             }
                         }
                     }

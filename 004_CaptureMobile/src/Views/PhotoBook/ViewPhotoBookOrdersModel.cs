@@ -8,7 +8,6 @@ using Capture.Mobile.Common;
 using Capture.Mobile.Resx;
 using Capture.Mobile.Services;
 using Xamvvm;
-using Xamvvm.Forms;
 
 namespace Capture.Mobile.Views.PhotoBook
 {
@@ -87,7 +86,7 @@ namespace Capture.Mobile.Views.PhotoBook
             ViewOderDetails = new BaseCommand<Guid>(async p =>
             {
                 Guid orderId = Guid.Parse(p.ToString());
-                await SafeNavigate(new OrderSummaryModel(orderId));
+                await SafeNavigate(new OrderSummaryModel(orderId, null));
             });
             BackButton = new BaseCommand(async p =>
             {

@@ -112,7 +112,10 @@ namespace CaptureApi
             On("POST", "organisation/employees/request", c =>
             {
                 var r = c.J;
+                if (string.IsNullOrWhiteSpace((string)r["Email"])) throw new Fail("User.EmailIsBlank");
+                if (!((string)r["Email"]).Contains('@')) throw new Fail("User.EmailIsInvalid");
                 if (string.IsNullOrWhiteSpace((string)r["Forename"])) throw new Fail("User.ForenameIsBlank");
+                if (string.IsNullOrWhiteSpace((string)r["Surname"])) throw new Fail("User.SurnameIsBlank");
                 var e = new EmployeeSummary
                 {
                     Id = Guid.NewGuid(), UserId = Guid.NewGuid(), FirstName = (string)r["Forename"], LastName = (string)r["Surname"], Email = (string)r["Email"],

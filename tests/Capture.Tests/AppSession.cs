@@ -18,17 +18,32 @@ namespace Capture.Tests
     public sealed class AppSession : IDisposable
     {
         static int _lastAddress = 20;
-        readonly Process _host;
+        readonly string _address, _pickDir;
+        Process _host;
         readonly StringBuilder _output = new StringBuilder();
         readonly string _dataDir;
 
         public AppSession(string pickDir = null)
         {
-            var address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
-            Server = Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            _address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
+            Server = Program.Start($"http://{_address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
             Store = Server.Services.GetRequiredService<Store>();
             _dataDir = Directory.CreateTempSubdirectory("capture-").FullName;
+            _pickDir = pickDir;
+            _host = StartHost();
+        }
 
+        /// <summary>Quits the app and starts it again on the same data folder, as a user reopens it.</summary>
+        public AppSession Restart()
+        {
+            Quit();
+            lock (_output) _output.Clear();
+            _host = StartHost();
+            return this;
+        }
+
+        Process StartHost()
+        {
             var config = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
             var hostDll = Path.Combine(Root, "stubs", "Host", "bin", config, "net10.0", "Capture.Host.dll");
             var start = new ProcessStartInfo("dotnet", "\"" + hostDll + "\"")
@@ -38,15 +53,16 @@ namespace Capture.Tests
                 RedirectStandardError = true,
             };
             start.Environment["CAPTURE_DATA_DIR"] = _dataDir;
-            start.Environment["CAPTURE_BASE_API_URL"] = $"http://{address}/api/";
-            start.Environment["CAPTURE_SYNC_URL"] = $"http://{address}/";
-            if (pickDir != null)
-                start.Environment["CAPTURE_PICK_DIR"] = pickDir;
-            _host = Process.Start(start);
-            _host.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _host.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _host.BeginOutputReadLine();
-            _host.BeginErrorReadLine();
+            start.Environment["CAPTURE_BASE_API_URL"] = $"http://{_address}/api/";
+            start.Environment["CAPTURE_SYNC_URL"] = $"http://{_address}/";
+            if (_pickDir != null)
+                start.Environment["CAPTURE_PICK_DIR"] = _pickDir;
+            var host = Process.Start(start);
+            host.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            host.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            host.BeginOutputReadLine();
+            host.BeginErrorReadLine();
+            return host;
         }
 
         public WebApplication Server { get; }
@@ -127,7 +143,7 @@ namespace Capture.Tests
             }
         }
 
-        public void Dispose()
+        void Quit()
         {
             try
             {
@@ -141,6 +157,11 @@ namespace Capture.Tests
             catch (IOException)
             {
             }
+        }
+
+        public void Dispose()
+        {
+            Quit();
             Server.DisposeAsync().AsTask().Wait();
             Directory.Delete(_dataDir, true);
         }

@@ -20,8 +20,8 @@ namespace Capture.Mobile.Services
     public class EmployeeService : IEmployeeService
     {
         /// <summary>
-        /// Any failure is swallowed and Guid.Empty is returned, so callers must treat an empty Guid
-        /// as "not created".
+        /// A refusal reaches the caller as InvalidOperationException with the server's code
+        /// (User.ForenameIsBlank, ...), which RegisterEmployeeModel shows.
         /// </summary>
         public async Task<Guid> CreateEmployee(CreateEmployee command)
         {
@@ -29,15 +29,8 @@ namespace Capture.Mobile.Services
 
             using (HttpClient client = new DefaultHttpClient())
             {
-                try
-                {
-                    var uri = TypedAppConfig.Current.BaseApiUrl + "organisation/employees/request";
-                    response = await client.GetAsync<Guid, CreateEmployee>(uri, HttpMethod.Post, command);
-                }
-                catch (Exception)
-                {
-
-                }
+                var uri = TypedAppConfig.Current.BaseApiUrl + "organisation/employees/request";
+                response = await client.GetAsync<Guid, CreateEmployee>(uri, HttpMethod.Post, command);
             }
             return response;
         }

@@ -61,11 +61,13 @@ namespace Capture.Mobile.Services
                         await LocalStorage.SaveAsync(userId.ToString(), response);
                     }
                 }
+                // A rejected token reaches the caller (App's session check signs the user out on it).
+                catch (InvalidOperationException e) when (e.Message.Contains("Authorization")) { throw; }
                 catch (InvalidOperationException) { }
                 catch (Exception) { }
             }
 
-            // Any failure above, network or otherwise, leaves response null, so the offline copy
+            // Any other failure above, network or otherwise, leaves response null, so the offline copy
             // is the fallback.
             if ((object)response == null)
             {

@@ -1,0 +1,149 @@
+using System.Linq;
+using Capture.Mobile.Shared;
+using Capture.Mobile.Shared.Enums;
+using Xunit;
+
+namespace Capture.Tests
+{
+    /// <summary>Start and route, device registration, PIN sign-in, staff request, terms, data load, log out.</summary>
+    public class SignInJobTests
+    {
+        [Fact]
+        public void RegisteredDeviceStartsOnTheStaffPickerAndSaysWhenTheStoreHasANewerVersion()
+        {
+            using (var app = new AppSession())
+            {
+                app.Register();
+                lock (app.Store)
+                {
+                    var c = app.Store.Config;
+                    app.Store.Config = new Config(c.BaseUrl, c.OrganisationType, c.Market, c.Features, c.TargetTrees, c.AppSettings, c.RegularExpressions,
+                        c.CommissionPercent, c.CommissionAdditionalFixedAmount, c.VatPercentage, c.PlayStoreVersion, "99.0");
+                    app.Store.Served.Clear();
+                }
+
+                app.Restart().WaitFor("A new version of the app is available");
+                app.Do("answer OK", "SG", "TB");
+                lock (app.Store)
+                    Assert.Contains("GET organisation/details", app.Store.Served);
+            }
+        }
+
+        [Fact]
+        public void RegistrationCodeIsFourCapitalsAndAnUnknownOneIsRefused()
+        {
+            using (var app = new AppSession())
+            {
+                app.WaitFor("[Register device]");
+                app.Do("tap Register device", "[Ready]");
+                app.Do("tap Ready", "Registration code");
+                app.Do("type Registration code = zzzzz", "{Registration code} ZZZZ\n");
+                app.Do("tap Register", "The registration code is not valid");
+                lock (app.Store)
+                    Assert.Empty(app.Store.Devices);
+
+                app.Do("answer OK", "[Register]");
+                app.Send("type Registration code = acrn");
+                app.Do("tap Register", "SG");
+                lock (app.Store)
+                    Assert.Single(app.Store.Devices);
+            }
+        }
+
+        [Fact]
+        public void FirstPinIsSetAndSignsInAgainAfterLogOutAndRestart()
+        {
+            using (var app = new AppSession())
+            {
+                app.Register();
+                app.Do("tap SG", "PIN number", "[Confirm PIN]");
+                app.Send("type UserPin = 123");
+                app.Do("tap Confirm PIN", "The PIN length is not valid.");
+                app.Send("answer OK").Send("type UserPin = 1234");
+                app.Do("tap Confirm PIN", "(menu)", "Add an observation");
+                lock (app.Store)
+                {
+                    var sarah = app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Sarah");
+                    Assert.Equal("1234", app.Store.Pins[sarah.UserId]);
+                    foreach (var call in new[] { "GET organisation/listpagedposts", "GET organisation/members", "GET organisation/groups", "GET organisation/targetnodes", "POST sync/GetLastChangeId" })
+                        Assert.Contains(call, app.Store.Served);
+                }
+
+                app.Do("menu", "Logout");
+                app.Do("tap Logout", "SG", "TB");
+                app.Restart().WaitFor("SG", "TB");
+                app.Do("tap SG", "[Login]");
+                app.Send("type UserPin = 4321");
+                app.Do("tap Login", "Incorrect PIN.");
+                app.Send("answer OK").Send("type UserPin = 1234");
+                app.Do("tap Login", "(menu)", "Add an observation");
+            }
+        }
+
+        [Fact]
+        public void OfflineThePinKeptOnTheDeviceSignsIn()
+        {
+            using (var app = new AppSession())
+            {
+                app.SignIn();
+                app.Do("menu", "Logout");
+                app.Do("tap Logout", "SG", "TB");
+                app.Server.StopAsync().Wait();
+
+                app.Do("tap SG", "[Login]");
+                app.Send("type UserPin = 4321");
+                app.Do("tap Login", "The PIN is incorrect.");
+                app.Send("answer OK").Send("type UserPin = 1234");
+                app.Do("tap Login", "(menu)");
+            }
+        }
+
+        [Fact]
+        public void StaffAccountRequestReachesTheServerAndABlankNameIsRefused()
+        {
+            using (var app = new AppSession())
+            {
+                app.Register().Do("tap +", "[Register]");
+                app.Send("type Surname = Hart").Send("type Email = kim@example.com");
+                app.Do("tap Register", "Please enter the forename");
+                app.Send("answer OK").Send("type Forename = Kim");
+                app.Do("tap Register", "SG", "TB");
+                lock (app.Store)
+                {
+                    var kim = app.Store.Organisations[0].Employees.Single(e => e.Email == "kim@example.com");
+                    Assert.Equal("Hart", kim.LastName);
+                    Assert.Contains(OrganisationRole.ClockOnOff, kim.Roles);
+                }
+            }
+        }
+
+        [Fact]
+        public void EditorAcceptsTheTermsAndTheServerKeepsTheVersion()
+        {
+            using (var app = new AppSession())
+            {
+                lock (app.Store)
+                    app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Sarah").Roles.Add(OrganisationRole.PhotoBookCloudEditor);
+                app.Register().Do("tap SG", "PIN number");
+                app.Send("type UserPin = 1234");
+                app.Do("tap Confirm PIN", "[Accept]");
+                app.Do("tap Accept", "(menu)");
+                lock (app.Store)
+                    Assert.Equal("1", app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Sarah").AcceptedTermsAndConditionsVersion);
+            }
+        }
+
+        [Fact]
+        public void TheMinuteCheckSignsOutWhenTheServerRejectsTheToken()
+        {
+            using (var app = new AppSession())
+            {
+                app.SignIn();
+                lock (app.Store)
+                    app.Store.Tokens.Clear();
+                app.WaitFor("SG", "TB");
+                Assert.DoesNotContain("(menu)", app.Screen);
+            }
+        }
+    }
+}

@@ -25,12 +25,27 @@ namespace Capture.Tests
 
         public AppSession(string pickDir = null)
         {
-            _address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
-            Server = Program.Start($"http://{_address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            Server = StartServer(out _address);
             Store = Server.Services.GetRequiredService<Store>();
             _dataDir = Directory.CreateTempSubdirectory("capture-").FullName;
             _pickDir = pickDir;
             _host = StartHost();
+        }
+
+        /// <summary>The server stand-in on the next loopback address that is free (other test runs may hold some).</summary>
+        internal static WebApplication StartServer(out string address)
+        {
+            while (true)
+            {
+                address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
+                try
+                {
+                    return Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+                }
+                catch (IOException) when (_lastAddress < 250)
+                {
+                }
+            }
         }
 
         /// <summary>Quits the app and starts it again on the same data folder, as a user reopens it.</summary>
@@ -44,9 +59,7 @@ namespace Capture.Tests
 
         Process StartHost()
         {
-            var config = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
-            var hostDll = Path.Combine(Root, "stubs", "Host", "bin", config, "net10.0", "Capture.Host.dll");
-            var start = new ProcessStartInfo("dotnet", "\"" + hostDll + "\"")
+            var start = new ProcessStartInfo("dotnet", "\"" + HostDll + "\"")
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
@@ -131,6 +144,10 @@ namespace Capture.Tests
             Do("tap Confirm PIN", "(menu)");
             return this;
         }
+
+        /// <summary>The host stand-in's program, built beside these tests in the same configuration.</summary>
+        internal static string HostDll => Path.Combine(Root, "stubs", "Host", "bin",
+            new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name, "net10.0", "Capture.Host.dll");
 
         static string Root
         {

@@ -174,6 +174,8 @@ namespace Capture.Mobile
 					await FullNavigate<Sms, SmsPageModel>(new SmsPageModel());
 				}));
 			}
+			if (config != null && config.Features.Contains(Feature.Email))
+				menuItems.Add(newMenuItem(AppResources.Email, ResourceImage.EmailIcon, async () => await FullNavigate<Email, EmailModel>(new EmailModel())));
 
 			menuItems.Add(newMenuItem("My Key Children", ResourceImage.AddObservationIcon, async () =>
 			{

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Capture.Common.Models;
 using Capture.Mobile.Services.LocalModels;
 using Capture.Mobile.Services.LocalModels.Payments;
@@ -470,13 +471,14 @@ namespace CaptureApi
             On("POST", "smsemail/SendSms", c =>
             {
                 var r = c.B<SmsMessage>();
-                var members = c.O.Members.Where(m => r.AllStudents || (r.Members ?? new List<Guid>()).Contains(m.Id) || m.GroupIds.Any((r.Groups ?? new List<Guid>()).Contains)).ToList();
-                var to = members.SelectMany(m => c.O.Parents.Where(p => p.ProxyMembers.Contains(m.Id) && !string.IsNullOrEmpty(p.MobileNumber)).Select(p => p.MobileNumber)).Distinct().ToList();
-                var noNumber = members.Where(m => !c.O.Parents.Any(p => p.ProxyMembers.Contains(m.Id) && !string.IsNullOrEmpty(p.MobileNumber))).Select(m => m.Id).ToList();
-                var response = new SmsResponse { Success = to.Count > 0, Message = to.Count > 0 ? $"SMS sent to {to.Count} numbers." : "No recipients with a mobile number.", Errors = new Dictionary<SmsError, List<Guid>>() };
-                if (noNumber.Count > 0) response.Errors[SmsError.InvalidNumber] = noNumber;
+                var members = c.O.Members.Where(m => r.AllStudents || (r.Members ?? new List<Guid>()).Contains(m.Id) || m.GroupIds.Any((r.Groups ?? new List<Guid>()).Contains));
+                var numbers = members.Select(m => (id: m.Id, number: c.O.Parents.FirstOrDefault(p => p.ProxyMembers.Contains(m.Id))?.MobileNumber))
+                    .Concat(c.O.Employees.Where(e => r.AllTeachers || (r.Teachers ?? new List<Guid>()).Contains(e.Id)).Select(e => (id: e.Id, number: s.StaffMobileNumbers.GetValueOrDefault(e.Id)))).ToList();
+                var errors = numbers.Where(n => !Regex.IsMatch(n.number ?? "", @"^\+?\d{10,15}$") || s.DoNotDisturb.Contains(n.number))
+                    .GroupBy(n => s.DoNotDisturb.Contains(n.number) ? SmsError.DoNotDisturb : SmsError.InvalidNumber).ToDictionary(g => g.Key, g => g.Select(n => n.id).ToList());
+                var to = numbers.Where(n => !errors.Values.Any(ids => ids.Contains(n.id))).Select(n => n.number).Distinct().ToList();
                 if (to.Count > 0) c.O.SentSms.Add(new JObject { ["Request"] = c.J, ["To"] = JArray.FromObject(to), ["Date"] = DateTime.UtcNow, ["UserId"] = c.U.UserId });
-                return response;
+                return new SmsResponse { Success = to.Count > 0, Message = to.Count > 0 ? $"SMS sent to {to.Count} numbers." : "No recipients with a mobile number.", Errors = errors };
             });
 
             // Payments

@@ -105,6 +105,10 @@ namespace CaptureApi
         public decimal PhotoBookPrice, PhotoBookExtraPagePrice, DeliveryFee;
         public int PhotoBookPages;
         public string Currency;
+        /// <summary>Mobile numbers on the do-not-disturb register: SMS to them is refused.</summary>
+        public List<string> DoNotDisturb = new List<string>();
+        /// <summary>Staff mobile numbers by employee id (the read model has none).</summary>
+        public Dictionary<Guid, string> StaffMobileNumbers = new Dictionary<Guid, string>();
         [JsonIgnore] public string BaseUrl;
         [JsonIgnore] public string FilesDir;
 

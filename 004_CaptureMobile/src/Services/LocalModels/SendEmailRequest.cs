@@ -166,6 +166,11 @@ namespace Capture.Mobile.Services.LocalModels
             }
         }
 
+        /// <summary>
+        /// The attachments' bytes, as EmailMessage carries them.
+        /// </summary>
+        public List<byte[]> upload { get; set; }
+
         #endregion
 
         /// <summary>

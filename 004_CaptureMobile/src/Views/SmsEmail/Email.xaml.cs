@@ -35,6 +35,7 @@ namespace Capture.Mobile.Views.SmsEmail
             InitializeComponent();
             membersList.IsVisible = false;
             employeeList.IsVisible = false;
+            btnfile.Clicked += async (s, e) => await OnUpload_Clicked();
         }
         protected override void OnAppearing()
         {
@@ -215,7 +216,7 @@ namespace Capture.Mobile.Views.SmsEmail
         /// Deletes the attachment carried as the button's CommandParameter and hides the list once
         /// it is empty.
         /// </summary>
-        private async Task btndelete_Clicked(object sender, EventArgs e)
+        private async void btndelete_Clicked(object sender, EventArgs e)
         {
             await _completedTask;
             var pageModel = this.GetPageModel<EmailModel>();
@@ -271,6 +272,7 @@ namespace Capture.Mobile.Views.SmsEmail
                     }
                 }
                 sendEmail.Members = members;
+                sendEmail.Teachers = pageModel.TeacherList?.Select(x => x.Id).ToList();
                 // Groups is filled from empMembers, which nothing adds to, so it is always sent as
                 // an empty list.
                 sendEmail.Groups = empMembers;
@@ -313,6 +315,7 @@ namespace Capture.Mobile.Views.SmsEmail
                             AllStudents = sendEmail.AllStudents,
                             AllTeachers = sendEmail.AllTeachers,
                             Teachers = sendEmail.Teachers,
+                            upload = sendEmail.upload,
                             Groups = sendEmail.Groups,
                             Members = sendEmail.Members
                         };

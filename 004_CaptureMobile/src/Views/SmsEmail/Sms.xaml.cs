@@ -267,6 +267,7 @@ namespace Capture.Mobile.Views.SmsEmail
                     }
 
                     sendSms.Members = MemberIdList;
+                    sendSms.Teachers = vm.TeacherList?.Select(x => x.Id).ToList();
                     sendSms.Groups = GroupsIdList;
                     sendSms.Message = vm.Message;
                     var sendSmsRequest = new SendSmsRequest

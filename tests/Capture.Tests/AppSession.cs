@@ -17,15 +17,27 @@ namespace Capture.Tests
     /// </summary>
     public sealed class AppSession : IDisposable
     {
-        static int _lastAddress = 20;
+        static int _lastAddress = Environment.ProcessId % 200;
         readonly Process _host;
         readonly StringBuilder _output = new StringBuilder();
         readonly string _dataDir;
 
         public AppSession(string pickDir = null)
         {
-            var address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
-            Server = Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            string address;
+            while (true)
+            {
+                // Test runs side by side each take a free loopback address.
+                address = "127.0.0." + (2 + Interlocked.Increment(ref _lastAddress) % 250);
+                try
+                {
+                    Server = Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+                    break;
+                }
+                catch (IOException)
+                {
+                }
+            }
             Store = Server.Services.GetRequiredService<Store>();
             _dataDir = Directory.CreateTempSubdirectory("capture-").FullName;
 

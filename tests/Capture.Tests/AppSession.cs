@@ -17,7 +17,7 @@ namespace Capture.Tests
     /// </summary>
     public sealed class AppSession : IDisposable
     {
-        static int _lastAddress = 20;
+        static int _lastAddress = Environment.ProcessId % 200;
         readonly string _address, _pickDir;
         Process _host;
         readonly StringBuilder _output = new StringBuilder();
@@ -37,12 +37,13 @@ namespace Capture.Tests
         {
             while (true)
             {
-                address = "127.0.0." + Interlocked.Increment(ref _lastAddress);
+                // Test runs side by side each take a free loopback address.
+                address = "127.0.0." + (2 + Interlocked.Increment(ref _lastAddress) % 250);
                 try
                 {
                     return Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));
                 }
-                catch (IOException) when (_lastAddress < 250)
+                catch (IOException)
                 {
                 }
             }

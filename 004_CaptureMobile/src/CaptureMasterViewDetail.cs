@@ -166,7 +166,8 @@ namespace Capture.Mobile
 
         /// <summary>
         /// One timeline row: author avatar, summary, date and notes; tapping the card opens the
-        /// post, and the action bar of a published post likes it or opens its comments. The
+        /// post, and the action bar of a published post likes it (with the count of likes) or
+        /// opens its comments (with their count). The
         /// commands live on the page's model and take the post's Id.
         /// </summary>
         private sealed class PostItemTemplate
@@ -214,20 +215,24 @@ namespace Capture.Mobile
 
                 var actionBar = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 15 };
                 actionBar.SetBinding (VisualElement.IsVisibleProperty, new Binding ("DisplayActionBar"));
-                var like = new Image { HeightRequest = 20, WidthRequest = 20 };
+                var like = new Image { HeightRequest = 20, WidthRequest = 20, AutomationId = "Like" };
                 like.SetBinding (Image.SourceProperty, new Binding ("LikeIcon"));
                 var likeTap = new TapGestureRecognizer ();
                 likeTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.LikeCommand", source: root));
                 likeTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("Id"));
                 like.GestureRecognizers.Add (likeTap);
                 actionBar.Children.Add (like);
+                var likeCount = new Label { VerticalOptions = LayoutOptions.Center };
+                likeCount.SetDynamicResource (VisualElement.StyleProperty, "TinyText");
+                likeCount.SetBinding (Label.TextProperty, new Binding ("UserLikes.Count", stringFormat: "{0} likes"));
+                actionBar.Children.Add (likeCount);
                 var comments = new StackLayout { Orientation = StackOrientation.Horizontal };
                 var commentIcon = new Image { HeightRequest = 20, WidthRequest = 20 };
                 commentIcon.SetBinding (Image.SourceProperty, new Binding ("BindingContext.CommentIcon", source: root));
                 comments.Children.Add (commentIcon);
                 var commentCount = new Label { VerticalOptions = LayoutOptions.Center };
                 commentCount.SetDynamicResource (VisualElement.StyleProperty, "TinyText");
-                commentCount.SetBinding (Label.TextProperty, new Binding ("CommentCount"));
+                commentCount.SetBinding (Label.TextProperty, new Binding ("CommentCount", stringFormat: "{0} comments"));
                 comments.Children.Add (commentCount);
                 var commentTap = new TapGestureRecognizer ();
                 commentTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.AddCommentsCommand", source: root));

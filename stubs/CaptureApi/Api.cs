@@ -239,12 +239,11 @@ namespace CaptureApi
                 p.Members.Remove(c.G("mid"));
                 p.Groups = c.O.Groups.Where(g => p.Members.Keys.Any(g.Members.Contains)).ToDictionary(g => g.Id, g => g.GroupName);
             });
+            // The app names the post's own author (PostDetailModel.ConvertToEmployeePost) and shares the post with all staff.
             Post("PUT", "employeeUserId/{uid}/ConvertToEmployeePost", (c, p) =>
             {
-                var e = c.O.Employee(c.G("uid")) ?? throw new Fail("Post.EmployeeNotFound");
                 if (p.ConvertedToTeacher) throw new Fail("Post.PostAlreadyConverted");
-                (p.CreatedByUserId, p.CreatedByUserDisplayName, p.CreatedByUserAvatar, p.CreatedByProxy) = (e.UserId, e.DisplayName, e.Avatar, false);
-                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher) = (c.U.UserId, true);
+                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher, p.EmployeePublishOption) = (c.G("uid"), true, EmployeePublishOption.AllEmployees);
             });
             Post("POST", "LinkPost/{other}", (c, p) => { if (!p.LinkedObservations.Contains(c.G("other"))) p.LinkedObservations.Add(c.G("other")); });
             Post("DELETE", "LinkPost/{other}", (c, p) => p.LinkedObservations.Remove(c.G("other")));

@@ -93,7 +93,7 @@ namespace CaptureApi
         /// <summary>Subscription options per market name; an empty list is the free plan.</summary>
         public Dictionary<string, List<MemberSubscriptionOption>> Plans = new Dictionary<string, List<MemberSubscriptionOption>>();
         public string StripePublicKey;
-        /// <summary>Seeded files (name: text), served under /files/ like the uploads.</summary>
+        /// <summary>Seeded files (name: text, or "base64:" and the bytes), served under /files/ like the uploads.</summary>
         public Dictionary<string, string> Files = new Dictionary<string, string>();
         public Dictionary<Guid, Guid> Devices = new Dictionary<Guid, Guid>();
         public Dictionary<string, Guid> Tokens = new Dictionary<string, Guid>();
@@ -115,7 +115,12 @@ namespace CaptureApi
             s.FilesDir = Path.Combine(Path.GetTempPath(), "CaptureApi-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(s.FilesDir);
             s.Config.BaseUrl ??= s.BaseUrl + "/portal/{0}/";
-            foreach (var f in s.Files) File.WriteAllText(Path.Combine(s.FilesDir, f.Key), f.Value);
+            foreach (var f in s.Files)
+            {
+                var path = Path.Combine(s.FilesDir, f.Key);
+                if (f.Value.StartsWith("base64:")) File.WriteAllBytes(path, Convert.FromBase64String(f.Value.Substring(7)));
+                else File.WriteAllText(path, f.Value);
+            }
             foreach (var o in s.Organisations)
             {
                 foreach (var d in o.Documents.Where(d => d.Artifact != null))
@@ -124,7 +129,14 @@ namespace CaptureApi
                     d.Artifact.Url = s.FileUrl(d.Artifact.Url);
                     s.Artifacts[d.Artifact.Id] = d.Artifact;
                 }
-                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups)) o.Changed(x);
+                foreach (var a in o.Posts.SelectMany(p => p.Artifacts))
+                {
+                    a.FileSize = new FileInfo(Path.Combine(s.FilesDir, a.Url)).Length;
+                    a.Url = s.FileUrl(a.Url);
+                    foreach (var r in a.ReducedImages) (r.Url, r.FileSize) = (s.FileUrl(r.Url), new FileInfo(Path.Combine(s.FilesDir, r.Url)).Length);
+                    s.Artifacts[a.Id] = a;
+                }
+                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups).Concat(o.Posts)) o.Changed(x);
             }
             return s;
         }

@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and touch: it shows the app's pages through TextRenderer,
 // sends the pages' appearing and disappearing as a platform does when the page in front
 // changes, shows the app's alerts and action sheets until they are answered, and carries out
-// touches (tap, type, toggle, pick, row, back, menu, answer). The console and the tests make the
+// touches (tap, type, toggle, pick, row, pull, scroll, back, menu, answer). The console and the tests make the
 // same calls.
 using System;
 using System.Collections.Generic;
@@ -117,6 +117,24 @@ namespace Capture.Host
             TapRow(row ?? throw new TouchException("no row " + number));
         });
 
+        /// <summary>Pulls the list in front down, as a finger does to refresh it.</summary>
+        public void Pull() => Do(() =>
+        {
+            var list = _items.Select(i => ListOf(i.Target as Element)).FirstOrDefault(l => l?.IsPullToRefreshEnabled == true)
+                ?? throw new TouchException("no list to pull on this screen");
+            ((IListViewController)list).SendRefreshing();
+        });
+
+        static ListView ListOf(Element element) => element == null || element is ListView ? element as ListView : ListOf(element.Parent);
+
+        /// <summary>Scrolls the list in front to its end: its last row comes into view.</summary>
+        public void Scroll() => Do(() =>
+        {
+            var cell = _items.LastOrDefault(i => i.Kind == "row" && (i.Target as Cell)?.Parent is ListView)?.Target as Cell
+                ?? throw new TouchException("no list to scroll on this screen");
+            ((IListViewController)cell.Parent).SendCellAppearing(cell);
+        });
+
         /// <summary>The phone's back button.</summary>
         public void Back() => Do(() =>
         {
@@ -183,16 +201,20 @@ namespace Capture.Host
             {
                 case "tap": Tap(rest); break;
                 case "type":
-                    var split = rest.IndexOf(" = ", StringComparison.Ordinal);
+                    // The value keeps its spaces, as a keyboard types them.
+                    var typed = line.TrimStart().Substring(parts[0].Length);
+                    var split = typed.IndexOf(" = ", StringComparison.Ordinal);
                     if (split < 0)
                     {
                         throw new TouchException("type FIELD = VALUE");
                     }
-                    Type(rest.Substring(0, split).Trim(), rest.Substring(split + 3));
+                    Type(typed.Substring(0, split).Trim(), typed.Substring(split + 3));
                     break;
                 case "toggle": Toggle(rest); break;
                 case "pick": Pick(rest); break;
                 case "row": Row(int.Parse(rest)); break;
+                case "pull": Pull(); break;
+                case "scroll": Scroll(); break;
                 case "back": Back(); break;
                 case "menu": Menu(); break;
                 case "answer": Answer(rest); break;
@@ -201,7 +223,7 @@ namespace Capture.Host
                 case "show": Console.WriteLine(Text()); break;
                 case "quit": return false;
                 case "": break;
-                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, row N, back, menu, answer BUTTON, sleep, resume, show, quit");
+                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, row N, pull, scroll, back, menu, answer BUTTON, sleep, resume, show, quit");
             }
             return true;
         }

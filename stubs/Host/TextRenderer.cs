@@ -1,6 +1,7 @@
 // Stand-in for the platform's renderers: instead of drawing, it lists what the shown page holds
-// (title, labels, entries, buttons, toolbar items, switches, pickers, list rows), in order, as
-// lines of text, and keeps for each line the element that a touch on it reaches.
+// (title, labels, entries, buttons, toolbar items, switches, pickers, list rows, the file a video
+// view plays), in order, as lines of text, and keeps for each line the element that a touch on it
+// reaches.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,6 +116,9 @@ namespace Capture.Host
                 case WebView web:
                     var address = (web.Source as UrlWebViewSource)?.Url ?? "page";
                     Add(items, row, "web", address, "(web " + address + ")", web);
+                    return;
+                case Capture.Common.Controls.VideoView video:
+                    Add(items, row, "video", video.FileSource, "(video " + video.FileSource + ")", video);
                     return;
                 case ListView list:
                     WalkList(list, items);

@@ -108,7 +108,8 @@ namespace Capture.Host
             return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage in the host");
+        // The app's own store (UriImageSource keeps its image cache there): a folder under CAPTURE_DATA_DIR.
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(Path.Combine(Environment.GetEnvironmentVariable("CAPTURE_DATA_DIR"), "IsolatedStorage"));
 
         // The phone would open the browser; here the address is shown.
         public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
@@ -117,6 +118,27 @@ namespace Capture.Host
 
         // Nothing is drawn, so a view measures as empty.
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+    }
+
+    sealed class FolderStorage : IIsolatedStorageFile
+    {
+        readonly string _root;
+
+        public FolderStorage(string root) => _root = Directory.CreateDirectory(root).FullName;
+
+        string Full(string path) => Path.Combine(_root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     // Animation frames every 16 ms on the main thread while an animation runs.

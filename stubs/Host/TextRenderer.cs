@@ -26,6 +26,7 @@ namespace Capture.Host
     static class TextRenderer
     {
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        static readonly ConditionalWeakTable<Picker, object> Opens = new ConditionalWeakTable<Picker, object>();
 
         /// <summary>The items of the shown pages: containers first, the page in front last.</summary>
         public static List<Item> Render(IReadOnlyList<Page> shown)
@@ -41,7 +42,8 @@ namespace Capture.Host
                 }
                 foreach (var tool in page.ToolbarItems)
                 {
-                    items.Add(new Item { Kind = "toolbar", Text = tool.Text, Line = "toolbar [" + tool.Text + "]", Target = tool });
+                    var toolName = string.IsNullOrEmpty(tool.Text) ? (tool.IconImageSource as FileImageSource)?.File : tool.Text;
+                    items.Add(new Item { Kind = "toolbar", Text = toolName, Line = "toolbar [" + toolName + "]", Target = tool });
                 }
             }
             var titleView = NavigationPage.GetTitleView(front);
@@ -62,7 +64,13 @@ namespace Capture.Host
 
         static void Walk(Element element, List<Item> items, int row)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is Picker opened && Opens.TryAdd(opened, null))
+            {
+                // The app opens a picker by focusing it (the phone shows its choices, even for a
+                // hidden picker) until one is picked.
+                ((IVisualElementController)opened).FocusChangeRequested += (s, e) => opened.SetValue(VisualElement.IsFocusedPropertyKey, e.Result = e.Focus);
+            }
+            if (element is VisualElement visual && !visual.IsVisible && !(element is Picker { IsFocused: true }))
             {
                 return;
             }

@@ -288,7 +288,7 @@ namespace Capture.Mobile
 
                 MessageDetail message = _messageStore.GetItem(id);
 
-                if (message != null && message.MessageType == MessageType.QuestionOpenEnded && CheckForResponses(message)
+                if (message != null && message.MessageType == MessageType.Question && CheckForResponses(message)
                     && message.Recipients.All(recipient => recipient.UserId != DeviceSettings.Instance.UserId))
                 {
                     await SafeNavigate<Views.Messaging.QuestionTypeReplyListModel>(new Views.Messaging.QuestionTypeReplyListModel(message));
@@ -370,20 +370,16 @@ namespace Capture.Mobile
             public MessageSummary(MessageDetail message, string avatarBackground, Avatar profileAvatar, string summaryText = null)
             {
                 this.Subject = message.SubjectText;
-                var messageStore = App.State.Messages;
-                if (messageStore != null)
+                var employeeStore = App.State.Employees;
+                // An employee author who is not among the organisation's employees is shown with
+                // the deleted-employee name.
+                if (message.AuthorUserType == MessageUserType.Employee && employeeStore?.GetItem(e => e.UserId == message.AuthorUserId) == null)
                 {
-                    // An employee author is shown with the deleted-employee name when any stored
-                    // message has a different author.
-                    if (message.AuthorUserType == MessageUserType.Employee && messageStore.GetState().Any(m => m.AuthorUserId != message.AuthorUserId))
-                    {
-                        this.Author = AppResources.DeletedEmployeeDisplayName;
-                    }
+                    this.Author = AppResources.DeletedEmployeeDisplayName;
                 }
                 else
                 {
-                    // This branch runs only when there is no message store. A reply summary then
-                    // shows an empty author.
+                    // A reply summary shows an empty author.
                     this.Author = summaryText == null ? message.AuthorUserDisplayName : "";
                 }
 
@@ -515,14 +511,14 @@ namespace Capture.Mobile
                     // A comment that answers another message is listed on its own only when that
                     // original is not an open-ended question. Replies to open questions are folded
                     // into the reply count instead.
-                    case MessageType.Comment:
+                    case MessageType.Message:
                         if (messageDetail.OriginalMessageId != null)
                         {
                             var originalMessage = (from x in userMessages
                                                    where x.Id == messageDetail.OriginalMessageId
                                                    select x).FirstOrDefault();
 
-                        if (originalMessage != null && originalMessage.MessageType != MessageType.QuestionOpenEnded)
+                        if (originalMessage != null && originalMessage.MessageType != MessageType.Question)
                             {
                                     // Sent and Inbox show when the comment was sent. Drafts show
                                     // when it was created. Outbox comments that point to an
@@ -535,8 +531,8 @@ namespace Capture.Mobile
                             }
                                 // The count is of distinct authors, not comments. For example,
                                 // three comments on the same original from two people give a Count
-                                // of 2.
-                                if (originalMessage != null)
+                                // of 2. Each original is counted once.
+                                if (originalMessage != null && Replies.All(r => r.Message != originalMessage))
                                 {
                                 var repliesCount = (from message2 in filteredMessages
                                                     where message2.OriginalMessageId == originalMessage.Id
@@ -558,12 +554,11 @@ namespace Capture.Mobile
 
                         break;
                     case MessageType.Announcement:
-                    // Outbox announcements and questions are not added, because only Sent, Inbox
-                    // and Drafts have a branch here.
-                    case MessageType.QuestionOpenEnded:
+                    // Drafts and Outbox show when announcements and questions were created.
+                    case MessageType.Question:
                         if (this.HeadingText == "Sent" || this.HeadingText == "Inbox")
                             this.Messages.Add(new MessageSummary(messageDetail, avatarBackgroundColor, avatarImage) { DateSent = messageDetail.DateSent });
-                        else if (this.HeadingText == "Drafts")
+                        else
                             this.Messages.Add(new MessageSummary(messageDetail, avatarBackgroundColor, avatarImage) { DateSent = messageDetail.DateCreated });
                         break;
                     default:
@@ -578,7 +573,7 @@ namespace Capture.Mobile
             {
                 foreach (var replie in this.Replies)
                 {
-                    if (replie.Message.MessageType == MessageType.QuestionOpenEnded)
+                    if (replie.Message.MessageType == MessageType.Question)
                     {
                         string summaryText = $" {replie.Count} out of {replie.Message.Recipients.Count} recipients has replied";
                         this.Messages.Add(new MessageSummary(replie.Message, "#0054d1", null, summaryText));

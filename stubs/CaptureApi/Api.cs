@@ -126,6 +126,8 @@ namespace CaptureApi
             On("GET", "organisation/roles/{role:int}/employees", c => c.O.Employees.Where(e => e.Roles.Contains((OrganisationRole)int.Parse(c.R("role")))));
             On("GET", "user/{id}", c =>
             {
+                var p = c.O.Parents.FirstOrDefault(x => x.UserId == c.G("id"));
+                if (p != null) return new UserSummary { Id = p.UserId, OrganisationId = c.O.Id, ProxyId = p.Id, Forename = p.Forename, Surname = p.Surname, Email = p.Email, IsEnabled = true };
                 var e = c.O.Employee(c.G("id")) ?? throw new Fail("User.NotFound", 404);
                 return new UserSummary
                 {
@@ -384,7 +386,7 @@ namespace CaptureApi
             On("POST", "message/{id}/reply/{rid}", c =>
             {
                 var original = c.O.Messages.FirstOrDefault(m => m.Id == c.G("id")) ?? throw new Fail("Message.NotCreated");
-                var reply = NewMessage(c, c.G("rid"), original.MessageType);
+                var reply = NewMessage(c, c.G("rid"), MessageType.Message);
                 reply.OriginalMessageId = original.Id;
                 reply.SubjectText = original.SubjectText;
                 reply.Recipients.Add(new MessageRecipient { UserId = original.AuthorUserId, IsEmployee = original.AuthorUserType != MessageUserType.Proxy });

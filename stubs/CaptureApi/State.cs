@@ -118,13 +118,13 @@ namespace CaptureApi
             foreach (var f in s.Files) File.WriteAllText(Path.Combine(s.FilesDir, f.Key), f.Value);
             foreach (var o in s.Organisations)
             {
-                foreach (var d in o.Documents.Where(d => d.Artifact != null))
+                foreach (var a in o.Documents.Select(d => d.Artifact).Concat(o.Messages.SelectMany(m => m.Attachments)).Where(a => a != null))
                 {
-                    d.Artifact.FileSize = new FileInfo(Path.Combine(s.FilesDir, d.Artifact.Url)).Length;
-                    d.Artifact.Url = s.FileUrl(d.Artifact.Url);
-                    s.Artifacts[d.Artifact.Id] = d.Artifact;
+                    a.FileSize = new FileInfo(Path.Combine(s.FilesDir, a.Url)).Length;
+                    a.Url = s.FileUrl(a.Url);
+                    s.Artifacts[a.Id] = a;
                 }
-                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups)) o.Changed(x);
+                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups).Concat(o.Messages)) o.Changed(x);
             }
             return s;
         }

@@ -67,22 +67,31 @@ namespace Capture.Host
             return true;
         }
 
-        /// <summary>Taps the button, toolbar item, tappable label or image, or list row with this text.</summary>
-        public void Tap(string text) => Do(() => Touch(Find(text, "tap", "button", "toolbar", "image", "label", "row")));
+        /// <summary>Taps the button, toolbar item, tappable label or image, list row or entry with this text.</summary>
+        public void Tap(string text) => Do(() => Touch(Find(text, "tap", "button", "toolbar", "image", "label", "row", "entry")));
 
-        /// <summary>Types into the entry whose placeholder or name (x:Name, automation id) is field.</summary>
-        public void Type(string field, string value) => Do(() =>
+        /// <summary>Types into the entry whose placeholder or name (x:Name, automation id) is field: the entry
+        /// takes the focus (and the app settles), gets the text, then loses the focus, as a finger leaves it.</summary>
+        public void Type(string field, string value)
         {
-            var item = Find(field, "type into", "entry");
-            if (item.Target is InputView input)
+            Item item = null;
+            Do(() => Focus(item = Find(field, "type into", "entry"), true));
+            Do(() =>
             {
-                input.Text = value;
-            }
-            else if (item.Target is EntryCell cell)
-            {
-                cell.Text = value;
-            }
-        });
+                if (item.Target is InputView input)
+                {
+                    input.Text = value;
+                }
+                else if (item.Target is EntryCell cell)
+                {
+                    cell.Text = value;
+                }
+                Focus(item, false);
+            });
+        }
+
+        // The platform sets an element's focus; Focused and Unfocused follow from it.
+        static void Focus(Item item, bool focused) => (item.Target as VisualElement)?.SetValue(VisualElement.IsFocusedPropertyKey, focused);
 
         public void Toggle(string text) => Do(() =>
         {
@@ -253,8 +262,15 @@ namespace Capture.Host
             Loop.WaitIdle(Settle);
         }
 
+        // "NAME #N" is the N-th of several things with the same name (from 1, in screen order).
         Item Find(string text, string verb, params string[] kinds)
         {
+            var nth = System.Text.RegularExpressions.Regex.Match(text, @"^(.+) #(\d+)$");
+            if (nth.Success)
+            {
+                return _items.Where(i => kinds.Contains(i.Kind) && Same(i.Text, nth.Groups[1].Value)).Skip(int.Parse(nth.Groups[2].Value) - 1).FirstOrDefault()
+                    ?? throw new TouchException("nothing to " + verb + " named '" + text + "' on this screen");
+            }
             bool Names(Item i) => Same(i.Text, text) || (i.Target is Element e && (Same(e.StyleId, text) || Same(e.AutomationId, text)));
             var candidates = _items.Where(i => kinds.Contains(i.Kind)).OrderBy(i => Array.IndexOf(kinds, i.Kind)).ToList();
             return candidates.FirstOrDefault(Names)
@@ -273,6 +289,11 @@ namespace Capture.Host
                 case ToolbarItem tool:
                     Enabled(tool.IsEnabled, item.Text);
                     ((IMenuItemController)tool).Activate();
+                    return;
+                case InputView input:
+                    // A tap on an entry gives it the focus; it is left again at once.
+                    Focus(item, true);
+                    Focus(item, false);
                     return;
             }
             if (item.Kind == "row")

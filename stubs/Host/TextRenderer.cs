@@ -41,7 +41,8 @@ namespace Capture.Host
                 }
                 foreach (var tool in page.ToolbarItems)
                 {
-                    items.Add(new Item { Kind = "toolbar", Text = tool.Text, Line = "toolbar [" + tool.Text + "]", Target = tool });
+                    var toolName = string.IsNullOrEmpty(tool.Text) ? (tool.IconImageSource as FileImageSource)?.File : tool.Text;
+                    items.Add(new Item { Kind = "toolbar", Text = toolName, Line = "toolbar [" + toolName + "]", Target = tool });
                 }
             }
             var titleView = NavigationPage.GetTitleView(front);

@@ -191,6 +191,8 @@ namespace Capture.Mobile.Views {
         public CreateNewQuestionPageModel(Guid messageId)
         {
             _messageId = messageId;
+            // The page reads the message as it appears (its Delete item), before Init has run.
+            CurrentMessage = App.State?.Messages.GetItem(messageId);
             _imageHelper = DependencyService.Get<IImageHelper>();
 
             _organisationService = new OrganisationService(); 
@@ -278,7 +280,7 @@ namespace Capture.Mobile.Views {
                         CurrentMessage = new Capture.Mobile.Shared.ReadModels.MessageDetail()
                         {
                             Id = _messageId,
-                            MessageType = MessageType.SENT,
+                            MessageType = MessageType.Message,
                             DateCreated = date
                         };
 

@@ -143,6 +143,8 @@ namespace Capture.Mobile.Views
         public MessageDetailPageModel(Guid messageId)
         {
             _messageId = messageId;
+            // The page reads the message as it appears, before Init has run.
+            Message = App.State?.Messages.GetItem(messageId);
             MessageIcon = ResourceImage.Message;
 
             QuestionsList = new ObservableCollection<ObservableQuestion>();
@@ -216,7 +218,7 @@ namespace Capture.Mobile.Views
                             _messageStore.Dispatch(new Capture.Mobile.State.Messages.Events.MessageRead(Message.Id));
                         });
                         
-                        if (Message.MessageType == MessageType.Checklist)
+                        if (Message.MessageType == MessageType.Question)
                         {
                             // The questions are built from the message itself, using its author
                             // id. Other message types keep the empty list created in the

@@ -34,6 +34,8 @@ namespace Capture.Mobile.Views
         {
             _messageId = messageId;
             _messageType = messageType;
+            // The page shows the subject as it appears, before Init has run.
+            Message = App.State?.Messages.GetItem(messageId);
             MessageIcon = ResourceImage.Message;
         }
 

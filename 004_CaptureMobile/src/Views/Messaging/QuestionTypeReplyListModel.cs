@@ -162,13 +162,16 @@ namespace Capture.Mobile.Views.Messaging
                     // collection created in the constructor.
                     if(_message?.Questionset != null)
                     {
-                        // Assigning a new collection, rather than filling the old one, raises
-                        // QuestionsList change notification once.
-                        QuestionsList = new ObservableCollection<ObservableQuestion>(_message.GetObservableQuestions());
-                        foreach(var question in QuestionsList)
+                        // The responses are summed up before the list is shown, as the summaries
+                        // are read once when their views are bound. Assigning a new collection,
+                        // rather than filling the old one, raises QuestionsList change notification
+                        // once.
+                        var questions = _message.GetObservableQuestions();
+                        foreach(var question in questions)
                         {
                             GetResponsesList(question);
                         }
+                        QuestionsList = new ObservableCollection<ObservableQuestion>(questions);
                     }
                     Loading = false;
                     // The commands are only assigned once loading completes, so bindings see null

@@ -130,6 +130,8 @@ namespace CaptureApi
             On("GET", "organisation/roles/{role:int}/employees", c => c.O.Employees.Where(e => e.Roles.Contains((OrganisationRole)int.Parse(c.R("role")))));
             On("GET", "user/{id}", c =>
             {
+                var p = c.O.Parents.FirstOrDefault(x => x.UserId == c.G("id"));
+                if (p != null) return new UserSummary { Id = p.UserId, OrganisationId = c.O.Id, ProxyId = p.Id, Forename = p.Forename, Surname = p.Surname, Email = p.Email, IsEnabled = true };
                 var e = c.O.Employee(c.G("id")) ?? throw new Fail("User.NotFound", 404);
                 return new UserSummary
                 {
@@ -243,12 +245,11 @@ namespace CaptureApi
                 p.Members.Remove(c.G("mid"));
                 p.Groups = c.O.Groups.Where(g => p.Members.Keys.Any(g.Members.Contains)).ToDictionary(g => g.Id, g => g.GroupName);
             });
+            // The app names the post's own author (PostDetailModel.ConvertToEmployeePost) and shares the post with all staff.
             Post("PUT", "employeeUserId/{uid}/ConvertToEmployeePost", (c, p) =>
             {
-                var e = c.O.Employee(c.G("uid")) ?? throw new Fail("Post.EmployeeNotFound");
                 if (p.ConvertedToTeacher) throw new Fail("Post.PostAlreadyConverted");
-                (p.CreatedByUserId, p.CreatedByUserDisplayName, p.CreatedByUserAvatar, p.CreatedByProxy) = (e.UserId, e.DisplayName, e.Avatar, false);
-                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher) = (c.U.UserId, true);
+                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher, p.EmployeePublishOption) = (c.G("uid"), true, EmployeePublishOption.AllEmployees);
             });
             Post("POST", "LinkPost/{other}", (c, p) => { if (!p.LinkedObservations.Contains(c.G("other"))) p.LinkedObservations.Add(c.G("other")); });
             Post("DELETE", "LinkPost/{other}", (c, p) => p.LinkedObservations.Remove(c.G("other")));
@@ -388,7 +389,7 @@ namespace CaptureApi
             On("POST", "message/{id}/reply/{rid}", c =>
             {
                 var original = c.O.Messages.FirstOrDefault(m => m.Id == c.G("id")) ?? throw new Fail("Message.NotCreated");
-                var reply = NewMessage(c, c.G("rid"), original.MessageType);
+                var reply = NewMessage(c, c.G("rid"), MessageType.Message);
                 reply.OriginalMessageId = original.Id;
                 reply.SubjectText = original.SubjectText;
                 reply.Recipients.Add(new MessageRecipient { UserId = original.AuthorUserId, IsEmployee = original.AuthorUserType != MessageUserType.Proxy });

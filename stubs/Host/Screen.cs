@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and touch: it shows the app's pages through TextRenderer,
 // sends the pages' appearing and disappearing as a platform does when the page in front
 // changes, shows the app's alerts and action sheets until they are answered, and carries out
-// touches (tap, type, toggle, pick, row, back, menu, answer). The console and the tests make the
+// touches (tap, type, toggle, pick, row, pull, scroll, back, menu, answer). The console and the tests make the
 // same calls.
 using System;
 using System.Collections.Generic;
@@ -67,22 +67,36 @@ namespace Capture.Host
             return true;
         }
 
-        /// <summary>Taps the button, toolbar item, tappable label or image, or list row with this text.</summary>
-        public void Tap(string text) => Do(() => Touch(Find(text, "tap", "button", "toolbar", "image", "label", "row")));
+        /// <summary>Taps the button, toolbar item, tappable label or image, list row or entry with this text.</summary>
+        public void Tap(string text) => Do(() => Touch(Find(text, "tap", "button", "toolbar", "image", "label", "row", "entry")));
 
-        /// <summary>Types into the entry whose placeholder or name (x:Name, automation id) is field.</summary>
-        public void Type(string field, string value) => Do(() =>
+        /// <summary>Types into the entry (or date picker) whose placeholder or name (x:Name, automation id) is field: the entry
+        /// takes the focus (and the app settles), gets the text, then loses the focus, as a finger leaves it.</summary>
+        public void Type(string field, string value)
         {
-            var item = Find(field, "type into", "entry");
-            if (item.Target is InputView input)
+            Item item = null;
+            Do(() => Focus(item = Find(field, "type into", "entry", "date"), true));
+            Do(() =>
             {
-                input.Text = value;
-            }
-            else if (item.Target is EntryCell cell)
-            {
-                cell.Text = value;
-            }
-        });
+                if (item.Target is InputView input)
+                {
+                    input.Text = value;
+                }
+                else if (item.Target is EntryCell cell)
+                {
+                    cell.Text = value;
+                }
+                else if (item.Target is DatePicker date)
+                {
+                    // A date picker takes the date as it shows it (its format).
+                    date.Date = DateTime.ParseExact(value, date.Format ?? "d", System.Globalization.CultureInfo.InvariantCulture);
+                }
+                Focus(item, false);
+            });
+        }
+
+        // The platform sets an element's focus; Focused and Unfocused follow from it.
+        static void Focus(Item item, bool focused) => (item.Target as VisualElement)?.SetValue(VisualElement.IsFocusedPropertyKey, focused);
 
         public void Toggle(string text) => Do(() =>
         {
@@ -104,6 +118,8 @@ namespace Capture.Host
                 if (index >= 0)
                 {
                     picker.SelectedIndex = index;
+                    // A picker that the app opened closes with the choice.
+                    picker.SetValue(VisualElement.IsFocusedPropertyKey, false);
                     return;
                 }
             }
@@ -115,6 +131,24 @@ namespace Capture.Host
         {
             var row = _items.FirstOrDefault(i => i.Kind == "row" && i.Row == number);
             TapRow(row ?? throw new TouchException("no row " + number));
+        });
+
+        /// <summary>Pulls the list in front down, as a finger does to refresh it.</summary>
+        public void Pull() => Do(() =>
+        {
+            var list = _items.Select(i => ListOf(i.Target as Element)).FirstOrDefault(l => l?.IsPullToRefreshEnabled == true)
+                ?? throw new TouchException("no list to pull on this screen");
+            ((IListViewController)list).SendRefreshing();
+        });
+
+        static ListView ListOf(Element element) => element == null || element is ListView ? element as ListView : ListOf(element.Parent);
+
+        /// <summary>Scrolls the list in front to its end: its last row comes into view.</summary>
+        public void Scroll() => Do(() =>
+        {
+            var cell = _items.LastOrDefault(i => i.Kind == "row" && (i.Target as Cell)?.Parent is ListView)?.Target as Cell
+                ?? throw new TouchException("no list to scroll on this screen");
+            ((IListViewController)cell.Parent).SendCellAppearing(cell);
         });
 
         /// <summary>The phone's back button.</summary>
@@ -183,16 +217,20 @@ namespace Capture.Host
             {
                 case "tap": Tap(rest); break;
                 case "type":
-                    var split = rest.IndexOf(" = ", StringComparison.Ordinal);
+                    // The value keeps its spaces, as a keyboard types them.
+                    var typed = line.TrimStart().Substring(parts[0].Length);
+                    var split = typed.IndexOf(" = ", StringComparison.Ordinal);
                     if (split < 0)
                     {
                         throw new TouchException("type FIELD = VALUE");
                     }
-                    Type(rest.Substring(0, split).Trim(), rest.Substring(split + 3));
+                    Type(typed.Substring(0, split).Trim(), typed.Substring(split + 3));
                     break;
                 case "toggle": Toggle(rest); break;
                 case "pick": Pick(rest); break;
                 case "row": Row(int.Parse(rest)); break;
+                case "pull": Pull(); break;
+                case "scroll": Scroll(); break;
                 case "back": Back(); break;
                 case "menu": Menu(); break;
                 case "answer": Answer(rest); break;
@@ -201,7 +239,7 @@ namespace Capture.Host
                 case "show": Console.WriteLine(Text()); break;
                 case "quit": return false;
                 case "": break;
-                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, row N, back, menu, answer BUTTON, sleep, resume, show, quit");
+                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, row N, pull, scroll, back, menu, answer BUTTON, sleep, resume, show, quit");
             }
             return true;
         }
@@ -253,8 +291,15 @@ namespace Capture.Host
             Loop.WaitIdle(Settle);
         }
 
+        // "NAME #N" is the N-th of several things with the same name (from 1, in screen order).
         Item Find(string text, string verb, params string[] kinds)
         {
+            var nth = System.Text.RegularExpressions.Regex.Match(text, @"^(.+) #(\d+)$");
+            if (nth.Success)
+            {
+                return _items.Where(i => kinds.Contains(i.Kind) && Same(i.Text, nth.Groups[1].Value)).Skip(int.Parse(nth.Groups[2].Value) - 1).FirstOrDefault()
+                    ?? throw new TouchException("nothing to " + verb + " named '" + text + "' on this screen");
+            }
             bool Names(Item i) => Same(i.Text, text) || (i.Target is Element e && (Same(e.StyleId, text) || Same(e.AutomationId, text)));
             var candidates = _items.Where(i => kinds.Contains(i.Kind)).OrderBy(i => Array.IndexOf(kinds, i.Kind)).ToList();
             return candidates.FirstOrDefault(Names)
@@ -273,6 +318,11 @@ namespace Capture.Host
                 case ToolbarItem tool:
                     Enabled(tool.IsEnabled, item.Text);
                     ((IMenuItemController)tool).Activate();
+                    return;
+                case InputView input:
+                    // A tap on an entry gives it the focus; it is left again at once.
+                    Focus(item, true);
+                    Focus(item, false);
                     return;
             }
             if (item.Kind == "row")

@@ -86,7 +86,9 @@ namespace Capture.Tests
             using (var app = new AppSession())
             {
                 app.SignIn().WaitFor(Tower);
-                app.Do("row 3", "Tower of blocks", "Count the blocks together", "Uses tools such as scissors and pencils", "Expected", "Lovely concentration!");
+                var screen = app.Do("row 3", "Tower of blocks", "Count the blocks together", "Uses tools such as scissors and pencils", "Expected", "Lovely concentration!", "after lunch");
+                // Sarah may edit her own comment, not Priya's on Tom's post
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "^Edit$", System.Text.RegularExpressions.RegexOptions.Multiline));
                 app.Do("row 1", "[CachedImage]");
                 app.Do("back", "Tower of blocks");
                 app.Do("back", Painting);

@@ -172,8 +172,9 @@ namespace Capture.Tests
                 }
 
                 app.Do("pull", "1. PS | Priya Shah", "Olivia sorted the shells");
-                lock (app.Store)
-                    Assert.Contains("POST sync/GetChanges", app.Store.Served);
+                Assert.Contains("Searching for changes, please wait ...", app.Output);
+                // the changes, then the top posts again
+                Until(app, () => app.Store.Served.SkipWhile(r => r != "POST sync/GetChanges").Contains("GET post/{id}"));
                 app.Do("row 4", "Tallest tower yet");
             }
         }

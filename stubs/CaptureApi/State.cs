@@ -127,11 +127,11 @@ namespace CaptureApi
             }
             foreach (var o in s.Organisations)
             {
-                foreach (var d in o.Documents.Where(d => d.Artifact != null))
+                foreach (var a in o.Documents.Select(d => d.Artifact).Concat(o.Messages.SelectMany(m => m.Attachments)).Where(a => a != null))
                 {
-                    d.Artifact.FileSize = new FileInfo(Path.Combine(s.FilesDir, d.Artifact.Url)).Length;
-                    d.Artifact.Url = s.FileUrl(d.Artifact.Url);
-                    s.Artifacts[d.Artifact.Id] = d.Artifact;
+                    a.FileSize = new FileInfo(Path.Combine(s.FilesDir, a.Url)).Length;
+                    a.Url = s.FileUrl(a.Url);
+                    s.Artifacts[a.Id] = a;
                 }
                 foreach (var a in o.Posts.SelectMany(p => p.Artifacts))
                 {
@@ -140,7 +140,7 @@ namespace CaptureApi
                     foreach (var r in a.ReducedImages) (r.Url, r.FileSize) = (s.FileUrl(r.Url), new FileInfo(Path.Combine(s.FilesDir, r.Url)).Length);
                     s.Artifacts[a.Id] = a;
                 }
-                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups).Concat(o.Posts)) o.Changed(x);
+                foreach (var x in o.Employees.Cast<object>().Concat(o.Members).Concat(o.Groups).Concat(o.Posts).Concat(o.Messages)) o.Changed(x);
             }
             return s;
         }

@@ -179,6 +179,10 @@ namespace Capture.Mobile
 			{
 				await FullNavigate<MyKeyChildren, MyKeyChildrenModel>(new MyKeyChildrenModel());
 			}));
+			menuItems.Add(newMenuItem("Attendance", ResourceImage.AttendanceIcon, async () =>
+			{
+				await FullNavigate<Views.Attendance.SelectRoom, Views.Attendance.SelectRoomModel>(new Views.Attendance.SelectRoomModel());
+			}));
 
 			if (config != null && config.Features.Contains(Feature.Messaging) && CaptureSettings.Instance.Roles.Contains(OrganisationRole.Admin))
 			{

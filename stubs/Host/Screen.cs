@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and touch: it shows the app's pages through TextRenderer,
 // sends the pages' appearing and disappearing as a platform does when the page in front
 // changes, shows the app's alerts and action sheets until they are answered, and carries out
-// touches (tap, type, toggle, pick, row, back, menu, answer). The console and the tests make the
+// touches (tap, type, toggle, pick, swipe, row, back, menu, answer). The console and the tests make the
 // same calls.
 using System;
 using System.Collections.Generic;
@@ -110,6 +110,21 @@ namespace Capture.Host
             throw new TouchException("no picker offers '" + text + "'");
         });
 
+        /// <summary>Swipes along the nearest view under this text that takes swipes, in its direction.</summary>
+        public void Swipe(string text) => Do(() =>
+        {
+            for (var element = Find(text, "swipe", "label", "image", "button", "row").Target as Element; element != null; element = element.Parent)
+            {
+                var swipe = (element as View)?.GestureRecognizers.OfType<SwipeGestureRecognizer>().FirstOrDefault();
+                if (swipe != null)
+                {
+                    swipe.SendSwiped((View)element, swipe.Direction);
+                    return;
+                }
+            }
+            throw new TouchException("'" + text + "' does nothing when swiped");
+        });
+
         /// <summary>Taps the list row with this number (from 1, as printed).</summary>
         public void Row(int number) => Do(() =>
         {
@@ -192,6 +207,7 @@ namespace Capture.Host
                     break;
                 case "toggle": Toggle(rest); break;
                 case "pick": Pick(rest); break;
+                case "swipe": Swipe(rest); break;
                 case "row": Row(int.Parse(rest)); break;
                 case "back": Back(); break;
                 case "menu": Menu(); break;
@@ -201,7 +217,7 @@ namespace Capture.Host
                 case "show": Console.WriteLine(Text()); break;
                 case "quit": return false;
                 case "": break;
-                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, row N, back, menu, answer BUTTON, sleep, resume, show, quit");
+                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, swipe TEXT, row N, back, menu, answer BUTTON, sleep, resume, show, quit");
             }
             return true;
         }
@@ -255,8 +271,11 @@ namespace Capture.Host
 
         Item Find(string text, string verb, params string[] kinds)
         {
+            // "N. TEXT" looks in list row N only.
+            var numbered = System.Text.RegularExpressions.Regex.Match(text, @"^(\d+)\. (.+)$");
+            text = numbered.Success ? numbered.Groups[2].Value : text;
             bool Names(Item i) => Same(i.Text, text) || (i.Target is Element e && (Same(e.StyleId, text) || Same(e.AutomationId, text)));
-            var candidates = _items.Where(i => kinds.Contains(i.Kind)).OrderBy(i => Array.IndexOf(kinds, i.Kind)).ToList();
+            var candidates = _items.Where(i => kinds.Contains(i.Kind) && (!numbered.Success || i.Row == int.Parse(numbered.Groups[1].Value))).OrderBy(i => Array.IndexOf(kinds, i.Kind)).ToList();
             return candidates.FirstOrDefault(Names)
                 ?? candidates.FirstOrDefault(i => i.Text != null && i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                 ?? throw new TouchException("nothing to " + verb + " named '" + text + "' on this screen");
@@ -264,6 +283,14 @@ namespace Capture.Host
 
         void Touch(Item item)
         {
+            // A disabled view takes the touches meant for the views inside it, as the platforms' renderers do.
+            for (var element = (item.Target as Element)?.Parent; element != null; element = element.Parent)
+            {
+                if (element is VisualElement visual)
+                {
+                    Enabled(visual, item.Text);
+                }
+            }
             switch (item.Target)
             {
                 case Button button:

@@ -119,8 +119,14 @@ namespace Capture.Tests
             using (var app = Messaging())
             {
                 Compose(app, "lunch menu");
+                app.Do("tap To", "Member proxy");
+                app.Do("answer Employee", "Tom Baker");
+                app.Do("toggle Tom Baker", "(on) Tom Baker");
+                app.Do("tap Done", "Tom; Olivia; ");
                 app.Do("back", "Staff meeting on Friday");
-                Until(app, () => Message(app, "Lunch Menu")?.BodyText == "Please bring wellies.");
+                Until(app, () => Message(app, "Lunch Menu")?.BodyText == "Please bring wellies." && Message(app, "Lunch Menu").Employees.Count == 1);
+                lock (app.Store)
+                    Assert.Equal(app.Store.Organisations[0].Employees[1].Id, Message(app, "Lunch Menu").Employees[0]);
                 List(app, "Drafts", "Lunch Menu");
                 app.Do("row 1", "toolbar [Delete]", "Lunch Menu");
                 app.Do("tap Delete", "Yes");

@@ -156,9 +156,9 @@ namespace Capture.Mobile.Views
             // Focus is dropped first so the entry never takes typed text; the recipient is only
             // set through the action sheet.
             To.Unfocus();
-            var answer = await DisplayActionSheet(AppResources.SelectUserType, AppResources.CancelButton, null, AppResources.MemberProxy);
+            var answer = await DisplayActionSheet(AppResources.SelectUserType, AppResources.CancelButton, null, AppResources.MemberProxy, AppResources.Employee);
             // Cancel or dismissing the sheet leaves the recipient unchanged.
-            if (answer == AppResources.MemberProxy)
+            if (answer == AppResources.MemberProxy || answer == AppResources.Employee)
             {
                 var model = this.GetPageModel<CreateNewQuestionPageModel>();
                 model.RecipientSelection(answer);

@@ -113,7 +113,10 @@ namespace CaptureApi
             On("POST", "organisation/employees/request", c =>
             {
                 var r = c.J;
+                if (string.IsNullOrWhiteSpace((string)r["Email"])) throw new Fail("User.EmailIsBlank");
+                if (!((string)r["Email"]).Contains('@')) throw new Fail("User.EmailIsInvalid");
                 if (string.IsNullOrWhiteSpace((string)r["Forename"])) throw new Fail("User.ForenameIsBlank");
+                if (string.IsNullOrWhiteSpace((string)r["Surname"])) throw new Fail("User.SurnameIsBlank");
                 var e = new EmployeeSummary
                 {
                     Id = Guid.NewGuid(), UserId = Guid.NewGuid(), FirstName = (string)r["Forename"], LastName = (string)r["Surname"], Email = (string)r["Email"],
@@ -242,12 +245,11 @@ namespace CaptureApi
                 p.Members.Remove(c.G("mid"));
                 p.Groups = c.O.Groups.Where(g => p.Members.Keys.Any(g.Members.Contains)).ToDictionary(g => g.Id, g => g.GroupName);
             });
+            // The app names the post's own author (PostDetailModel.ConvertToEmployeePost) and shares the post with all staff.
             Post("PUT", "employeeUserId/{uid}/ConvertToEmployeePost", (c, p) =>
             {
-                var e = c.O.Employee(c.G("uid")) ?? throw new Fail("Post.EmployeeNotFound");
                 if (p.ConvertedToTeacher) throw new Fail("Post.PostAlreadyConverted");
-                (p.CreatedByUserId, p.CreatedByUserDisplayName, p.CreatedByUserAvatar, p.CreatedByProxy) = (e.UserId, e.DisplayName, e.Avatar, false);
-                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher) = (c.U.UserId, true);
+                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher, p.EmployeePublishOption) = (c.G("uid"), true, EmployeePublishOption.AllEmployees);
             });
             Post("POST", "LinkPost/{other}", (c, p) => { if (!p.LinkedObservations.Contains(c.G("other"))) p.LinkedObservations.Add(c.G("other")); });
             Post("DELETE", "LinkPost/{other}", (c, p) => p.LinkedObservations.Remove(c.G("other")));

@@ -61,7 +61,7 @@ namespace Capture.Tests
 
                 app.Send("tap 1 pending posts");
                 Until(app, () => !app.Screen.Contains("2. "));
-                Assert.Contains("1. Emma Smith", app.Screen);
+                Assert.Contains("1. ES | Emma Smith", app.Screen);
             }
         }
 

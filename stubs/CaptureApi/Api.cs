@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Capture.Common.Models;
 using Capture.Mobile.Services.LocalModels;
 using Capture.Mobile.Services.LocalModels.Payments;
@@ -112,7 +113,10 @@ namespace CaptureApi
             On("POST", "organisation/employees/request", c =>
             {
                 var r = c.J;
+                if (string.IsNullOrWhiteSpace((string)r["Email"])) throw new Fail("User.EmailIsBlank");
+                if (!((string)r["Email"]).Contains('@')) throw new Fail("User.EmailIsInvalid");
                 if (string.IsNullOrWhiteSpace((string)r["Forename"])) throw new Fail("User.ForenameIsBlank");
+                if (string.IsNullOrWhiteSpace((string)r["Surname"])) throw new Fail("User.SurnameIsBlank");
                 var e = new EmployeeSummary
                 {
                     Id = Guid.NewGuid(), UserId = Guid.NewGuid(), FirstName = (string)r["Forename"], LastName = (string)r["Surname"], Email = (string)r["Email"],
@@ -239,12 +243,11 @@ namespace CaptureApi
                 p.Members.Remove(c.G("mid"));
                 p.Groups = c.O.Groups.Where(g => p.Members.Keys.Any(g.Members.Contains)).ToDictionary(g => g.Id, g => g.GroupName);
             });
+            // The app names the post's own author (PostDetailModel.ConvertToEmployeePost) and shares the post with all staff.
             Post("PUT", "employeeUserId/{uid}/ConvertToEmployeePost", (c, p) =>
             {
-                var e = c.O.Employee(c.G("uid")) ?? throw new Fail("Post.EmployeeNotFound");
                 if (p.ConvertedToTeacher) throw new Fail("Post.PostAlreadyConverted");
-                (p.CreatedByUserId, p.CreatedByUserDisplayName, p.CreatedByUserAvatar, p.CreatedByProxy) = (e.UserId, e.DisplayName, e.Avatar, false);
-                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher) = (c.U.UserId, true);
+                (p.ConvertedToEmployeePostByUserId, p.ConvertedToTeacher, p.EmployeePublishOption) = (c.G("uid"), true, EmployeePublishOption.AllEmployees);
             });
             Post("POST", "LinkPost/{other}", (c, p) => { if (!p.LinkedObservations.Contains(c.G("other"))) p.LinkedObservations.Add(c.G("other")); });
             Post("DELETE", "LinkPost/{other}", (c, p) => p.LinkedObservations.Remove(c.G("other")));
@@ -470,13 +473,14 @@ namespace CaptureApi
             On("POST", "smsemail/SendSms", c =>
             {
                 var r = c.B<SmsMessage>();
-                var members = c.O.Members.Where(m => r.AllStudents || (r.Members ?? new List<Guid>()).Contains(m.Id) || m.GroupIds.Any((r.Groups ?? new List<Guid>()).Contains)).ToList();
-                var to = members.SelectMany(m => c.O.Parents.Where(p => p.ProxyMembers.Contains(m.Id) && !string.IsNullOrEmpty(p.MobileNumber)).Select(p => p.MobileNumber)).Distinct().ToList();
-                var noNumber = members.Where(m => !c.O.Parents.Any(p => p.ProxyMembers.Contains(m.Id) && !string.IsNullOrEmpty(p.MobileNumber))).Select(m => m.Id).ToList();
-                var response = new SmsResponse { Success = to.Count > 0, Message = to.Count > 0 ? $"SMS sent to {to.Count} numbers." : "No recipients with a mobile number.", Errors = new Dictionary<SmsError, List<Guid>>() };
-                if (noNumber.Count > 0) response.Errors[SmsError.InvalidNumber] = noNumber;
+                var members = c.O.Members.Where(m => r.AllStudents || (r.Members ?? new List<Guid>()).Contains(m.Id) || m.GroupIds.Any((r.Groups ?? new List<Guid>()).Contains));
+                var numbers = members.Select(m => (id: m.Id, number: c.O.Parents.FirstOrDefault(p => p.ProxyMembers.Contains(m.Id))?.MobileNumber))
+                    .Concat(c.O.Employees.Where(e => r.AllTeachers || (r.Teachers ?? new List<Guid>()).Contains(e.Id)).Select(e => (id: e.Id, number: s.StaffMobileNumbers.GetValueOrDefault(e.Id)))).ToList();
+                var errors = numbers.Where(n => !Regex.IsMatch(n.number ?? "", @"^\+?\d{10,15}$") || s.DoNotDisturb.Contains(n.number))
+                    .GroupBy(n => s.DoNotDisturb.Contains(n.number) ? SmsError.DoNotDisturb : SmsError.InvalidNumber).ToDictionary(g => g.Key, g => g.Select(n => n.id).ToList());
+                var to = numbers.Where(n => !errors.Values.Any(ids => ids.Contains(n.id))).Select(n => n.number).Distinct().ToList();
                 if (to.Count > 0) c.O.SentSms.Add(new JObject { ["Request"] = c.J, ["To"] = JArray.FromObject(to), ["Date"] = DateTime.UtcNow, ["UserId"] = c.U.UserId });
-                return response;
+                return new SmsResponse { Success = to.Count > 0, Message = to.Count > 0 ? $"SMS sent to {to.Count} numbers." : "No recipients with a mobile number.", Errors = errors };
             });
 
             // Payments

@@ -229,6 +229,8 @@ namespace Capture.Mobile
 					else
 						await new Page().DisplayAlert(AppResources.Oops, AppResources.FeatureNotSupportedError, AppResources.OkButton);
 				}));
+
+				menuItems.Add(newMenuItem("Admin", ResourceImage.ManageIcon, async () => await FullNavigate<Admin, AdminPageModel>(new AdminPageModel())));
 			}
 
 			menuItems.Add(newMenuItem(AppResources.About, ResourceImage.InfoIcon, async () =>

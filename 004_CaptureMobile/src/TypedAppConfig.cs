@@ -8,6 +8,7 @@ namespace Capture.Mobile
 
         public string BaseApiUrl => System.Environment.GetEnvironmentVariable("CAPTURE_BASE_API_URL") ?? @"https://api.nursery-service.example/api/";
         public string SyncUrl => System.Environment.GetEnvironmentVariable("CAPTURE_SYNC_URL") ?? @"https://api.nursery-service.example/";
+        public string SpeedTestUrl => System.Environment.GetEnvironmentVariable("CAPTURE_SPEED_TEST_URL") ?? @"https://static.downloads.example/1024kb.jpg";
 
         public string AppId => @"CaptureForNurseries";
 

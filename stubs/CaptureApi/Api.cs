@@ -13,6 +13,7 @@ using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.Shared.Transport;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WELVOTO.Mobile.Models.Transport;
@@ -598,6 +599,22 @@ namespace CaptureApi
                 (order.PaymentRequestId, order.OrderStatus) = (request.Id, OrderStatus.Unpaid);
                 return new PaymentIntent("pi_" + request.Id.ToString("N"), "pi_" + request.Id.ToString("N") + "_secret", request.DateCreated, s.Currency, amount, s.BaseUrl + "/");
             });
+
+            // Diagnostics, and the web portal's single sign-on (the portal's pages themselves are outside the app)
+            On("GET", "diagnostics/sayhello", c => null, Access.None);
+            On("GET", "diagnostics/test", c => s.Organisations.Select(o => new OrganisationSummary { Id = o.Id, Name = o.Details.OrganisationName, Url = o.Details.Url, Market = o.Market, IsActive = true }).First(), Access.None);
+            app.MapPost("/portal/{org}/webapi/api/Account/LoginFromTokenGuid", async (HttpContext h) =>
+            {
+                var login = JObject.Parse(await new StreamReader(h.Request.Body).ReadToEndAsync());
+                lock (s)
+                {
+                    s.Served.Add("POST portal/webapi/api/Account/LoginFromTokenGuid " + login["Role"]);
+                    if (!s.Tokens.TryGetValue((string)login["Token"] ?? "", out var userId)) return Program.Error("Authorization has been denied for this request.", 401);
+                    h.Response.Cookies.Append("PortalSession", s.NewToken(userId));
+                    return Program.Json(new { Username = s.Organisations.Select(o => o.Employee(userId)).First(e => e != null).Username });
+                }
+            });
+            app.MapGet("/files/speedtest.jpg", () => Results.Bytes(new byte[1048576], "image/jpeg"));
 
             // Sync
             On("POST", "sync/GetLastChangeId", c => Guid.Parse(c.O.Changes.Last().ChangeId));

@@ -18,7 +18,7 @@ namespace Capture.Mobile.Services
 
         public async Task StartTest()
         {
-            var url = "https://static.downloads.example/1024kb.jpg";
+            var url = TypedAppConfig.Current.SpeedTestUrl;
             using (var client = new DefaultHttpClient())
             {
                 // 1048576 bytes is 1024 KB, the size of the file downloaded below.

@@ -1,6 +1,7 @@
 using Capture.Mobile.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamvvm;
 
 namespace Capture.Mobile.Views
 {
@@ -14,5 +15,7 @@ namespace Capture.Mobile.Views
         {
             InitializeComponent();
         }
+
+        async void ResetPins(object sender, ItemTappedEventArgs e) => await this.GetPageModel().ResetPins();
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Capture.Mobile.Common;
+using Capture.Mobile.Services;
 
 namespace Capture.Mobile.Views
 {
@@ -30,6 +31,15 @@ namespace Capture.Mobile.Views
                 AdminItems = new List<string>();
             AdminItems.Add("Reset Pins");
             return base.Init();
+        }
+
+        /// <summary>
+        /// Resets every staff member's PIN: each sets a new one at their next sign-in.
+        /// </summary>
+        internal async Task ResetPins()
+        {
+            foreach (var employee in App.State.Employees.GetState())
+                await new UserService().ResetPIN(employee.UserId);
         }
     }
 }

@@ -324,11 +324,10 @@ namespace Capture.Mobile.Views
             AdvancedTestResults = new ObservableCollection<TestResult>();
 
 
-            // Null entries are dropped before counting and finding the earliest date. If no posts
-            // are left, Min throws on the empty sequence and the constructor fails.
+            // Null entries are dropped before counting and finding the earliest date.
             var posts = App.State.Posts.GetState().Where(p => p != null).ToList();
 
-            var earliest = posts.Min(p => p.DateCreated);
+            var earliest = posts.Select(p => p.DateCreated).DefaultIfEmpty().Min();
             var postsOnDevice = posts.Count;
 
             PostsOnDevice = "Posts on device: " + postsOnDevice;

@@ -39,12 +39,12 @@ namespace Capture.Mobile.Views.SmsEmail
         }
         protected override void OnAppearing()
         {
-            // Runs on the main thread because it touches toolbar items and subscribes to
-            // ModelReady on the page model.
+            // ModelReady is subscribed before the model's Init starts; the rest runs on the main
+            // thread because it touches toolbar items.
+            this.GetPageModel<EmailModel>().ModelReady += Vm_ModelReady;
             Device.BeginInvokeOnMainThread(() =>
             {
                 var model = this.GetPageModel<EmailModel>();
-                model.ModelReady += Vm_ModelReady;
                 var sendButtonToolBarItem = new ToolbarItem(AppResources.Send, null, async () => await SendEmail(), order: ToolbarItemOrder.Primary);
 
                 // The Send item is only added when no item with the same text exists, since this

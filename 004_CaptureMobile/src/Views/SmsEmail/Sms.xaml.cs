@@ -35,11 +35,11 @@ namespace Capture.Mobile.Views.SmsEmail
         protected override void OnAppearing()
         {
             var vm = this.GetPageModel();
+            // The handler is attached on every appearance, before the model's Init starts; each
+            // appearance adds one more subscription.
+            vm.ModelReady += Vm_ModelReady;
             Device.BeginInvokeOnMainThread(() =>
             {
-                // The handler is attached on every appearance; each appearance that runs this adds
-                // one more subscription.
-                vm.ModelReady += Vm_ModelReady;
                 // OnAppearing can run more than once, so the Send button is added only when no
                 // item with the same text exists yet.
                 ToolbarItem sendButtonToolBarItem = new ToolbarItem(AppResources.Send, null, async () => await SendSms(), ToolbarItemOrder.Primary);

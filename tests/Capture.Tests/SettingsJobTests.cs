@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Capture.Mobile.Shared.Enums;
+using Capture.Mobile.Shared.Transport;
+using Xunit;
+
+namespace Capture.Tests
+{
+    public class SettingsJobTests
+    {
+        static int Count(AppSession app, string call)
+        {
+            lock (app.Store)
+                return app.Store.Served.Count(s => s == call);
+        }
+
+        /// <summary>Tom Baker, on another device, comments on each of Sarah Green's posts.</summary>
+        static void CommentOnEachPost(AppSession app)
+        {
+            lock (app.Store)
+            {
+                var org = app.Store.Organisations[0];
+                var (sarah, tom) = (org.Employees.First(e => e.FirstName == "Sarah"), org.Employees.First(e => e.FirstName == "Tom"));
+                foreach (var post in org.Posts)
+                    org.Changed(new Notification
+                    {
+                        Id = Guid.NewGuid(), Origin = tom.DisplayName, OriginId = tom.UserId, UserId = sarah.UserId, NotificationType = NotificationType.Commented,
+                        Timestamp = DateTime.UtcNow.ToString("o"), PostId = post.Id, EntityId = post.Id, Title = "Tom Baker commented #" + org.Posts.IndexOf(post),
+                        NotificationEntityType = PushNotificationEntityType.Post
+                    });
+            }
+        }
+
+        static void ClearCache(AppSession app)
+        {
+            var syncs = Count(app, "POST sync/GetChanges");
+            app.Send("menu").Do("tap Settings", "[Clear cache]");
+            app.Do("tap Clear cache", "Timeline will take a while to load");
+            app.Do("answer OK", "Progress");
+            Assert.True(SpinWait.SpinUntil(() => Count(app, "POST sync/GetChanges") > syncs, 30000));
+            app.Do("tap Back", "Add an observation");
+        }
+
+        [Fact]
+        public void NotificationsOfAnotherDevicesCommentsArriveBySyncAndAreOpenedDeletedAndCleared()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                for (var i = 1; i <= 2; i++)
+                {
+                    app.Send("menu").Do("tap Create observation", "created a draft post");
+                    app.Do("back", i + ". SG | Sarah Green created a draft post");
+                }
+                SpinWait.SpinUntil(() => { lock (app.Store) return app.Store.Organisations[0].Posts.Count == 2; }, 30000);
+                CommentOnEachPost(app);
+                ClearCache(app);
+
+                app.Send("menu").Do("tap Notifications", "Tom Baker commented #0 | [image]", "Tom Baker commented #1 | [image]");
+                app.Do("row 1", "toolbar [Edit]", "created a private draft post");
+                app.Send("back").WaitFor("2. Tom Baker commented #");
+                app.Send("tap image");
+                Assert.True(SpinWait.SpinUntil(() => app.Screen.Contains("1. Tom Baker commented #") && !app.Screen.Contains("2. Tom"), 10000));
+                app.Do("tap Clear all", "New notifications");
+                Assert.DoesNotContain("Tom Baker", app.Screen);
+            }
+        }
+
+        [Fact]
+        public void ReportsAndNurseryManagementSignOnToThePortalAndShowItAtTheirHash()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap Nursery management", "/portal/littleacornsnursery/#home)");
+                app.Send("menu").Do("tap Help", "(web ");
+                app.Send("menu").Do("tap Reports", "/portal/littleacornsnursery/#compilereports)");
+
+                Assert.Equal(1, Count(app, "POST portal/webapi/api/Account/LoginFromTokenGuid AdminSchool"));
+                Assert.Equal(1, Count(app, "POST portal/webapi/api/Account/LoginFromTokenGuid Teacher"));
+            }
+        }
+
+        [Fact]
+        public void SettingsAreKeptAndClearCacheSyncsEverythingAgain()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap Settings", "(on) Enable Experimental Features", "(off) Enable Diagnostic Features");
+                app.Do("toggle Enable Diagnostic Features", "(on) Enable Diagnostic Features");
+                app.Do("tap Back", "Add an observation");
+
+                ClearCache(app);
+                app.Send("menu").Do("tap Settings", "(on) Enable Experimental Features", "(on) Enable Diagnostic Features");
+            }
+        }
+
+        [Fact]
+        public void AvatarColourIsKeptOnTheServer()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap SG", "Select background colour", "[#FFD52F31]");
+                app.Do("tap #FFD52F31", "Add an observation");
+
+                SpinWait.SpinUntil(() => Count(app, "PUT user/avatarBackgroundColor/{color}") == 1, 10000);
+                lock (app.Store)
+                    Assert.Equal("#d52f31", app.Store.Organisations[0].Employees.First(e => e.FirstName == "Sarah").AvatarBackgroundColor);
+            }
+        }
+
+        [Fact]
+        public void HelpShowsTheHelpSite()
+        {
+            using (var app = new AppSession().SignIn())
+                app.Send("menu").Do("tap Help", "(web http://help.learning-portal.example/)");
+        }
+
+        [Fact]
+        public void AboutShowsTheDeviceAndUserAndTheCreditsAndCrashesWhenAskedSevenTimes()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap About", "Little Acorns Nursery", "/portal/littleacornsnursery/", "Username: sarah.green@nursery.test", "App Version: 1.0.0");
+                app.Do("tap image", "** alert: About");
+                app.Send("answer OK");
+                for (var i = 0; i < 6; i++)
+                    app.Send("tap App Version");
+                Assert.DoesNotContain("deliberately crash", app.Screen);
+                app.Do("tap App Version", "Do you want to deliberately crash this app?");
+                app.Send("answer OK");
+
+                SpinWait.SpinUntil(() => app.Output.Contains("DeliberateCrashException"), 10000);
+                Assert.Contains("Deliberate crash invoked via Info screen", app.Output);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticsShowTheAddressesAndChangeIdsAndTheAdvancedTestsPassAgainstTheServer()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap About", "[Diagnostics]");
+                string last;
+                lock (app.Store)
+                    last = app.Store.Organisations[0].Changes.Last().ChangeId;
+                app.Do("tap Diagnostics", "/api/", "Connected!", "Last remote change ID: " + last, "Last local change ID: " + last, "Posts on device: 0", "Tasks in queue: 0");
+
+                var results = app.Do("tap Start Advanced Diagnostic Tests", "Speed Test");
+                Assert.Contains("/ping endpoint |", results);
+                Assert.Matches(@"organisation/my endpoint \| [\d.]+ \| ms \| Pass", results);
+                Assert.Matches(@"sync/changes/\{0\}/100 endpoint \| [\d.]+ \| ms \| Pass", results);
+            }
+        }
+
+        [Fact]
+        public void AdminResetsThePinsSoTheNextSignInSetsANewOne()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap Admin", "Reset Pins");
+                app.Send("tap Reset Pins");
+
+                SpinWait.SpinUntil(() => Count(app, "POST account/ResetPin/{id}") == 4, 20000);
+                lock (app.Store)
+                {
+                    Assert.Empty(app.Store.Pins);
+                    Assert.DoesNotContain(app.Store.Organisations[0].Employees, e => e.PINSet);
+                }
+                app.Send("menu").Do("tap Logout", "SG");
+                app.Do("tap SG", "PIN number");
+                app.Send("type UserPin = 5678").Do("tap Confirm PIN", "(menu)");
+                lock (app.Store)
+                    Assert.Equal(new[] { "5678" }, app.Store.Pins.Values);
+            }
+        }
+    }
+}

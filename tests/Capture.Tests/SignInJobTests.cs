@@ -1,6 +1,12 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CaptureApi;
 using Capture.Mobile.Shared;
 using Capture.Mobile.Shared.Enums;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Capture.Tests
@@ -47,6 +53,38 @@ namespace Capture.Tests
                 app.Do("tap Register", "SG");
                 lock (app.Store)
                     Assert.Single(app.Store.Devices);
+            }
+        }
+
+        [Fact]
+        public void AfterAnAnswerLostOnTheWayTheRetrySaysTheDeviceIsRegisteredAndGoesOnToSignIn()
+        {
+            using (var app = new AppSession())
+            {
+                app.WaitFor("[Register device]");
+                app.Do("tap Register device", "[Ready]");
+                app.Do("tap Ready", "Registration code");
+                app.Send("type Registration code = ACRN");
+                Task stopped;
+                lock (app.Store)
+                {
+                    // The request waits for the server's state while the server goes down: it registers the device,
+                    // but the answer is lost.
+                    app.Send("tap Register");
+                    Thread.Sleep(1000);
+                    stopped = app.Server.StopAsync(new CancellationTokenSource(500).Token);
+                    app.WaitFor("Device registration failed.");
+                }
+                stopped.Wait();
+                using (var again = Program.Start(app.Store.BaseUrl, Path.Combine(AppContext.BaseDirectory, "seed.json")))
+                {
+                    var store = again.Services.GetRequiredService<Store>();
+                    lock (store)
+                        store.Devices = app.Store.Devices;
+                    app.Send("answer OK");
+                    app.Do("tap Register", "This device is already registered.");
+                    app.Do("answer OK", "SG", "TB");
+                }
             }
         }
 

@@ -57,8 +57,9 @@ namespace Capture.Mobile.Views.LoggedOutViews
                             {
                                 case "DeviceRegistration.DeviceAlreadyRegistered":                                    
                                     await DisplayDeviceRegistrationAlert(AppResources.DeviceAlreadyRegisteredMsg);
-                                    // An already registered device keeps its stored id and goes
-                                    // straight to login instead of staying here.
+                                    // The server holds this page's id (an earlier answer was lost),
+                                    // so it is kept, as Register keeps its own, and login opens.
+                                    DeviceSettings.Instance.DeviceId = deviceId;
                                     await SafeNavigate<LoginPageModel>();                                    
                                     break;
                                 case "DeviceRegistration.UnknownRegistrationCode":

@@ -43,13 +43,13 @@ namespace Capture.Tests
                 app.WaitFor("[Register device]");
                 app.Do("tap Register device", "[Ready]");
                 app.Do("tap Ready", "Registration code");
-                app.Do("type Registration code = zzzzz", "{Registration code} ZZZZ\n");
+                app.Do("type Registration code = acr", "{Registration code} ACR\n");
                 app.Do("tap Register", "The registration code is not valid");
                 lock (app.Store)
                     Assert.Empty(app.Store.Devices);
 
-                app.Do("answer OK", "[Register]");
-                app.Send("type Registration code = acrn");
+                app.Send("answer OK");
+                app.Do("type Registration code = acrnx", "{Registration code} ACRN\n");
                 app.Do("tap Register", "SG");
                 lock (app.Store)
                     Assert.Single(app.Store.Devices);

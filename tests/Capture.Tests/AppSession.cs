@@ -37,6 +37,7 @@ namespace Capture.Tests
         {
             while (true)
             {
+                // Test runs side by side each take a free loopback address.
                 address = "127.0.0." + (2 + Interlocked.Increment(ref _lastAddress) % 250);
                 try
                 {

@@ -86,7 +86,9 @@ namespace Capture.Tests
             using (var app = new AppSession())
             {
                 app.SignIn().WaitFor(Tower);
-                app.Do("row 3", "Tower of blocks", "Count the blocks together", "Uses tools such as scissors and pencils", "Expected", "Lovely concentration!");
+                var screen = app.Do("row 3", "Tower of blocks", "Count the blocks together", "Uses tools such as scissors and pencils", "Expected", "Lovely concentration!", "after lunch");
+                // Sarah may edit her own comment, not Priya's on Tom's post
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "^Edit$", System.Text.RegularExpressions.RegexOptions.Multiline));
                 app.Do("row 1", "[CachedImage]");
                 app.Do("back", "Tower of blocks");
                 app.Do("back", Painting);
@@ -170,8 +172,9 @@ namespace Capture.Tests
                 }
 
                 app.Do("pull", "1. PS | Priya Shah", "Olivia sorted the shells");
-                lock (app.Store)
-                    Assert.Contains("POST sync/GetChanges", app.Store.Served);
+                Assert.Contains("Searching for changes, please wait ...", app.Output);
+                // the changes, then the top posts again
+                Until(app, () => app.Store.Served.SkipWhile(r => r != "POST sync/GetChanges").Contains("GET post/{id}"));
                 app.Do("row 4", "Tallest tower yet");
             }
         }

@@ -70,6 +70,16 @@ namespace Capture.Tests
             {
                 var inbox = app.WaitFor("Tom Baker", "Farm trip", "2 out of 2 recipients has replied");
                 Assert.DoesNotContain("Deleted", inbox);
+                lock (app.Store)
+                {
+                    var rota = Message(app, "Staff meeting on Friday");
+                    app.Store.Organisations[0].Messages.Add(new MessageDetail
+                    {
+                        Id = Guid.NewGuid(), AuthorUserId = app.Store.Organisations[0].Employees[2].UserId, AuthorUserDisplayName = "Priya Shah", AuthorUserType = MessageUserType.Employee,
+                        MessageType = MessageType.Message, SubjectText = "New rota", BodyText = "See the board.", DateSent = DateTime.UtcNow, ReadOnly = true, Recipients = rota.Recipients
+                    });
+                }
+                app.Do("pull", "Priya Shah | New rota");
                 List(app, "Sent", "Sarah Green | Farm trip");
                 Assert.DoesNotContain("Staff meeting", app.Screen);
                 List(app, "Drafts", "Drafts");

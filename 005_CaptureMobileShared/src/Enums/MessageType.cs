@@ -11,10 +11,6 @@ namespace Capture.Mobile.Shared.Enums
         PaymentRequest = 3,
         Event = 4,
         Question = 5,
-        QuestionResponse = 6,
-        SENT = 7,
-        Comment = 8,
-        Checklist = 9,
-        QuestionOpenEnded = 10
+        QuestionResponse = 6
 	}
 }

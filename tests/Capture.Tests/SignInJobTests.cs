@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reactive;
 using System.Threading;
 using System.Threading.Tasks;
 using CaptureApi;
 using Capture.Mobile.Shared;
 using Capture.Mobile.Shared.Enums;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -66,16 +70,34 @@ namespace Capture.Tests
                 app.Do("tap Ready", "Registration code");
                 app.Send("type Registration code = ACRN");
                 Task stopped;
+                var arrived = new ManualResetEventSlim();
+                var subscriptions = new List<IDisposable>();
+                var address = new Uri(app.Store.BaseUrl).Host;
+                var listeners = DiagnosticListener.AllListeners.Subscribe(Observer.Create<DiagnosticListener>(l =>
+                {
+                    if (l.Name == "Microsoft.AspNetCore")
+                        lock (subscriptions)
+                            subscriptions.Add(l.Subscribe(Observer.Create<KeyValuePair<string, object>>(e =>
+                            {
+                                if (e.Value is HttpContext h && h.Request.Host.Host == address && h.Request.Path.Value.Contains("registration"))
+                                    arrived.Set();
+                            })));
+                }));
                 lock (app.Store)
                 {
                     // The request waits for the server's state while the server goes down: it registers the device,
                     // but the answer is lost.
                     app.Send("tap Register");
-                    Thread.Sleep(1000);
+                    Assert.True(arrived.Wait(30000));
+                    Thread.Sleep(500);
                     stopped = app.Server.StopAsync(new CancellationTokenSource(500).Token);
                     app.WaitFor("Device registration failed.");
                 }
                 stopped.Wait();
+                listeners.Dispose();
+                lock (subscriptions)
+                    subscriptions.ForEach(d => d.Dispose());
+                Assert.True(SpinWait.SpinUntil(() => { lock (app.Store) return app.Store.Devices.Count == 1; }, 10000));
                 using (var again = Program.Start(app.Store.BaseUrl, Path.Combine(AppContext.BaseDirectory, "seed.json")))
                 {
                     var store = again.Services.GetRequiredService<Store>();

@@ -18,13 +18,13 @@ namespace Capture.Tests
             return app;
         }
 
-        /// <summary>Waits until the server's only post meets the condition (the write queue sends on its own time).</summary>
+        /// <summary>Waits until the server's only post of Sarah's (none is seeded) meets the condition (the write queue sends on its own time).</summary>
         static PostDetail Held(AppSession app, Func<PostDetail, bool> condition)
         {
             for (var until = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < until; Thread.Sleep(200))
                 lock (app.Store)
                 {
-                    var post = app.Store.Organisations[0].Posts.SingleOrDefault();
+                    var post = app.Store.Organisations[0].Posts.SingleOrDefault(p => p.CreatedByUserDisplayName == "Sarah Green");
                     if (post != null && condition(post))
                         return post;
                 }

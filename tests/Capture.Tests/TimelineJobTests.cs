@@ -60,8 +60,7 @@ namespace Capture.Tests
                     Assert.Contains("GET organisation/listpagedposts", app.Store.Served);
 
                 app.Send("tap 1 pending posts");
-                Until(app, () => !app.Screen.Contains("2. "));
-                Assert.Contains("1. Emma Smith", app.Screen);
+                Until(app, () => app.Screen.Contains("Emma Smith created") && !app.Screen.Contains("2. "));
             }
         }
 

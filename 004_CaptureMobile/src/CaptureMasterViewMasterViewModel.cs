@@ -181,6 +181,10 @@ namespace Capture.Mobile
 			{
 				await FullNavigate<MyKeyChildren, MyKeyChildrenModel>(new MyKeyChildrenModel());
 			}));
+			menuItems.Add(newMenuItem("Attendance", ResourceImage.AttendanceIcon, async () =>
+			{
+				await FullNavigate<Views.Attendance.SelectRoom, Views.Attendance.SelectRoomModel>(new Views.Attendance.SelectRoomModel());
+			}));
 
 			if (config != null && config.Features.Contains(Feature.Messaging) && CaptureSettings.Instance.Roles.Contains(OrganisationRole.Admin))
 			{
@@ -229,6 +233,8 @@ namespace Capture.Mobile
 					else
 						await new Page().DisplayAlert(AppResources.Oops, AppResources.FeatureNotSupportedError, AppResources.OkButton);
 				}));
+
+				menuItems.Add(newMenuItem("Admin", ResourceImage.ManageIcon, async () => await FullNavigate<Admin, AdminPageModel>(new AdminPageModel())));
 			}
 
 			menuItems.Add(newMenuItem(AppResources.About, ResourceImage.InfoIcon, async () =>

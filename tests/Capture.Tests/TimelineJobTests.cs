@@ -80,7 +80,7 @@ namespace Capture.Tests
         }
 
         [Fact]
-        public void PostPageShowsThePostItsImageFullScreenAndPlaysItsVideo()
+        public void PostPageShowsThePostItsImageFullScreenItsVideoAndItsLinkedPost()
         {
             using (var app = new AppSession())
             {
@@ -94,6 +94,8 @@ namespace Capture.Tests
 
                 app.Do("row 2", "Painting with sponges", "Linked Observations:", Tower);
                 app.Do("row 1", "(video http://", "/files/painting.mp4)");
+                app.Do("back", "Linked Observations:");
+                app.Do("tap " + Tower, "Tower of blocks");
             }
         }
 

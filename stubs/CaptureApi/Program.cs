@@ -46,15 +46,16 @@ namespace CaptureApi
             Start(urls, Path.Combine(AppContext.BaseDirectory, "seed.json")).WaitForShutdown();
         }
 
-        /// <summary>Builds and starts a server with its own state; dispose it to stop.</summary>
-        public static WebApplication Start(string urls, string seedFile)
+        /// <summary>Builds and starts a server with its own state (or, after a stop, again with the state it had); dispose it to stop.</summary>
+        public static WebApplication Start(string urls, string seedFile, Store state = null)
         {
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.UseUrls(urls);
             builder.WebHost.ConfigureKestrel(k => k.Limits.MaxRequestBodySize = null);
             builder.Services.Configure<Microsoft.AspNetCore.Http.Features.FormOptions>(f => f.MultipartBodyLengthLimit = long.MaxValue);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var store = Store.Load(seedFile, urls.Split(';')[0]);
+            var store = state ?? Store.Load(seedFile, urls.Split(';')[0]);
+            Directory.CreateDirectory(store.FilesDir);
             builder.Services.AddSingleton(store);
             var app = builder.Build();
             app.Lifetime.ApplicationStopped.Register(() => Directory.Delete(store.FilesDir, true));

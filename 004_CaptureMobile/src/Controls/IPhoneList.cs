@@ -29,9 +29,6 @@ namespace Capture.Mobile.Controls
 		     {
               _isSelected = value;
                this.OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsSelected)));
-               // IsSelected raises PropertyChanged twice per real change, once through
-               // OnPropertyChanged and once here.
-               PropertyChanged.Invoke(this,new PropertyChangedEventArgs(nameof(IsSelected)));
              } }
 		}
 

@@ -120,6 +120,22 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void ObservationEditedFromItsDetailChangesOnTheServer()
+        {
+            using (var app = NewObservation())
+            {
+                app.Send("type BorderedEntry = Mine");
+                app.Do("tap Save", "Observation saved.");
+                app.Send("answer OK");
+                app.Do("back", "Sarah Green created a draft post");
+                app.Do("row 1", "toolbar [Edit]", "Mine");
+                app.Do("tap Edit", "{BorderedEntry} Mine");
+                app.Send("type BorderedEntry = Mine edited");
+                Held(app, p => p.Title == "Mine edited");
+            }
+        }
+
+        [Fact]
         public void PickedPhotoAndVideoAreUploadedAndARemovedOneLeavesTheServer()
         {
             var pickDir = Directory.CreateTempSubdirectory("capture-pick-").FullName;

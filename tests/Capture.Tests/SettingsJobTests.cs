@@ -22,11 +22,12 @@ namespace Capture.Tests
             {
                 var org = app.Store.Organisations[0];
                 var (sarah, tom) = (org.Employees.First(e => e.FirstName == "Sarah"), org.Employees.First(e => e.FirstName == "Tom"));
-                foreach (var post in org.Posts)
+                var posts = org.Posts.Where(p => p.CreatedByUserId == sarah.UserId).ToList();
+                foreach (var post in posts)
                     org.Changed(new Notification
                     {
                         Id = Guid.NewGuid(), Origin = tom.DisplayName, OriginId = tom.UserId, UserId = sarah.UserId, NotificationType = NotificationType.Commented,
-                        Timestamp = DateTime.UtcNow.ToString("o"), PostId = post.Id, EntityId = post.Id, Title = "Tom Baker commented #" + org.Posts.IndexOf(post),
+                        Timestamp = DateTime.UtcNow.ToString("o"), PostId = post.Id, EntityId = post.Id, Title = "Tom Baker commented #" + posts.IndexOf(post),
                         NotificationEntityType = PushNotificationEntityType.Post
                     });
             }
@@ -52,7 +53,8 @@ namespace Capture.Tests
                     app.Send("menu").Do("tap Create observation", "created a draft post");
                     app.Do("back", i + ". SG | Sarah Green created a draft post");
                 }
-                SpinWait.SpinUntil(() => { lock (app.Store) return app.Store.Organisations[0].Posts.Count == 2; }, 30000);
+                // the four seeded posts and Sarah's two
+                SpinWait.SpinUntil(() => { lock (app.Store) return app.Store.Organisations[0].Posts.Count == 6; }, 30000);
                 CommentOnEachPost(app);
                 ClearCache(app);
 
@@ -143,7 +145,7 @@ namespace Capture.Tests
                 string last;
                 lock (app.Store)
                     last = app.Store.Organisations[0].Changes.Last().ChangeId;
-                app.Do("tap Diagnostics", "/api/", "Connected!", "Last remote change ID: " + last, "Last local change ID: " + last, "Posts on device: 0", "Tasks in queue: 0");
+                app.Do("tap Diagnostics", "/api/", "Connected!", "Last remote change ID: " + last, "Last local change ID: " + last, "Posts on device: 4", "Tasks in queue: 0");
 
                 var results = app.Do("tap Start Advanced Diagnostic Tests", "Speed Test");
                 Assert.Contains("/ping endpoint |", results);

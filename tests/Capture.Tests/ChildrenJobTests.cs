@@ -89,7 +89,7 @@ namespace Capture.Tests
                     store.Organisations[0].Diary.Add(new DiaryGeneralEntry { Id = Guid.NewGuid(), OrganisationMemberId = olivia, DateRecorded = DateTime.UtcNow, Description = "Read the weekly menu", Attachments = { menu } });
                     store.Organisations[0].Diary.Add(new DiaryArrivalEntry { Id = Guid.NewGuid(), OrganisationMemberId = olivia, DateRecorded = DateTime.UtcNow.AddDays(-1) });
                 }
-                // A teacher reads the diary: no entry tiles and no edit icons, so the one image is the attachment.
+                // A teacher reads the diary: no entry tiles and no edit icons, so the one tappable view in the row, grey, is the attachment.
                 Profile(app.SignIn("PS"), "Olivia Smith", "Rainbow Room").Do("tap View Diary", "Read the weekly menu");
                 Assert.DoesNotContain("Arrived at", app.Screen);
                 Assert.DoesNotContain("Arrived | Changed", app.Screen);
@@ -101,7 +101,7 @@ namespace Capture.Tests
                 app.Do("tap »", "Read the weekly menu");
                 Assert.Contains("[»] (disabled)", app.Do("tap »", "Read the weekly menu"));
 
-                app.Do("tap image", "[open] http://");
+                app.Do("tap 1. #FFD3D3D3", "[open] http://");
                 Assert.Contains("/files/menu.txt", app.Output);
             }
         }
@@ -182,6 +182,8 @@ namespace Capture.Tests
                 Assert.Equal(4, room.Split('\n').Count(l => l.Trim() == "Due"));
 
                 app.Do("tap Due", "Arrived");
+                app.Do("swipe Noah Jones", "Not Attending Today");
+                app.Do("pick Holiday", "Noah Jones\nHoliday");
                 var departing = app.Do("tap Departing", "Present");
                 Assert.Contains("Olivia Smith", departing);
                 Assert.DoesNotContain("Noah Jones", departing);

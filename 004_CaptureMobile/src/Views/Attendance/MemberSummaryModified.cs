@@ -67,10 +67,10 @@ namespace Capture.Mobile.Views.Attendance
 
                 this._reason = value;
 
-                // Reasons is rebuilt as a new collection on every real change of Reason, so
-                // Reasons stays null until Reason is first set and each change raises a Reasons
-                // notification before the Reason one.
-                this.Reasons = new ObservableCollection<string>
+                // Reasons stays null until Reason is first set, and is kept after that: a new
+                // collection would reset the row's picker while its pick sets Reason, and the
+                // picker and SelectedReason would then swing between the reasons without end.
+                this.Reasons = this.Reasons ?? new ObservableCollection<string>
                                     {
                                      "Sickness",
                                      "Holiday",

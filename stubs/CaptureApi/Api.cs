@@ -541,6 +541,9 @@ namespace CaptureApi
             On("POST", "photobook/createphotobook", c =>
             {
                 var r = c.B<CreateNewPhotoBook>();
+                if (!c.U.Roles.Contains(OrganisationRole.PhotoBook)) throw new Fail("PhotoBook.PermissionDenied", 403);
+                if (r.MembersPhotoBookIds == null || r.MembersPhotoBookIds.Count == 0) throw new Fail("PhotoBook.NoMemberAdded");
+                foreach (var m in r.MembersPhotoBookIds.Keys) c.O.Member(m);
                 if (string.IsNullOrWhiteSpace(r.Title)) throw new Fail("PhotoBook.TitleIsBlank");
                 if (r.DateTo < r.DateFrom) throw new Fail("PhotoBook.DateRangeIsNotValid");
                 return r.MembersPhotoBookIds.Select(pair =>
@@ -573,7 +576,7 @@ namespace CaptureApi
                 c.O.Orders.Add(new OrderDetail
                 {
                     Id = id, CreatedByUserId = c.U.UserId, CreatedDate = DateTime.UtcNow, OrderStatus = OrderStatus.Created, Products = books.Select(b => new ProductItem(b.Id, type, 1)).ToList(),
-                    DeliveryFee = s.DeliveryFee, PriceExcludingVat = price, Vat = Math.Round(price * s.Config.VatPercentage / 100, 2)
+                    DeliveryFee = s.DeliveryFee, PriceExcludingVat = price, Vat = Math.Round((price + s.DeliveryFee) * s.Config.VatPercentage / 100, 2)
                 });
                 return id;
             });

@@ -39,6 +39,9 @@ namespace Capture.Host
             DependencyService.Register<IImageHelper, ImageHelper>();
             DependencyService.Register<IStripeHelper, StripeHelper>();
             DependencyService.Register<ILocalise, Localise>();
+            // The app's package holds 006, whose [assembly: Dependency] gives ISCAStripeHelper; the host
+            // names none of its types, so it is loaded here as the phone loads the package.
+            System.Reflection.Assembly.Load("WELVOTO.Mobile.DroidSCA");
 
             var screen = new Screen(loop);
             if (changed != null)

@@ -11,7 +11,8 @@ namespace Capture.Mobile.Services
     public class PhotoBookService : IPhotoBookService
     {
         /// <summary>
-        /// Returns null on any failure, so callers must null-check before iterating.
+        /// A server error comes back as an exception whose message is its code (Member.NotFound), which
+        /// the caller names to the user.
         /// </summary>
         public async Task<List<CreatePhotoBookResponse>> CreatePhotoBook(CreateNewPhotoBook createPhotoBook)
         {
@@ -21,14 +22,7 @@ namespace Capture.Mobile.Services
 
             using (var client = new DefaultHttpClient())
             {
-                try
-                {
-
-                    response = await client.GetAsync<List<CreatePhotoBookResponse>, CreateNewPhotoBook>(url, HttpMethod.Post, createPhotoBook);
-                }
-                catch (Exception)
-                {
-                }
+                response = await client.GetAsync<List<CreatePhotoBookResponse>, CreateNewPhotoBook>(url, HttpMethod.Post, createPhotoBook);
             }
 
             return response;

@@ -603,8 +603,8 @@ namespace Capture.Mobile.Views.Payments
                         {
                             PaymentMode paymentMode;
 
-                            // Converting Text to Enum
-                            if (!Enum.TryParse(PaymentModeOptions[SelectedIndex], out paymentMode))
+                            // Converting Text to Enum (the options are the readable names, "Debit Card")
+                            if (!Enum.TryParse(PaymentModeOptions[SelectedIndex].Replace(" ", ""), out paymentMode))
                             {
                                 paymentMode = PaymentMode.Unknown; // Initializing it to Unknown, if unable to parse
                             }

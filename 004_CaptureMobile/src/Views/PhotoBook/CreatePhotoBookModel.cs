@@ -357,8 +357,12 @@ namespace Capture.Mobile.Views.PhotoBook {
                     if (createResponse != null && createResponse.Count > 0) {
                         // The store is refreshed as soon as any response arrives, before failures
                         // are checked, so books that were created appear even when others failed.
-                        // The store is null when Init found no app state.
-                        this._photoBookStore?.SynchroniseAll();
+                        // The store is null when Init found no app state. It is awaited so that the list
+                        // this page returns to finds the new books.
+                        if (this._photoBookStore != null)
+                        {
+                            await this._photoBookStore.SynchroniseAll();
+                        }
 
                         this.ShowLoading = false;
 

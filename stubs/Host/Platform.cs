@@ -47,11 +47,11 @@ namespace Capture.Host
 
         public Ticker CreateTicker() => new LoopTicker(_loop);
 
-        // The app's own assemblies with all that they reference, so that DependencyService finds
+        // The app's own assemblies (those of the host's load context) with all that they reference, so that DependencyService finds
         // every [assembly: Dependency], as Forms.Init's list does on the phone.
         public Assembly[] GetAssemblies()
         {
-            var found = AppDomain.CurrentDomain.GetAssemblies().ToDictionary(a => a.FullName);
+            var found = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(GetType().Assembly).Assemblies.ToDictionary(a => a.FullName);
             var pending = new Queue<Assembly>(found.Values);
             while (pending.Count > 0)
             {

@@ -13,6 +13,7 @@ using Capture.Mobile.Shared.Enums;
 using Capture.Mobile.Shared.ReadModels;
 using Capture.Mobile.Shared.Transport;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WELVOTO.Mobile.Models.Transport;
@@ -130,6 +131,8 @@ namespace CaptureApi
             On("GET", "organisation/roles/{role:int}/employees", c => c.O.Employees.Where(e => e.Roles.Contains((OrganisationRole)int.Parse(c.R("role")))));
             On("GET", "user/{id}", c =>
             {
+                var p = c.O.Parents.FirstOrDefault(x => x.UserId == c.G("id"));
+                if (p != null) return new UserSummary { Id = p.UserId, OrganisationId = c.O.Id, ProxyId = p.Id, Forename = p.Forename, Surname = p.Surname, Email = p.Email, IsEnabled = true };
                 var e = c.O.Employee(c.G("id")) ?? throw new Fail("User.NotFound", 404);
                 return new UserSummary
                 {
@@ -387,7 +390,7 @@ namespace CaptureApi
             On("POST", "message/{id}/reply/{rid}", c =>
             {
                 var original = c.O.Messages.FirstOrDefault(m => m.Id == c.G("id")) ?? throw new Fail("Message.NotCreated");
-                var reply = NewMessage(c, c.G("rid"), original.MessageType);
+                var reply = NewMessage(c, c.G("rid"), MessageType.Message);
                 reply.OriginalMessageId = original.Id;
                 reply.SubjectText = original.SubjectText;
                 reply.Recipients.Add(new MessageRecipient { UserId = original.AuthorUserId, IsEmployee = original.AuthorUserType != MessageUserType.Proxy });
@@ -603,6 +606,22 @@ namespace CaptureApi
                 (order.PaymentRequestId, order.OrderStatus) = (request.Id, OrderStatus.Unpaid);
                 return new PaymentIntent("pi_" + request.Id.ToString("N"), "pi_" + request.Id.ToString("N") + "_secret", request.DateCreated, s.Currency, amount, s.BaseUrl + "/");
             });
+
+            // Diagnostics, and the web portal's single sign-on (the portal's pages themselves are outside the app)
+            On("GET", "diagnostics/sayhello", c => null, Access.None);
+            On("GET", "diagnostics/test", c => s.Organisations.Select(o => new OrganisationSummary { Id = o.Id, Name = o.Details.OrganisationName, Url = o.Details.Url, Market = o.Market, IsActive = true }).First(), Access.None);
+            app.MapPost("/portal/{org}/webapi/api/Account/LoginFromTokenGuid", async (HttpContext h) =>
+            {
+                var login = JObject.Parse(await new StreamReader(h.Request.Body).ReadToEndAsync());
+                lock (s)
+                {
+                    s.Served.Add("POST portal/webapi/api/Account/LoginFromTokenGuid " + login["Role"]);
+                    if (!s.Tokens.TryGetValue((string)login["Token"] ?? "", out var userId)) return Program.Error("Authorization has been denied for this request.", 401);
+                    h.Response.Cookies.Append("PortalSession", s.NewToken(userId));
+                    return Program.Json(new { Username = s.Organisations.Select(o => o.Employee(userId)).First(e => e != null).Username });
+                }
+            });
+            app.MapGet("/files/speedtest.jpg", () => Results.Bytes(new byte[1048576], "image/jpeg"));
 
             // Sync
             On("POST", "sync/GetLastChangeId", c => Guid.Parse(c.O.Changes.Last().ChangeId));

@@ -12,7 +12,9 @@ using Xunit;
 
 namespace Capture.Tests
 {
-    /// <summary>Issue 18: photo books (J35 create, J36 preview, J37 order and pay, view orders).</summary>
+    /// <summary>Issue 18: photo books (J35 create, J36 preview, J37 order and pay, view orders). One test sets the
+    /// app's settings for this process, so the class joins the tests that share them.</summary>
+    [Collection("App")]
     public class PhotoBookJobTests
     {
         const string Amelia = "99a3ef92-c810-59e1-a3b4-d52041fe3f39";

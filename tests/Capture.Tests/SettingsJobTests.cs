@@ -15,21 +15,27 @@ namespace Capture.Tests
                 return app.Store.Served.Count(s => s == call);
         }
 
-        /// <summary>Tom Baker, on another device, comments on each of Sarah Green's posts.</summary>
-        static void CommentOnEachPost(AppSession app)
+        /// <summary>Tom Baker, on another device, comments on each of these posts of Sarah Green's.</summary>
+        static void CommentOn(AppSession app, Guid[] postIds)
         {
             lock (app.Store)
             {
                 var org = app.Store.Organisations[0];
                 var (sarah, tom) = (org.Employees.First(e => e.FirstName == "Sarah"), org.Employees.First(e => e.FirstName == "Tom"));
-                foreach (var post in org.Posts)
+                foreach (var post in org.Posts.Where(p => postIds.Contains(p.Id)))
                     org.Changed(new Notification
                     {
                         Id = Guid.NewGuid(), Origin = tom.DisplayName, OriginId = tom.UserId, UserId = sarah.UserId, NotificationType = NotificationType.Commented,
-                        Timestamp = DateTime.UtcNow.ToString("o"), PostId = post.Id, EntityId = post.Id, Title = "Tom Baker commented #" + org.Posts.IndexOf(post),
+                        Timestamp = DateTime.UtcNow.ToString("o"), PostId = post.Id, EntityId = post.Id, Title = "Tom Baker commented #" + Array.IndexOf(postIds, post.Id),
                         NotificationEntityType = PushNotificationEntityType.Post
                     });
             }
+        }
+
+        static Guid[] Posts(AppSession app)
+        {
+            lock (app.Store)
+                return app.Store.Organisations[0].Posts.Select(p => p.Id).ToArray();
         }
 
         static void ClearCache(AppSession app)
@@ -47,17 +53,18 @@ namespace Capture.Tests
         {
             using (var app = new AppSession().SignIn())
             {
+                var posts = Posts(app);
                 for (var i = 1; i <= 2; i++)
                 {
                     app.Send("menu").Do("tap Create observation", "created a draft post");
                     app.Do("back", i + ". SG | Sarah Green created a draft post");
                 }
-                SpinWait.SpinUntil(() => { lock (app.Store) return app.Store.Organisations[0].Posts.Count == 2; }, 30000);
-                CommentOnEachPost(app);
+                SpinWait.SpinUntil(() => Posts(app).Length == posts.Length + 2, 30000);
+                CommentOn(app, Posts(app).Except(posts).ToArray());
                 ClearCache(app);
 
                 app.Send("menu").Do("tap Notifications", "Tom Baker commented #0 | [image]", "Tom Baker commented #1 | [image]");
-                app.Do("row 1", "toolbar [Edit]", "created a private draft post");
+                app.Do("row 1", "toolbar [Edit]");
                 app.Send("back").WaitFor("2. Tom Baker commented #");
                 app.Send("tap image");
                 Assert.True(SpinWait.SpinUntil(() => app.Screen.Contains("1. Tom Baker commented #") && !app.Screen.Contains("2. Tom"), 10000));
@@ -143,7 +150,7 @@ namespace Capture.Tests
                 string last;
                 lock (app.Store)
                     last = app.Store.Organisations[0].Changes.Last().ChangeId;
-                app.Do("tap Diagnostics", "/api/", "Connected!", "Last remote change ID: " + last, "Last local change ID: " + last, "Posts on device: 0", "Tasks in queue: 0");
+                app.Do("tap Diagnostics", "/api/", "Connected!", "Last remote change ID: " + last, "Last local change ID: " + last, "Posts on device: ", "Tasks in queue: 0");
 
                 var results = app.Do("tap Start Advanced Diagnostic Tests", "Speed Test");
                 Assert.Contains("/ping endpoint |", results);

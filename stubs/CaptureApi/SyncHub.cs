@@ -67,7 +67,11 @@ namespace CaptureApi
                 var call = JObject.Parse(form["data"]);
                 if (!_connections.TryGetValue(h.Request.Query["connectionToken"].ToString(), out var c)) return Results.NotFound();
                 if ((string)call["M"] == "JoinGroup" && Guid.TryParse((string)call["A"][0], out var deviceId))
-                    lock (_store) c.Org = _store.OrgOfDevice(deviceId);
+                    lock (_store)
+                    {
+                        c.Org = _store.OrgOfDevice(deviceId);
+                        _store.Served.Add("signalr JoinGroup");
+                    }
                 return Program.Json(new { I = (string)call["I"] });
             });
         }

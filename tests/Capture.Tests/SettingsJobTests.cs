@@ -74,6 +74,32 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void WithExperimentalFeaturesOnTheNextStartListensAndAnotherDevicesChangeArrivesAtOnce()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                var posts = Posts(app);
+                app.Send("menu").Do("tap Create observation", "created a draft post");
+                app.Do("back", "Sarah Green created a draft post");
+                SpinWait.SpinUntil(() => Posts(app).Length == posts.Length + 1, 30000);
+                app.Send("menu").Do("tap Settings", "(on) Enable Experimental Features");
+                app.Do("toggle Enable Experimental Features", "(off) Enable Experimental Features");
+                app.Do("toggle Enable Experimental Features", "(on) Enable Experimental Features");
+                Assert.Equal(0, Count(app, "signalr JoinGroup"));
+
+                app.Restart().Do("tap SG", "Enter PIN");
+                app.Send("type UserPin = 1234").Do("tap Login", "(menu)");
+                app.Send("menu").Do("tap Notifications", "toolbar [Clear all]");
+                Assert.True(SpinWait.SpinUntil(() => Count(app, "signalr JoinGroup") == 1, 30000));
+                var syncs = Count(app, "POST sync/GetChanges");
+                CommentOn(app, Posts(app).Except(posts).ToArray());
+
+                app.WaitFor("Tom Baker commented #0");
+                Assert.Equal(syncs, Count(app, "POST sync/GetChanges"));
+            }
+        }
+
+        [Fact]
         public void ReportsAndNurseryManagementSignOnToThePortalAndShowItAtTheirHash()
         {
             using (var app = new AppSession().SignIn())

@@ -186,6 +186,41 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void FailedWriteIsListedWithItsErrorAndRetryAllSendsItAgain()
+        {
+            using (var app = new AppSession().SignIn())
+            {
+                app.Send("menu").Do("tap Create observation", "created a draft post");
+                Capture.Mobile.Shared.ReadModels.MemberSummary noah;
+                lock (app.Store)
+                {
+                    var members = app.Store.Organisations[0].Members;
+                    noah = members.First(m => m.ForeName == "Noah");
+                    members.Remove(noah);
+                }
+                app.Do("tap Tag a child", "Key Children");
+                app.Do("toggle Noah Jones", "(on) Noah Jones");
+                app.Do("tap Done", "Tag a child (1)");
+                Assert.True(SpinWait.SpinUntil(() => Count(app, "POST post/{id}/members/{mid}") > 0, 30000));
+
+                app.Send("menu").Do("tap About", "[Diagnostics]");
+                app.Do("tap Diagnostics", "Failed tasks: 1");
+                app.Do("tap Failed tasks: 1", "post/{0}/members/{1}");
+                app.Do("tap post/{0}/members/{1}", "Member.NotFound");
+                app.Send("back").WaitFor("Retry All Tasks?");
+                var tries = Count(app, "POST post/{id}/members/{mid}");
+                lock (app.Store)
+                    app.Store.Organisations[0].Members.Add(noah);
+                app.Do("tap Retry All Tasks?", "Do you want to retry the failed tasks?");
+                app.Send("answer Yes");
+
+                Assert.True(SpinWait.SpinUntil(() => Count(app, "POST post/{id}/members/{mid}") > tries, 30000));
+                lock (app.Store)
+                    Assert.Contains(app.Store.Organisations[0].Posts, p => p.Members.ContainsKey(noah.Id));
+            }
+        }
+
+        [Fact]
         public void AdminResetsThePinsSoTheNextSignInSetsANewOne()
         {
             using (var app = new AppSession().SignIn())

@@ -70,6 +70,16 @@ namespace Capture.Tests
             {
                 var inbox = app.WaitFor("Tom Baker", "Farm trip", "2 out of 2 recipients has replied");
                 Assert.DoesNotContain("Deleted", inbox);
+                lock (app.Store)
+                {
+                    var rota = Message(app, "Staff meeting on Friday");
+                    app.Store.Organisations[0].Messages.Add(new MessageDetail
+                    {
+                        Id = Guid.NewGuid(), AuthorUserId = app.Store.Organisations[0].Employees[2].UserId, AuthorUserDisplayName = "Priya Shah", AuthorUserType = MessageUserType.Employee,
+                        MessageType = MessageType.Message, SubjectText = "New rota", BodyText = "See the board.", DateSent = DateTime.UtcNow, ReadOnly = true, Recipients = rota.Recipients
+                    });
+                }
+                app.Do("pull", "Priya Shah | New rota");
                 List(app, "Sent", "Sarah Green | Farm trip");
                 Assert.DoesNotContain("Staff meeting", app.Screen);
                 List(app, "Drafts", "Drafts");
@@ -119,8 +129,14 @@ namespace Capture.Tests
             using (var app = Messaging())
             {
                 Compose(app, "lunch menu");
+                app.Do("tap To", "Member proxy");
+                app.Do("answer Employee", "Tom Baker");
+                app.Do("toggle Tom Baker", "(on) Tom Baker");
+                app.Do("tap Done", "Tom; Olivia; ");
                 app.Do("back", "Staff meeting on Friday");
-                Until(app, () => Message(app, "Lunch Menu")?.BodyText == "Please bring wellies.");
+                Until(app, () => Message(app, "Lunch Menu")?.BodyText == "Please bring wellies." && Message(app, "Lunch Menu").Employees.Count == 1);
+                lock (app.Store)
+                    Assert.Equal(app.Store.Organisations[0].Employees[1].Id, Message(app, "Lunch Menu").Employees[0]);
                 List(app, "Drafts", "Lunch Menu");
                 app.Do("row 1", "toolbar [Delete]", "Lunch Menu");
                 app.Do("tap Delete", "Yes");

@@ -60,8 +60,7 @@ namespace Capture.Tests
                     Assert.Contains("GET organisation/listpagedposts", app.Store.Served);
 
                 app.Send("tap 1 pending posts");
-                Until(app, () => !app.Screen.Contains("2. "));
-                Assert.Contains("1. ES | Emma Smith", app.Screen);
+                Until(app, () => app.Screen.Contains("Emma Smith created") && !app.Screen.Contains("2. "));
             }
         }
 
@@ -81,7 +80,7 @@ namespace Capture.Tests
         }
 
         [Fact]
-        public void PostPageShowsThePostItsImageFullScreenAndPlaysItsVideo()
+        public void PostPageShowsThePostItsImageFullScreenItsVideoAndItsLinkedPost()
         {
             using (var app = new AppSession())
             {
@@ -95,6 +94,8 @@ namespace Capture.Tests
 
                 app.Do("row 2", "Painting with sponges", "Linked Observations:", Tower);
                 app.Do("row 1", "(video http://", "/files/painting.mp4)");
+                app.Do("back", "Linked Observations:");
+                app.Do("tap " + Tower, "Tower of blocks");
             }
         }
 

@@ -79,8 +79,15 @@ namespace Capture.Tests
         {
             using (var app = NewObservation())
             {
+                app.Do("tap Tag a child", "Other Children");
+                app.Do("pick Sunshine Room", "Amelia Taylor");
+                app.Do("toggle Amelia Taylor", "(on) Amelia Taylor");
+                app.Do("tap Done", "Tag a child (1)");
                 app.Do("tap Add a target", "Early Years Foundation Stage");
                 app.Do("pick Early Years Foundation Stage", "Communication and Language");
+                // With one child tagged, the tree shows that child's earlier attainments.
+                lock (app.Store)
+                    Assert.Contains("GET member/{id}/achievements/{tree}", app.Store.Served);
                 app.Do("tap Communication and Language", "Listens attentively");
                 app.Do("tap Listens attentively in a range of situations", "Attainment level");
                 app.Do("pick Expected", "situations | Expected");

@@ -198,6 +198,20 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void WithoutClassesATeacherTaggingIsOfferedToSetThemUp()
+        {
+            using (var app = new AppSession())
+            {
+                lock (app.Store)
+                    app.Store.Organisations[0].Groups.Clear();
+                NewObservation(app.SignIn("PS"));
+                app.Do("tap Tag a child", "There are no classes for this organisation. Do you want to set them up?");
+                app.Do("answer No", "[Publish]");
+                Assert.DoesNotContain("Key Children", app.Screen);
+            }
+        }
+
+        [Fact]
         public void PostIsLinkedToAnotherSavedPostOfItsChildAndUnlinked()
         {
             using (var app = NewObservation())

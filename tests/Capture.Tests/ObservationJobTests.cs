@@ -11,7 +11,7 @@ namespace Capture.Tests
 {
     public class ObservationJobTests
     {
-        /// <summary>Signs in as Sarah Green and opens a new observation from the menu.</summary>
+        /// <summary>Opens a new observation from the menu.</summary>
         static AppSession NewObservation(AppSession app)
         {
             app.Do("menu", "Create observation");
@@ -19,6 +19,7 @@ namespace Capture.Tests
             return app;
         }
 
+        /// <summary>Signs in as Sarah Green and opens a new observation.</summary>
         static AppSession NewObservation(string pickDir = null) => NewObservation(new AppSession(pickDir).SignIn());
 
         /// <summary>The posts the test made (the seeded ones are older).</summary>

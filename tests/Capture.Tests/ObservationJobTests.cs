@@ -11,7 +11,7 @@ namespace Capture.Tests
 {
     public class ObservationJobTests
     {
-        /// <summary>Signs in as Sarah Green and opens a new observation from the menu.</summary>
+        /// <summary>Opens a new observation from the menu.</summary>
         static AppSession NewObservation(AppSession app)
         {
             app.Do("menu", "Create observation");
@@ -19,6 +19,7 @@ namespace Capture.Tests
             return app;
         }
 
+        /// <summary>Signs in as Sarah Green and opens a new observation.</summary>
         static AppSession NewObservation(string pickDir = null) => NewObservation(new AppSession(pickDir).SignIn());
 
         /// <summary>The posts the test made (the seeded ones are older).</summary>
@@ -79,8 +80,15 @@ namespace Capture.Tests
         {
             using (var app = NewObservation())
             {
+                app.Do("tap Tag a child", "Other Children");
+                app.Do("pick Sunshine Room", "Amelia Taylor");
+                app.Do("toggle Amelia Taylor", "(on) Amelia Taylor");
+                app.Do("tap Done", "Tag a child (1)");
                 app.Do("tap Add a target", "Early Years Foundation Stage");
                 app.Do("pick Early Years Foundation Stage", "Communication and Language");
+                // With one child tagged, the tree shows that child's earlier attainments.
+                lock (app.Store)
+                    Assert.Contains("GET member/{id}/achievements/{tree}", app.Store.Served);
                 app.Do("tap Communication and Language", "Listens attentively");
                 app.Do("tap Listens attentively in a range of situations", "Attainment level");
                 app.Do("pick Expected", "situations | Expected");
@@ -187,6 +195,20 @@ namespace Capture.Tests
                 app.Do("toggle Noah Jones", "(off) Noah Jones");
                 app.Do("tap Done", "Tag a child (1)");
                 Held(app, p => p.Members.Count == 1 && p.Members.ContainsKey(Child(app, "Amelia")));
+            }
+        }
+
+        [Fact]
+        public void WithoutClassesATeacherTaggingIsOfferedToSetThemUp()
+        {
+            using (var app = new AppSession())
+            {
+                lock (app.Store)
+                    app.Store.Organisations[0].Groups.Clear();
+                NewObservation(app.SignIn("PS"));
+                app.Do("tap Tag a child", "There are no classes for this organisation. Do you want to set them up?");
+                app.Do("answer No", "[Publish]");
+                Assert.DoesNotContain("Key Children", app.Screen);
             }
         }
 

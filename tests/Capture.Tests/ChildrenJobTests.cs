@@ -111,7 +111,11 @@ namespace Capture.Tests
         {
             using (var app = new AppSession())
             {
-                Diary(app);
+                DiaryGeneralEntry painted;
+                lock (app.Store)
+                    app.Store.Organisations[0].Diary.Add(painted = new DiaryGeneralEntry { Id = Guid.NewGuid(), OrganisationMemberId = Olivia(app), DateRecorded = DateTime.UtcNow.AddMinutes(-1),
+                        Description = "Painting", Attachments = { app.Store.Organisations[0].Documents[1].Artifact } });
+                Profile(app.SignIn(), "Olivia Smith").Do("tap View Diary", "Painting");
                 void Add(string tile, string saved, params string[] fill)
                 {
                     app.Do("tap " + tile, "[Done]");
@@ -131,16 +135,24 @@ namespace Capture.Tests
                 var diary = app.Do("answer OK", "Painted a rainbow", "Departed at", "Wet", "ate some food", "slept for 1 hours 15 minutes");
                 Assert.Contains("Arrived at", diary);
                 lock (app.Store)
-                    Assert.Equal(6, app.Store.Organisations[0].Diary.Count(d => d.OrganisationMemberId == Olivia(app)));
+                    Assert.Equal(7, app.Store.Organisations[0].Diary.Count(d => d.OrganisationMemberId == Olivia(app)));
 
-                app.Do("tap 5. image", "Nappy Change", "[Delete]");
+                app.Do("tap 4. image", "Painting", "menu.txt", "[Delete]");
+                app.Do("tap image", "[open] http://");
+                app.Send("tap X");
+                app.Do("tap Done", "Update saved successfully.");
+                app.Do("answer OK", "[«]");
+                lock (app.Store)
+                    Assert.Empty(painted.Attachments);
+
+                app.Do("tap 6. image", "Nappy Change", "[Delete]");
                 app.Send("pick Soiled");
                 app.Do("tap Done", "saved successfully.");
                 app.Do("answer OK", "Soiled");
                 lock (app.Store)
                     Assert.Equal(DiaryNappyState.Soiled, app.Store.Organisations[0].Diary.OfType<DiaryNappyEntry>().Single().NappyState);
 
-                app.Do("tap 4. image", "Arrival", "[Delete]");
+                app.Do("tap 5. image", "Arrival", "[Delete]");
                 app.Do("tap Delete", "Are you sure you want to delete this entry?");
                 app.Do("answer Yes", "[«]");
                 Assert.DoesNotContain("Arrived at", app.WaitFor("Departed at"));

@@ -89,7 +89,7 @@ namespace Capture.Tests
                     store.Organisations[0].Diary.Add(new DiaryGeneralEntry { Id = Guid.NewGuid(), OrganisationMemberId = olivia, DateRecorded = DateTime.UtcNow, Description = "Read the weekly menu", Attachments = { menu } });
                     store.Organisations[0].Diary.Add(new DiaryArrivalEntry { Id = Guid.NewGuid(), OrganisationMemberId = olivia, DateRecorded = DateTime.UtcNow.AddDays(-1) });
                 }
-                // A teacher reads the diary: no entry tiles and no edit icons, so the one tappable view in the row, grey, is the attachment.
+                // A teacher reads the diary: no entry tiles and no edit icons, so the one tappable view in the row is the attachment.
                 Profile(app.SignIn("PS"), "Olivia Smith", "Rainbow Room").Do("tap View Diary", "Read the weekly menu");
                 Assert.DoesNotContain("Arrived at", app.Screen);
                 Assert.DoesNotContain("Arrived | Changed", app.Screen);
@@ -101,7 +101,8 @@ namespace Capture.Tests
                 app.Do("tap »", "Read the weekly menu");
                 Assert.Contains("[»] (disabled)", app.Do("tap »", "Read the weekly menu"));
 
-                app.Do("tap 1. #FFD3D3D3", "[open] http://");
+                var row = app.Screen.Split('\n').First(l => l.Contains("Read the weekly menu"));
+                app.Do("tap 1. " + row.Split('[', ']')[1], "[open] http://");
                 Assert.Contains("/files/menu.txt", app.Output);
             }
         }

@@ -2,6 +2,7 @@
 // continuations and timer callbacks in order. The rest of the host and the tests pump it
 // through Invoke and wait on it with WaitIdle.
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -212,6 +213,10 @@ namespace Capture.Host
         public void Report(Exception e)
         {
             Console.Error.WriteLine("[host] unhandled on the main thread: " + e);
+            // On a phone this ends the app, and the crash reporter keeps a report for the next start.
+            var dataDir = Environment.GetEnvironmentVariable("CAPTURE_DATA_DIR");
+            if (dataDir != null)
+                File.AppendAllText(Path.Combine(dataDir, "crash-reports.txt"), e + Environment.NewLine);
             lock (_gate)
             {
                 Errors.Add(e);

@@ -1,7 +1,9 @@
 // Stand-in for Microsoft App Center with Analytics and Crashes (telemetry; not served here): no telemetry service
-// can be had on this machine, so this takes the calls the app makes and sends nothing. There are never crash
-// reports waiting, so it never asks for the user's confirmation.
+// can be had on this machine, so this takes the calls the app makes and sends nothing. The crash reports waiting
+// are the ones the host kept of the app's unhandled exceptions (<CAPTURE_DATA_DIR>/crash-reports.txt): at start
+// the app is asked whether to wait for the user's confirmation, and the reports go (nowhere) once it is given.
 using System;
+using System.IO;
 
 namespace Microsoft.AppCenter
 {
@@ -9,6 +11,9 @@ namespace Microsoft.AppCenter
     {
         public static void Start(string appSecret, params Type[] services)
         {
+            if (Array.IndexOf(services, typeof(Crashes.Crashes)) >= 0 && File.Exists(Crashes.Crashes.Reports)
+                && !(Crashes.Crashes.ShouldAwaitUserConfirmation?.Invoke() ?? false))
+                Crashes.Crashes.NotifyUserConfirmation(Crashes.UserConfirmation.Send);
         }
 
         public static void SetUserId(string userId)
@@ -34,8 +39,12 @@ namespace Microsoft.AppCenter.Crashes
     {
         public static ShouldAwaitUserConfirmationCallback ShouldAwaitUserConfirmation { get; set; }
 
+        internal static string Reports => Path.Combine(Environment.GetEnvironmentVariable("CAPTURE_DATA_DIR") ?? "", "crash-reports.txt");
+
+        /// <summary>Sends the waiting reports (there is nowhere to send them) or drops them: either way they are gone.</summary>
         public static void NotifyUserConfirmation(UserConfirmation confirmation)
         {
+            File.Delete(Reports);
         }
     }
 }

@@ -149,7 +149,7 @@ namespace Capture.Tests
         }
 
         [Fact]
-        public void AboutShowsTheDeviceAndUserAndTheCreditsAndCrashesWhenAskedSevenTimes()
+        public void AboutShowsTheDeviceAndUserAndTheCreditsAndCrashesWhenAskedSevenTimesAndTheNextStartAsksToSendTheReport()
         {
             using (var app = new AppSession().SignIn())
             {
@@ -164,6 +164,10 @@ namespace Capture.Tests
 
                 SpinWait.SpinUntil(() => app.Output.Contains("DeliberateCrashException"), 10000);
                 Assert.Contains("Deliberate crash invoked via Info screen", app.Output);
+
+                // The next start asks whether to send the crash report, and goes on once answered.
+                app.Restart().Do("show", "Crash detected. Send anonymous crash report?", "[Send] [Always Send] [Don't Send]");
+                app.Do("answer Send", "SG");
             }
         }
 

@@ -140,15 +140,13 @@ namespace Capture.Host
             {
                 Walk(child, items, row);
             }
-            var blank = items.Count > before && items.Skip(before).All(i => string.IsNullOrEmpty(i.Text));
-            if ((items.Count == before || blank) && element is View view && IsTappable(view))
+            if (items.Skip(before).All(i => string.IsNullOrEmpty(i.Text)) && element is View view && IsTappable(view))
             {
-                // A tappable image or shape with no text: named by its id, else by its image file; one whose labels
-                // are all empty (a colour swatch), by its colour.
+                // A tappable image or shape with no text: named by its id, else by its image file, else by its colour.
                 items.RemoveRange(before, items.Count - before);
                 var image = view as Image ?? view.Descendants().OfType<Image>().FirstOrDefault();
                 var name = view.AutomationId ?? view.StyleId ?? (image?.Source as FileImageSource)?.File
-                    ?? (blank ? new[] { view }.Concat(view.Descendants().OfType<VisualElement>()).Select(v => v.BackgroundColor).Where(c => c.A > 0).Select(c => c.ToHex()).FirstOrDefault() : null) ?? "image";
+                    ?? new[] { view }.Concat(view.Descendants().OfType<VisualElement>()).Select(v => v.BackgroundColor).Where(c => c.A > 0).Select(c => c.ToHex()).FirstOrDefault() ?? "image";
                 Add(items, row, "image", name, "[" + name + "]", view);
             }
         }

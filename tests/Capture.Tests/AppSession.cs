@@ -49,18 +49,19 @@ namespace Capture.Tests
             }
         }
 
-        /// <summary>Quits the app and starts it again on the same data folder, as a user reopens it.</summary>
-        public AppSession Restart()
+        /// <summary>Quits the app and starts it again on the same data folder, as a user reopens it; offline, the
+        /// phone has no network at all (a network namespace of its own, with no interface up).</summary>
+        public AppSession Restart(bool offline = false)
         {
             Quit();
             lock (_output) _output.Clear();
-            _host = StartHost();
+            _host = StartHost(offline);
             return this;
         }
 
-        Process StartHost()
+        Process StartHost(bool offline = false)
         {
-            var start = new ProcessStartInfo("dotnet", "\"" + HostDll + "\"")
+            var start = new ProcessStartInfo(offline ? "unshare" : "dotnet", (offline ? "-n dotnet " : "") + "\"" + HostDll + "\"")
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
@@ -149,6 +150,17 @@ namespace Capture.Tests
         /// <summary>The host stand-in's program, built beside these tests in the same configuration.</summary>
         internal static string HostDll => Path.Combine(Root, "stubs", "Host", "bin",
             new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name, "net10.0", "Capture.Host.dll");
+
+        /// <summary>Signed in, the user logs out and the phone loses its network; the PIN kept on the device signs
+        /// in again.</summary>
+        public AppSession SignInOffline(string initials = "SG", string pin = "1234")
+        {
+            Do("menu", "Logout");
+            Do("tap Logout", initials);
+            Restart(offline: true).Do("tap " + initials, "[Login]");
+            Send("type UserPin = " + pin).Do("tap Login", "(menu)");
+            return this;
+        }
 
         static string Root
         {

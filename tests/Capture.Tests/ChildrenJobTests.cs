@@ -108,6 +108,15 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void DiaryOfflineShowsTheNoInternetMessage()
+        {
+            using (var app = new AppSession().SignIn().SignInOffline())
+            {
+                Profile(app, "Olivia Smith").Do("tap View Diary", "** alert: No internet", "Please check your internet connection.");
+            }
+        }
+
+        [Fact]
         public void EachEntryTypeIsAddedOnTheServerAndInTheDiaryThenOneEditedAndOneDeleted()
         {
             using (var app = new AppSession())

@@ -114,6 +114,15 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void OfflineReportsShowTheNoInternetMessage()
+        {
+            using (var app = new AppSession().SignIn().SignInOffline())
+            {
+                app.Send("menu").Do("tap Reports", "** alert: Oops", "No internet");
+            }
+        }
+
+        [Fact]
         public void SettingsAreKeptAndClearCacheSyncsEverythingAgain()
         {
             using (var app = new AppSession().SignIn())

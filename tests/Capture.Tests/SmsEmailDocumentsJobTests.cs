@@ -85,6 +85,15 @@ namespace Capture.Tests
         }
 
         [Fact]
+        public void DocumentsOfflineShowTheNoInternetMessage()
+        {
+            using (var app = new AppSession().SignIn().SignInOffline())
+            {
+                app.Send("menu").Do("tap Documents", "** alert: No internet");
+            }
+        }
+
+        [Fact]
         public void DocumentOpensAndItsAttachmentIsDownloadedIntoTheDownloadFolder()
         {
             using (var app = new AppSession().SignIn())

@@ -122,6 +122,16 @@ namespace Capture.Tests
             throw new Xunit.Sdk.XunitException($"The screen never showed '{string.Join("', '", texts)}'. Output:\n{Output}");
         }
 
+        /// <summary>Waits until the condition on what the server holds comes true (read under the store's lock).</summary>
+        public void Until(Func<bool> condition)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < until; Thread.Sleep(100))
+                lock (Store)
+                    if (condition())
+                        return;
+            throw new Xunit.Sdk.XunitException("The server never got there. Output:\n" + Output);
+        }
+
         /// <summary>Sends a command and waits for the texts.</summary>
         public string Do(string command, params string[] texts) => Send(command).WaitFor(texts);
 

@@ -19,19 +19,6 @@ namespace Capture.Tests
             return app;
         }
 
-        static void Until(AppSession app, Func<bool> done)
-        {
-            var until = DateTime.UtcNow.AddSeconds(60);
-            while (true)
-            {
-                lock (app.Store)
-                    if (done())
-                        return;
-                Assert.True(DateTime.UtcNow < until, "the server never got there. Output:\n" + app.Output);
-                Thread.Sleep(100);
-            }
-        }
-
         static MessageDetail Message(AppSession app, string subject) => app.Store.Organisations[0].Messages.FirstOrDefault(m => m.SubjectText == subject);
 
         static void List(AppSession app, string name, params string[] texts)
@@ -107,7 +94,7 @@ namespace Capture.Tests
                 app.Do("back", "[Send]");
                 app.Do("tap Send", "Staff meeting on Friday");
 
-                Until(app, () => Message(app, "Farm Visit") is var m && m != null && m.ReadOnly && m.Attachments.Count == 1);
+                app.Until(() => Message(app, "Farm Visit") is var m && m != null && m.ReadOnly && m.Attachments.Count == 1);
                 lock (app.Store)
                 {
                     var m = Message(app, "Farm Visit");
@@ -134,16 +121,16 @@ namespace Capture.Tests
                 app.Do("toggle Tom Baker", "(on) Tom Baker");
                 app.Do("tap Done", "Tom; Olivia; ");
                 app.Do("back", "Staff meeting on Friday");
-                Until(app, () => Message(app, "Lunch Menu")?.BodyText == "Please bring wellies." && Message(app, "Lunch Menu").Employees.Count == 1);
+                app.Until(() => Message(app, "Lunch Menu")?.BodyText == "Please bring wellies." && Message(app, "Lunch Menu").Employees.Count == 1);
                 lock (app.Store)
                     Assert.Equal(app.Store.Organisations[0].Employees[1].Id, Message(app, "Lunch Menu").Employees[0]);
                 List(app, "Drafts", "Lunch Menu");
                 app.Do("row 1", "toolbar [Delete]", "Lunch Menu");
                 app.Do("tap Delete", "Yes");
                 app.Do("answer Yes", "Drafts");
-                Until(app, () => Message(app, "Lunch Menu")?.IsDeleted == true);
+                app.Until(() => Message(app, "Lunch Menu")?.IsDeleted == true);
                 List(app, "Drafts", "Drafts");
-                Until(app, () => !app.Screen.Contains("Lunch Menu"));
+                app.Until(() => !app.Screen.Contains("Lunch Menu"));
             }
         }
 
@@ -186,9 +173,9 @@ namespace Capture.Tests
             using (var app = Messaging())
             {
                 app.Do("row 2", "Can you attend?", "meeting-agenda.txt");
-                Until(app, () => Message(app, "Staff meeting on Friday").Recipients[0].Read);
+                app.Until(() => Message(app, "Staff meeting on Friday").Recipients[0].Read);
                 app.Send("tap Download");
-                Until(app, () => app.Output.Contains("[open] http://" + new Uri(app.Store.BaseUrl).Host + "/files/meeting-agenda.txt"));
+                app.Until(() => app.Output.Contains("[open] http://" + new Uri(app.Store.BaseUrl).Host + "/files/meeting-agenda.txt"));
             }
         }
 
@@ -203,7 +190,7 @@ namespace Capture.Tests
                 app.Do("tap Send", "Inbox");
                 var original = Message(app, "Staff meeting on Friday");
                 MessageDetail reply = null;
-                Until(app, () => (reply = app.Store.Organisations[0].Messages.FirstOrDefault(m => m.OriginalMessageId == original.Id)) != null && reply.ReadOnly);
+                app.Until(() => (reply = app.Store.Organisations[0].Messages.FirstOrDefault(m => m.OriginalMessageId == original.Id)) != null && reply.ReadOnly);
                 lock (app.Store)
                 {
                     Assert.Equal("Yes, I will be there.", reply.BodyText);

@@ -25,18 +25,6 @@ namespace Capture.Tests
             return post;
         }
 
-        static void Until(AppSession app, Func<bool> condition)
-        {
-            for (var i = 0; i < 300; i++)
-            {
-                lock (app.Store)
-                    if (condition())
-                        return;
-                Thread.Sleep(100);
-            }
-            throw new Xunit.Sdk.XunitException("never came true. Output:\n" + app.Output);
-        }
-
         [Fact]
         public void TimelineShowsTheVisiblePostsNewestFirstTenThenMoreAsItScrollsAndFiltersThePendingParentPosts()
         {
@@ -60,7 +48,7 @@ namespace Capture.Tests
                     Assert.Contains("GET organisation/listpagedposts", app.Store.Served);
 
                 app.Send("tap 1 pending posts");
-                Until(app, () => app.Screen.Contains("Emma Smith created") && !app.Screen.Contains("2. "));
+                app.Until(() => app.Screen.Contains("Emma Smith created") && !app.Screen.Contains("2. "));
             }
         }
 
@@ -73,9 +61,9 @@ namespace Capture.Tests
                 var user = Org(app).Employees[0].UserId;
 
                 app.Do("tap Like", "2 likes");
-                Until(app, () => Post(app, Painting).UserLikes.Contains(user));
+                app.Until(() => Post(app, Painting).UserLikes.Contains(user));
                 app.Do("tap Like", "1 likes");
-                Until(app, () => !Post(app, Painting).UserLikes.Contains(user));
+                app.Until(() => !Post(app, Painting).UserLikes.Contains(user));
             }
         }
 
@@ -110,7 +98,7 @@ namespace Capture.Tests
 
                 app.Send("type BorderedEditor = Great counting");
                 app.Do("tap button", "Great counting");
-                Until(app, () => comments().Any(c => c.Body == "Great counting"));
+                app.Until(() => comments().Any(c => c.Body == "Great counting"));
 
                 foreach (var refused in new[] { "  \u00a0 ", new string('a', 1501) })
                 {
@@ -128,11 +116,11 @@ namespace Capture.Tests
                 app.Do("answer Edit", "Lovely concentration!");
                 app.Send("type 21 = Lovely concentration, Amelia!");
                 app.Do("tap button", "Lovely concentration, Amelia!");
-                Until(app, () => comments().Any(c => c.Body == "Lovely concentration, Amelia!"));
+                app.Until(() => comments().Any(c => c.Body == "Lovely concentration, Amelia!"));
 
                 app.Do("tap Edit", "Edit options");
                 app.Send("answer Delete");
-                Until(app, () => comments().Count == 2 && !app.Screen.Contains("Amelia!"));
+                app.Until(() => comments().Count == 2 && !app.Screen.Contains("Amelia!"));
             }
         }
 
@@ -149,11 +137,11 @@ namespace Capture.Tests
                 app.Do("tap Dismiss", "2 pending posts");
                 app.Do("row 1", "Do you want to convert this post?");
                 app.Do("tap Never convert post", "1 pending posts");
-                Until(app, () => Post(app, "Baking").WorkflowStatus == PostWorkflowStatus.DeletedByCredentialOwnerWhenProxyPost);
+                app.Until(() => Post(app, "Baking").WorkflowStatus == PostWorkflowStatus.DeletedByCredentialOwnerWhenProxyPost);
 
                 app.Do("row 2", "Do you want to convert this post?", Park);
                 app.Do("tap Convert to organisation post", "{BorderedEntry} Weekend at the park");
-                Until(app, () => Post(app, Park).ConvertedToTeacher);
+                app.Until(() => Post(app, Park).ConvertedToTeacher);
             }
         }
 
@@ -175,7 +163,7 @@ namespace Capture.Tests
                 app.Do("pull", "1. PS | Priya Shah", "Olivia sorted the shells");
                 Assert.Contains("Searching for changes, please wait ...", app.Output);
                 // the changes, then the top posts again
-                Until(app, () => app.Store.Served.SkipWhile(r => r != "POST sync/GetChanges").Contains("GET post/{id}"));
+                app.Until(() => app.Store.Served.SkipWhile(r => r != "POST sync/GetChanges").Contains("GET post/{id}"));
                 app.Do("row 4", "Tallest tower yet");
             }
         }

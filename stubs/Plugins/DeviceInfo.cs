@@ -1,5 +1,5 @@
 // Stand-in for Xam.Plugin.DeviceInfo (not served here): the device as this machine reports it. Its platform is
-// neither Android nor iOS.
+// Android, the head that the host (stubs/Host) plays, as Device.RuntimePlatform there says.
 using System;
 using System.Runtime.InteropServices;
 using Plugin.DeviceInfo.Abstractions;
@@ -40,7 +40,7 @@ namespace Plugin.DeviceInfo
             public string Model => RuntimeInformation.OSDescription;
             public string Version => Environment.OSVersion.Version.ToString();
             public System.Version VersionNumber => Environment.OSVersion.Version;
-            public Platform Platform => Platform.Unknown;
+            public Platform Platform => Platform.Android;
             public Idiom Idiom => Idiom.Desktop;
         }
     }

@@ -122,9 +122,11 @@ namespace Capture.Tests
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CAPTURE_DATA_DIR")))
                 Environment.SetEnvironmentVariable("CAPTURE_DATA_DIR", Path.Combine(Path.GetTempPath(), "capture-tests-" + Guid.NewGuid()));
             LocalStorage.Init();
-            var stripe = Assembly.LoadFrom(AppSession.HostDll).GetType("Capture.Host.StripeHelper");
+            var host = Assembly.LoadFrom(AppSession.HostDll);
+            var stripe = host.GetType("Capture.Host.StripeHelper");
             stripe.GetProperty("Pays").SetValue(null, true);
             DependencyService.RegisterSingleton((IStripeHelper)Activator.CreateInstance(stripe));
+            DependencyService.RegisterSingleton((ILocalise)Activator.CreateInstance(host.GetType("Capture.Host.Localise")));
             XamvvmCore.SetCurrentFactory(new XamvvmFormsFactory(null, XamvvmFormsFactory.RegisteringProperties.PageModelAssembly));
             var server = AppSession.StartServer(out var address);
             var store = (CaptureApi.Store)server.Services.GetService(typeof(CaptureApi.Store));

@@ -28,7 +28,7 @@ namespace Capture.Tests
                 {
                     var c = app.Store.Config;
                     app.Store.Config = new Config(c.BaseUrl, c.OrganisationType, c.Market, c.Features, c.TargetTrees, c.AppSettings, c.RegularExpressions,
-                        c.CommissionPercent, c.CommissionAdditionalFixedAmount, c.VatPercentage, c.PlayStoreVersion, "99.0");
+                        c.CommissionPercent, c.CommissionAdditionalFixedAmount, c.VatPercentage, "99.0", c.AppStoreVersion);
                     app.Store.Served.Clear();
                 }
 

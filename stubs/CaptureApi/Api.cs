@@ -604,7 +604,8 @@ namespace CaptureApi
                 };
                 c.O.PaymentRequests.Add(request);
                 (order.PaymentRequestId, order.OrderStatus) = (request.Id, OrderStatus.Unpaid);
-                return new PaymentIntent("pi_" + request.Id.ToString("N"), "pi_" + request.Id.ToString("N") + "_secret", request.DateCreated, s.Currency, amount, s.BaseUrl + "/");
+                // The bank sends the card's holder back to the shop's return site, which the app knows by its name.
+                return new PaymentIntent("pi_" + request.Id.ToString("N"), "pi_" + request.Id.ToString("N") + "_secret", request.DateCreated, s.Currency, amount, "https://orders-return.example/orders/" + order.Id);
             });
 
             // Diagnostics, and the web portal's single sign-on (the portal's pages themselves are outside the app)

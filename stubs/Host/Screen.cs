@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and touch: it shows the app's pages through TextRenderer,
 // sends the pages' appearing and disappearing as a platform does when the page in front
 // changes, shows the app's alerts and action sheets until they are answered, and carries out
-// touches (tap, type, toggle, pick, swipe, row, pull, scroll, back, menu, answer). The console and the tests make the
+// touches (tap, type, toggle, pick, swipe, row, pull, scroll, back, menu, answer) and a web view's pages (browse). The console and the tests make the
 // same calls.
 using System;
 using System.Collections.Generic;
@@ -223,6 +223,21 @@ namespace Capture.Host
             _dialogs.Remove(dialog);
         });
 
+        /// <summary>The web view on screen goes to this address, as a link or the site's redirect takes it: Navigating, then,
+        /// unless the app cancels, the new page and Navigated.</summary>
+        public void Browse(string url) => Do(() =>
+        {
+            var web = _items.Select(i => i.Target).OfType<WebView>().FirstOrDefault() ?? throw new TouchException("no web view on this screen");
+            var source = new UrlWebViewSource { Url = url };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+            {
+                web.Source = source;
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+            }
+        });
+
         /// <summary>Carries out one console command; false for quit.</summary>
         public bool Run(string line)
         {
@@ -250,12 +265,13 @@ namespace Capture.Host
                 case "back": Back(); break;
                 case "menu": Menu(); break;
                 case "answer": Answer(rest); break;
+                case "browse": Browse(rest); break;
                 case "sleep": Sleep(); break;
                 case "resume": Resume(); break;
                 case "show": Console.WriteLine(Text()); break;
                 case "quit": return false;
                 case "": break;
-                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, swipe TEXT, row N, pull, scroll, back, menu, answer BUTTON, sleep, resume, show, quit");
+                default: throw new TouchException("commands: tap TEXT, type FIELD = VALUE, toggle TEXT, pick TEXT, swipe TEXT, row N, pull, scroll, back, menu, answer BUTTON, browse URL, sleep, resume, show, quit");
             }
             return true;
         }

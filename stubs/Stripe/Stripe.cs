@@ -1,7 +1,8 @@
 // Stand-in for the Stripe client that the Android payment code is built against (Stripe.net 27.24, renamed
 // Stripe_27_24_0; billing, so it is not rebuilt). It reaches no payment service and answers declined: creating a
 // payment method and confirming a payment intent both fail with a StripeException, unless a test's own call has
-// set StandIn.Pays, when the card is taken and the payment goes through with no further action.
+// set StandIn.Pays, when the card is taken and the payment goes through; it asks for the bank's authorisation (a redirect
+// to StandIn.AuthorisationPage) only when a test has set that page too.
 using System;
 using System.Threading.Tasks;
 
@@ -11,6 +12,9 @@ namespace Stripe_27_24_0
     public static class StandIn
     {
         public static bool Pays { get; set; }
+
+        /// <summary>The bank's page where the card's holder authorises a payment; only tests set it.</summary>
+        public static string AuthorisationPage { get; set; }
     }
 
     public static class StripeConfiguration
@@ -125,7 +129,12 @@ namespace Stripe_27_24_0
         public Task<PaymentIntent> ConfirmAsync(string id, PaymentIntentConfirmOptions options)
         {
             PaymentMethodService.Charge();
-            return Task.FromResult(new PaymentIntent { Id = id });
+            var authorise = StandIn.AuthorisationPage == null ? null : new PaymentIntentNextAction
+            {
+                Type = "redirect_to_url",
+                RedirectToUrl = new PaymentIntentNextActionRedirectToUrl { Url = StandIn.AuthorisationPage, ReturnUrl = options.ReturnUrl }
+            };
+            return Task.FromResult(new PaymentIntent { Id = id, NextAction = authorise });
         }
     }
 }

@@ -332,7 +332,7 @@ namespace Capture.Tests
 
                 app.Do("menu", "About");
                 app.Do("tap About", "Diagnostics");
-                app.Do("tap Unknown v", "Url: post/{0}/members/{1} (POST)");
+                app.Do("tap Android v", "Url: post/{0}/members/{1} (POST)");
                 app.Do("tap Retry All Tasks?", "Do you want to retry the failed tasks?");
                 app.Send("answer Yes");
                 Held(app, p => p.Members.ContainsKey(noah.Id));

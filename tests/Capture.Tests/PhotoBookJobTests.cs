@@ -196,6 +196,10 @@ namespace Capture.Tests
                 // 14.99 a book, 3.99 delivery, 20% VAT on both.
                 var summary = app.Do("answer Yes", "Order summary", "Amelia Taylor", "£18.98", "£3.80", "£22.78", "1 Oak Lane", "[Pay]");
                 Assert.Contains("Sarah Green", summary);
+                // The billing stand-in declines the saved card at Pay: its error shows and Pay is there again.
+                app.Do("tap Pay", "Do you want to confirm this order?");
+                app.Do("answer Yes", "Your card was declined.");
+                Assert.DoesNotContain("(busy)", app.Do("answer OK", "[Pay]"));
 
                 app.Do("tap Photo books", "Order photo book");
                 app.Do("back", "[Create order]");
@@ -213,8 +217,10 @@ namespace Capture.Tests
         /// runs the app (through the host's own start and touch calls) in its own process, in a load context of
         /// its own so that its Xamarin.Forms is apart from the other tests'.
         /// </summary>
-        [Fact]
-        public void OrderPaidWithACardTheBillingServiceTakesIsFinalisedAndPaid()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("https://bank.example/authorise")]
+        public void OrderPaidWithACardTheBillingServiceTakesIsFinalisedAndPaid(string bankAuthorisationPage)
         {
             var saved = new[] { "CAPTURE_DATA_DIR", "CAPTURE_BASE_API_URL", "CAPTURE_SYNC_URL" }.ToDictionary(n => n, Environment.GetEnvironmentVariable);
             var dataDir = Directory.CreateTempSubdirectory("capture-").FullName;
@@ -226,6 +232,7 @@ namespace Capture.Tests
                 Environment.SetEnvironmentVariable("CAPTURE_SYNC_URL", "http://127.0.0.20/");
                 var app = new HostInProcess();
                 app.Type("Stripe_27_24_0.StandIn").GetProperty("Pays").SetValue(null, true);
+                app.Type("Stripe_27_24_0.StandIn").GetProperty("AuthorisationPage").SetValue(null, bankAuthorisationPage);
                 app.Start();
                 void Send(string command) => app.Run(command);
                 string Do(string command, params string[] texts)
@@ -248,9 +255,17 @@ namespace Capture.Tests
                 EnterCard(Send, Do);
                 Do("tap Next", "Order summary", "£22.78", "[Pay]");
                 Do("tap Pay", "Do you want to confirm this order?");
-                Do("answer Yes", "Payment successful for order.");
-
                 var store = server.Services.GetRequiredService<CaptureApi.Store>();
+                if (bankAuthorisationPage == null)
+                    Do("answer Yes", "Payment successful for order.");
+                else
+                {
+                    // The bank's page opens; once the holder authorises there, it sends them back to the shop's return site.
+                    Do("answer Yes", "Authorisation", "(web " + bankAuthorisationPage + ")");
+                    lock (store)
+                        Send("browse https://orders-return.example/orders/" + store.Organisations[0].Orders.Single().Id);
+                    Do("show", "Order summary", "£22.78");
+                }
                 lock (store)
                 {
                     var org = store.Organisations[0];

@@ -333,7 +333,18 @@ namespace Capture.Mobile.Views.PhotoBook
                             // organisation's stored card found in Init. A non-empty redirect
                             // address means the bank needs the user to authorise the card before
                             // payment completes.
-                            var confirmPayment = await _stripeService.ConfirmPayment(stripePublicKey, paymentIntent.Id, paymentIntent.ClientSecret, _paymentMethodId, false, paymentIntent.ReturnUrl);
+                            WELVOTO.Mobile.Core.Models.PaymentIntentNextAction confirmPayment;
+                            try
+                            {
+                                confirmPayment = await _stripeService.ConfirmPayment(stripePublicKey, paymentIntent.Id, paymentIntent.ClientSecret, _paymentMethodId, false, paymentIntent.ReturnUrl);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A declined card throws: its error is shown and Pay stays for another try.
+                                DisplayAlertRequest?.Invoke(this, ex.Message);
+                                ShowLoadingPayment = false;
+                                return;
+                            }
 
                             // When there is no redirect, the payment is treated as done. Pay is
                             // then hidden so the same order cannot be submitted a second time from
@@ -362,8 +373,8 @@ namespace Capture.Mobile.Views.PhotoBook
                     }
                 }
                 // Reached on every path that returns normally, including a declined confirmation
-                // and a failed payment. An exception thrown above skips it and leaves the spinner
-                // showing.
+                // and a failed payment. An exception thrown above, other than the card's, skips it
+                // and leaves the spinner showing.
                 ShowLoadingPayment = false;
             });
         }

@@ -18,17 +18,23 @@ namespace Capture.Tests
     public sealed class AppSession : IDisposable
     {
         static int _lastAddress = Environment.ProcessId % 200;
-        readonly string _address, _pickDir;
+        readonly string _address;
         Process _host;
         readonly StringBuilder _output = new StringBuilder();
         readonly string _dataDir;
 
-        public AppSession(string pickDir = null)
+        /// <summary>A 1x1 PNG, as a picture in the gallery.</summary>
+        public static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
+
+        /// <summary>The phone's gallery and files (CAPTURE_PICK_DIR): a pick takes a file from here; none is a cancel.</summary>
+        public string PickDir { get; }
+
+        public AppSession()
         {
             Server = StartServer(out _address);
             Store = Server.Services.GetRequiredService<Store>();
             _dataDir = Directory.CreateTempSubdirectory("capture-").FullName;
-            _pickDir = pickDir;
+            PickDir = Directory.CreateDirectory(Path.Combine(_dataDir, "gallery")).FullName;
             _host = StartHost();
         }
 
@@ -70,8 +76,7 @@ namespace Capture.Tests
             start.Environment["CAPTURE_DATA_DIR"] = _dataDir;
             start.Environment["CAPTURE_BASE_API_URL"] = $"http://{_address}/api/";
             start.Environment["CAPTURE_SYNC_URL"] = $"http://{_address}/";
-            if (_pickDir != null)
-                start.Environment["CAPTURE_PICK_DIR"] = _pickDir;
+            start.Environment["CAPTURE_PICK_DIR"] = PickDir;
             var host = Process.Start(start);
             host.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
             host.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };

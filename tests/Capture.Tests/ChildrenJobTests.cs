@@ -120,66 +120,58 @@ namespace Capture.Tests
         [Fact]
         public void EachEntryTypeIsAddedOnTheServerAndInTheDiaryThenOneEditedAndOneDeleted()
         {
-            var pickDir = Directory.CreateTempSubdirectory("capture-pick-").FullName;
-            File.WriteAllBytes(Path.Combine(pickDir, "a.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
-            try
+            using (var app = new AppSession())
             {
-                using (var app = new AppSession(pickDir))
+                File.WriteAllBytes(Path.Combine(app.PickDir, "a.png"), AppSession.Png);
+                DiaryGeneralEntry painted;
+                lock (app.Store)
+                    app.Store.Organisations[0].Diary.Add(painted = new DiaryGeneralEntry { Id = Guid.NewGuid(), OrganisationMemberId = Olivia(app), DateRecorded = DateTime.UtcNow.AddMinutes(-1),
+                        Description = "Painting", Attachments = { app.Store.Organisations[0].Documents[1].Artifact } });
+                Profile(app.SignIn(), "Olivia Smith").Do("tap View Diary", "Painting");
+                void Add(string tile, string saved, params string[] fill)
                 {
-                    DiaryGeneralEntry painted;
-                    lock (app.Store)
-                        app.Store.Organisations[0].Diary.Add(painted = new DiaryGeneralEntry { Id = Guid.NewGuid(), OrganisationMemberId = Olivia(app), DateRecorded = DateTime.UtcNow.AddMinutes(-1),
-                            Description = "Painting", Attachments = { app.Store.Organisations[0].Documents[1].Artifact } });
-                    Profile(app.SignIn(), "Olivia Smith").Do("tap View Diary", "Painting");
-                    void Add(string tile, string saved, params string[] fill)
-                    {
-                        app.Do("tap " + tile, "[Done]");
-                        foreach (var command in fill)
-                            app.Send(command);
-                        app.Do("tap Done", saved + " entry saved successfully.");
-                        app.Do("answer OK", "[«]");
-                    }
-                    Add("Arrived", "Arrival");
-                    Add("Changed", "Nappy change", "pick Wet");
-                    Add("Food", "Food", "pick Some", "type BorderedEditor = enjoyed the soup");
-                    Add("Sleep", "Sleep", "type Duration = 75");
-                    Add("Departed", "Departure");
-                    app.Do("tap Update", "[Done]");
-                    app.Send("type BorderedEditor = Painted a rainbow");
-                    app.Do("tap Pick Photo from Gallery", "a.png");
-                    app.Do("tap Done", "Update saved successfully.");
-                    var diary = app.Do("answer OK", "Painted a rainbow", "Departed at", "Wet", "ate some food", "slept for 1 hours 15 minutes");
-                    Assert.Contains("Arrived at", diary);
-                    lock (app.Store)
-                        Assert.Equal(7, app.Store.Organisations[0].Diary.Count(d => d.OrganisationMemberId == Olivia(app)));
-                    app.Until(() => app.Store.Organisations[0].Diary.OfType<DiaryGeneralEntry>().Single(d => d.Description == "Painted a rainbow").Attachments.Count == 1);
-
-                    app.Do("tap 4. image", "Painting", "menu.txt", "[Delete]");
-                    app.Do("tap image", "[open] http://");
-                    app.Send("tap X");
-                    app.Do("tap Done", "Update saved successfully.");
+                    app.Do("tap " + tile, "[Done]");
+                    foreach (var command in fill)
+                        app.Send(command);
+                    app.Do("tap Done", saved + " entry saved successfully.");
                     app.Do("answer OK", "[«]");
-                    lock (app.Store)
-                        Assert.Empty(painted.Attachments);
-
-                    app.Do("tap 6. image", "Nappy Change", "[Delete]");
-                    app.Send("pick Soiled");
-                    app.Do("tap Done", "saved successfully.");
-                    app.Do("answer OK", "Soiled");
-                    lock (app.Store)
-                        Assert.Equal(DiaryNappyState.Soiled, app.Store.Organisations[0].Diary.OfType<DiaryNappyEntry>().Single().NappyState);
-
-                    app.Do("tap 5. image", "Arrival", "[Delete]");
-                    app.Do("tap Delete", "Are you sure you want to delete this entry?");
-                    app.Do("answer Yes", "[«]");
-                    Assert.DoesNotContain("Arrived at", app.WaitFor("Departed at"));
-                    lock (app.Store)
-                        Assert.True(app.Store.Organisations[0].Diary.OfType<DiaryArrivalEntry>().Single().IsDeleted);
                 }
-            }
-            finally
-            {
-                Directory.Delete(pickDir, true);
+                Add("Arrived", "Arrival");
+                Add("Changed", "Nappy change", "pick Wet");
+                Add("Food", "Food", "pick Some", "type BorderedEditor = enjoyed the soup");
+                Add("Sleep", "Sleep", "type Duration = 75");
+                Add("Departed", "Departure");
+                app.Do("tap Update", "[Done]");
+                app.Send("type BorderedEditor = Painted a rainbow");
+                app.Do("tap Pick Photo from Gallery", "a.png");
+                app.Do("tap Done", "Update saved successfully.");
+                var diary = app.Do("answer OK", "Painted a rainbow", "Departed at", "Wet", "ate some food", "slept for 1 hours 15 minutes");
+                Assert.Contains("Arrived at", diary);
+                lock (app.Store)
+                    Assert.Equal(7, app.Store.Organisations[0].Diary.Count(d => d.OrganisationMemberId == Olivia(app)));
+                app.Until(() => app.Store.Organisations[0].Diary.OfType<DiaryGeneralEntry>().Single(d => d.Description == "Painted a rainbow").Attachments.Count == 1);
+
+                app.Do("tap 4. image", "Painting", "menu.txt", "[Delete]");
+                app.Do("tap image", "[open] http://");
+                app.Send("tap X");
+                app.Do("tap Done", "Update saved successfully.");
+                app.Do("answer OK", "[«]");
+                lock (app.Store)
+                    Assert.Empty(painted.Attachments);
+
+                app.Do("tap 6. image", "Nappy Change", "[Delete]");
+                app.Send("pick Soiled");
+                app.Do("tap Done", "saved successfully.");
+                app.Do("answer OK", "Soiled");
+                lock (app.Store)
+                    Assert.Equal(DiaryNappyState.Soiled, app.Store.Organisations[0].Diary.OfType<DiaryNappyEntry>().Single().NappyState);
+
+                app.Do("tap 5. image", "Arrival", "[Delete]");
+                app.Do("tap Delete", "Are you sure you want to delete this entry?");
+                app.Do("answer Yes", "[«]");
+                Assert.DoesNotContain("Arrived at", app.WaitFor("Departed at"));
+                lock (app.Store)
+                    Assert.True(app.Store.Organisations[0].Diary.OfType<DiaryArrivalEntry>().Single().IsDeleted);
             }
         }
 

@@ -11,9 +11,9 @@ namespace Capture.Tests
     /// <summary>Staff messaging (issue 16): the shell's lists, compose, read, reply, responses, back to the timeline.</summary>
     public class MessagingJobTests
     {
-        static AppSession Messaging(string pickDir = null)
+        static AppSession Messaging()
         {
-            var app = new AppSession(pickDir).SignIn();
+            var app = new AppSession().SignIn();
             app.Do("menu", "Messaging");
             app.Do("tap Messaging", "Staff meeting on Friday");
             return app;
@@ -79,10 +79,9 @@ namespace Capture.Tests
         [Fact]
         public void QuestionnaireWithAnAttachmentIsSentAndMovesToSent()
         {
-            var pick = Directory.CreateTempSubdirectory("capture-pick-").FullName;
-            File.WriteAllText(Path.Combine(pick, "consent.pdf"), "consent form");
-            using (var app = Messaging(pick))
+            using (var app = Messaging())
             {
+                File.WriteAllText(Path.Combine(app.PickDir, "consent.pdf"), "consent form");
                 Compose(app, "farm visit");
                 AddQuestion(app, "Freeform", "Any allergies?");
                 AddQuestion(app, "Yes No", "Can your child come?");

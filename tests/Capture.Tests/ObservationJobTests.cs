@@ -20,7 +20,7 @@ namespace Capture.Tests
         }
 
         /// <summary>Signs in as Sarah Green and opens a new observation.</summary>
-        static AppSession NewObservation(string pickDir = null) => NewObservation(new AppSession(pickDir).SignIn());
+        static AppSession NewObservation() => NewObservation(new AppSession().SignIn());
 
         /// <summary>The posts the test made (the seeded ones are older).</summary>
         static System.Collections.Generic.IEnumerable<PostDetail> Made(AppSession app) => app.Store.Organisations[0].Posts.Where(p => p.DateCreated > DateTime.UtcNow.AddHours(-1));
@@ -146,34 +146,26 @@ namespace Capture.Tests
         [Fact]
         public void PickedPhotoAndVideoAreUploadedAndARemovedOneLeavesTheServer()
         {
-            var pickDir = Directory.CreateTempSubdirectory("capture-pick-").FullName;
-            try
+            using (var app = NewObservation())
             {
-                using (var app = NewObservation(pickDir))
-                {
-                    // A 1x1 PNG and a few bytes standing for a video, as the gallery would hold them.
-                    File.WriteAllBytes(Path.Combine(pickDir, "a.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
-                    File.WriteAllBytes(Path.Combine(pickDir, "b.mp4"), new byte[64]);
-                    app.Do("tap Add a photo or video", "Pick Photo from Gallery");
-                    app.Do("tap Pick Photo from Gallery", "[Delete]");
-                    app.Do("tap Pick Video from Gallery", "[image] | [image] | [Delete]");
+                // A 1x1 PNG and a few bytes standing for a video, as the gallery would hold them.
+                File.WriteAllBytes(Path.Combine(app.PickDir, "a.png"), AppSession.Png);
+                File.WriteAllBytes(Path.Combine(app.PickDir, "b.mp4"), new byte[64]);
+                app.Do("tap Add a photo or video", "Pick Photo from Gallery");
+                app.Do("tap Pick Photo from Gallery", "[Delete]");
+                app.Do("tap Pick Video from Gallery", "[image] | [image] | [Delete]");
 
-                    var post = Held(app, p => p.Artifacts.Count == 2);
-                    var video = post.Artifacts.Single(a => a.FileType == FileType.Video);
-                    Assert.NotEqual(video.Url, video.ReducedImages[0].Url);
+                var post = Held(app, p => p.Artifacts.Count == 2);
+                var video = post.Artifacts.Single(a => a.FileType == FileType.Video);
+                Assert.NotEqual(video.Url, video.ReducedImages[0].Url);
 
-                    app.Do("tap Delete", "Pick Photo from Gallery");
-                    Held(app, p => p.Artifacts.Count == 1 && p.Artifacts[0].FileType == FileType.Video);
+                app.Do("tap Delete", "Pick Photo from Gallery");
+                Held(app, p => p.Artifacts.Count == 1 && p.Artifacts[0].FileType == FileType.Video);
 
-                    // An empty gallery is a cancel: nothing is added.
-                    File.Delete(Path.Combine(pickDir, "a.png"));
-                    app.Do("tap Pick Photo from Gallery", "Pick Video from Gallery");
-                    app.Do("tap Done", "Add a photo or video (1)");
-                }
-            }
-            finally
-            {
-                Directory.Delete(pickDir, true);
+                // An empty gallery is a cancel: nothing is added.
+                File.Delete(Path.Combine(app.PickDir, "a.png"));
+                app.Do("tap Pick Photo from Gallery", "Pick Video from Gallery");
+                app.Do("tap Done", "Add a photo or video (1)");
             }
         }
 

@@ -63,10 +63,9 @@ namespace Capture.Tests
         [Fact]
         public void EmailFromTheMenuWithAnAttachmentReachesTheServer()
         {
-            var pick = Directory.CreateTempSubdirectory("capture-pick-").FullName;
-            File.WriteAllText(Path.Combine(pick, "dates.txt"), "term dates");
-            using (var app = new AppSession(pick).SignIn())
+            using (var app = new AppSession().SignIn())
             {
+                File.WriteAllText(Path.Combine(app.PickDir, "dates.txt"), "term dates");
                 app.Send("menu").Do("tap Email", "Tag staff");
                 app.Send("pick Sunshine Room");
                 Tag(app, "Tag a child", "All");
@@ -81,7 +80,6 @@ namespace Capture.Tests
                     Assert.Equal("term dates", System.Text.Encoding.UTF8.GetString((byte[])sent["Request"]["upload"][0]));
                 }
             }
-            Directory.Delete(pick, true);
         }
 
         [Fact]

@@ -199,7 +199,7 @@ namespace CaptureApi
                     CreatedByUserAvatar = c.U.Avatar, Type = PostType.Observation, Artifacts = new List<ArtifactSummary>(), Members = new Dictionary<Guid, string>(),
                     Groups = new Dictionary<Guid, string>(), Comments = new List<Comment>(), LinkedObservations = new List<Guid>(), SharedWith = new List<string>(),
                     ProxyPublishOptions = new List<ProxyPublishOption>(), EmployeesToShareWith = new List<Guid>(), EmployeeGroupsToShareWith = new List<Guid>(),
-                    Achievements = new List<AchievementSummary>(), UserLikes = new List<Guid>()
+                    Achievements = new List<AchievementSummary>(), UserLikes = new List<Guid>(), EmployeePublishOption = EmployeePublishOption.AllEmployees
                 };
                 c.O.Posts.Add(post);
                 c.O.Changed(post);
@@ -267,7 +267,7 @@ namespace CaptureApi
             Post("PUT", "comment/{cid}", (c, p) =>
             {
                 var comment = p.Comments.FirstOrDefault(x => x.Id == c.G("cid")) ?? throw new Fail("Post.CommentNotFound");
-                if (comment.UserId != c.U.UserId) throw new Fail("Post.PermissionDeniedToUpdateComment");
+                if (comment.UserId != c.U.UserId && p.CreatedByUserId != c.U.UserId) throw new Fail("Post.PermissionDeniedToUpdateComment");
                 (comment.Body, comment.DateUpdated) = (c.B<Comment>().Body, DateTime.UtcNow);
             });
             Post("DELETE", "comment/{cid}", (c, p) => { if (p.Comments.RemoveAll(x => x.Id == c.G("cid")) == 0) throw new Fail("Post.CommentNotFound"); });
@@ -551,7 +551,7 @@ namespace CaptureApi
                 if (r.DateTo < r.DateFrom) throw new Fail("PhotoBook.DateRangeIsNotValid");
                 return r.MembersPhotoBookIds.Select(pair =>
                 {
-                    var images = c.O.Posts.Where(p => p.Members.ContainsKey(pair.Key) && p.DateRecorded >= r.DateFrom && p.DateRecorded <= r.DateTo)
+                    var images = c.O.Posts.Where(p => p.Members.ContainsKey(pair.Key) && p.DateRecorded >= r.DateFrom && p.DateRecorded < r.DateTo.Date.AddDays(1))
                         .SelectMany(p => p.Artifacts).Where(a => a.FileType == FileType.Image).ToList();
                     if (images.Count == 0) return new CreatePhotoBookResponse { MemberIds = new List<Guid> { pair.Key }, Success = false, Message = "PhotoBook.NoAvailablePosts" };
                     var book = c.O.PhotoBooks.FirstOrDefault(b => b.Id == pair.Value) ?? new PhotoBookDetail { Id = pair.Value ?? Guid.NewGuid(), DateCreated = DateTime.UtcNow, CreatedByUserId = c.U.UserId };
@@ -627,6 +627,8 @@ namespace CaptureApi
             // Sync
             On("POST", "sync/GetLastChangeId", c => Guid.Parse(c.O.Changes.Last().ChangeId));
             On("POST", "sync/GetChanges", c => c.O.ChangesAfter(string.IsNullOrEmpty(c.Body) ? Guid.Empty : c.B<Guid>()));
+            // The backend answers an address that no route serves with its JSON error, as every other error.
+            app.MapFallback("/api/{**path}", () => Program.Error("No HTTP resource was found that matches the request URI.", 404));
         }
 
         /// <summary>Tells a user (not the one acting) that a post was shared with them or commented on.</summary>

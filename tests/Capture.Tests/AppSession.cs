@@ -140,22 +140,24 @@ namespace Capture.Tests
         /// <summary>Sends a command and waits for the texts.</summary>
         public string Do(string command, params string[] texts) => Send(command).WaitFor(texts);
 
-        /// <summary>A fresh install registers this device with the seeded code and comes to the staff picker.</summary>
-        public AppSession Register()
+        /// <summary>A fresh install registers this device with a seeded organisation's code (the nursery's, or the
+        /// pre-school's with neither classes nor curricula) and comes to the staff picker.</summary>
+        public AppSession Register(int organisation = 0)
         {
+            var org = Store.Organisations[organisation];
             WaitFor("[Register device]");
             Do("tap Register device", "[Ready]");
             Do("tap Ready", "Registration code");
             Send("type Device name = Front desk");
-            Send("type Registration code = " + Store.Organisations[0].RegistrationCode);
-            Do("tap Register", "SG", "TB");
+            Send("type Registration code = " + org.RegistrationCode);
+            Do("tap Register", org.Employees.Select(e => $"{e.FirstName[0]}{e.LastName[0]}").ToArray());
             return this;
         }
 
         /// <summary>Registers the device, then signs in as the staff member with these initials (first PIN set).</summary>
-        public AppSession SignIn(string initials = "SG", string pin = "1234")
+        public AppSession SignIn(string initials = "SG", string pin = "1234", int organisation = 0)
         {
-            Register();
+            Register(organisation);
             Do("tap " + initials, "PIN number");
             Send("type UserPin = " + pin);
             Do("tap Confirm PIN", "(menu)");

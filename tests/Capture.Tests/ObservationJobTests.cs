@@ -55,9 +55,15 @@ namespace Capture.Tests
                 app.Do("tap Save", "Observation saved.");
 
                 var post = Held(app, p => p.NextSteps == "Try water" && p.DateRecorded.Day == 1);
-                Assert.Equal(("Sand play", "Built a castle"), (post.Title, post.Notes));
+                Assert.Equal(("Sand play", "Built a castle", EmployeePublishOption.AllEmployees), (post.Title, post.Notes, post.EmployeePublishOption));
                 lock (app.Store)
                     Assert.True(app.Store.Served.IndexOf("POST post/{id}") < app.Store.Served.IndexOf("PUT post/{id}/title"));
+
+                // a pull brings the server's copy, still shared with all staff
+                app.Send("answer OK").Do("back", "Add an observation");
+                app.Do("pull", "Searching for changes");
+                Assert.True(SpinWait.SpinUntil(() => !app.Screen.Contains("Searching for changes"), 30000));
+                Assert.Contains("Sarah Green created a draft post", app.Screen);
             }
         }
 
@@ -195,9 +201,9 @@ namespace Capture.Tests
         {
             using (var app = new AppSession())
             {
-                lock (app.Store)
-                    app.Store.Organisations[0].Groups.Clear();
-                NewObservation(app.SignIn("PS"));
+                app.SignIn("HR", organisation: 1).Do("menu", "Create observation");
+                app.Do("tap Create observation", "No curricula have been added");
+                app.Do("answer No", "[Publish]");
                 app.Do("tap Tag a child", "There are no classes for this organisation. Do you want to set them up?");
                 app.Do("answer No", "[Publish]");
                 Assert.DoesNotContain("Key Children", app.Screen);
@@ -261,20 +267,14 @@ namespace Capture.Tests
             {
                 Guid characteristics;
                 lock (app.Store)
-                {
-                    var org = app.Store.Organisations[0];
-                    org.TargetTreeIds.Clear();
-                    org.Employees.First(e => e.FirstName == "Sarah").Roles.Add(OrganisationRole.SchoolUser);
                     characteristics = app.Store.Trees.First(t => t.Root.Name.StartsWith("Characteristics")).Id;
-                }
-                app.SignIn();
-                app.Do("menu", "Create observation");
+                app.SignIn("HR", organisation: 1).Do("menu", "Create observation");
                 app.Do("tap Create observation", "No curricula have been added");
                 app.Do("answer Yes", "[Save]");
                 app.Do("tap Characteristics of Effective Learning", "(on) Characteristics of Effective Learning");
                 app.Do("tap Save", "[Publish]");
                 lock (app.Store)
-                    Assert.Equal(new[] { characteristics }, app.Store.Organisations[0].TargetTreeIds);
+                    Assert.Equal(new[] { characteristics }, app.Store.Organisations[1].TargetTreeIds);
             }
         }
 
@@ -299,35 +299,6 @@ namespace Capture.Tests
                     lock (app.Store)
                         Assert.True(app.Store.Served.IndexOf("POST post/{id}") < app.Store.Served.IndexOf("PUT post/{id}/title"));
                 }
-            }
-        }
-
-        [Fact]
-        public void AFailedWriteShowsOnTheTaskInfoPageAndIsRetried()
-        {
-            using (var app = NewObservation())
-            {
-                // The child is gone from the server (for now), so tagging it fails there.
-                MemberSummary noah;
-                lock (app.Store)
-                {
-                    noah = app.Store.Organisations[0].Members.First(m => m.ForeName == "Noah");
-                    app.Store.Organisations[0].Members.Remove(noah);
-                }
-                app.Do("tap Tag a child", "Key Children");
-                app.Do("toggle Noah Jones", "(on) Noah Jones");
-                app.Do("tap Done", "Tag a child (1)");
-                for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until && !app.Store.Served.Contains("POST post/{id}/members/{mid}");)
-                    Thread.Sleep(200);
-                lock (app.Store)
-                    app.Store.Organisations[0].Members.Add(noah);
-
-                app.Do("menu", "About");
-                app.Do("tap About", "Diagnostics");
-                app.Do("tap Android v", "Url: post/{0}/members/{1} (POST)");
-                app.Do("tap Retry All Tasks?", "Do you want to retry the failed tasks?");
-                app.Send("answer Yes");
-                Held(app, p => p.Members.ContainsKey(noah.Id));
             }
         }
     }

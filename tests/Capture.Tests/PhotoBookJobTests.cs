@@ -33,6 +33,8 @@ namespace Capture.Tests
             doing("answer OK", new[] { "[Create photo book]" });
             doing("tap Create photo book", new[] { "{Title}", "0 Children(s) Selected" });
             send("type Title = Autumn");
+            // up to the day of Amelia's photo (07 Dec 2026, 10:15): the form sends the To day as its midnight
+            send("type ToDatePicker = 07 Dec 2026");
             doing("tap Modify", new[] { "Amelia Taylor" });
             doing("toggle Amelia Taylor", new[] { "(on) Amelia Taylor" });
             doing("tap Done", new[] { "1 Children Selected" });

@@ -40,7 +40,7 @@ namespace Capture.Tests
         }
 
         [Fact]
-        public void RegistrationCodeIsFourCapitalsAndAnUnknownOneIsRefused()
+        public void RegistrationCodeIsFourCapitalsAndAnUnknownOrEmptyOneIsRefused()
         {
             using (var app = new AppSession())
             {
@@ -49,6 +49,9 @@ namespace Capture.Tests
                 app.Do("tap Ready", "Registration code");
                 app.Do("type Registration code = acr", "{Registration code} ACR\n");
                 app.Do("tap Register", "The registration code is not valid");
+                app.Send("answer OK").Send("type Registration code = ");
+                // no route serves an empty code: the server's error keeps the device on this page
+                app.Do("tap Register", "Device registration failed.");
                 lock (app.Store)
                     Assert.Empty(app.Store.Devices);
 
@@ -182,14 +185,12 @@ namespace Capture.Tests
         {
             using (var app = new AppSession())
             {
-                lock (app.Store)
-                    app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Sarah").Roles.Add(OrganisationRole.PhotoBookCloudEditor);
-                app.Register().Do("tap SG", "PIN number");
+                app.Register().Do("tap LB", "PIN number");
                 app.Send("type UserPin = 1234");
                 app.Do("tap Confirm PIN", "[Accept]");
                 app.Do("tap Accept", "(menu)");
                 lock (app.Store)
-                    Assert.Equal("1", app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Sarah").AcceptedTermsAndConditionsVersion);
+                    Assert.Equal("1", app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Leo").AcceptedTermsAndConditionsVersion);
             }
         }
 

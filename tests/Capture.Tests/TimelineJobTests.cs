@@ -92,8 +92,9 @@ namespace Capture.Tests
         {
             using (var app = new AppSession())
             {
-                app.SignIn().WaitFor(Tower);
-                app.Do("row 3", "Lovely concentration!");
+                // Tom made the post, so he may edit every comment on it
+                app.SignIn("TB").WaitFor(Tower);
+                app.Do("row 1", "Lovely concentration!");
                 var comments = () => Post(app, Tower).Comments;
 
                 app.Send("type BorderedEditor = Great counting");
@@ -111,14 +112,14 @@ namespace Capture.Tests
                 lock (app.Store)
                     Assert.Equal(3, comments().Count);
 
-                // the first Edit is Sarah's own comment
-                app.Do("tap Edit", "Edit options");
+                // the first comment's Edit (after the post's own) is on Sarah's comment
+                app.Do("tap Edit #2", "Edit options");
                 app.Do("answer Edit", "Lovely concentration!");
                 app.Send("type 21 = Lovely concentration, Amelia!");
                 app.Do("tap button", "Lovely concentration, Amelia!");
                 app.Until(() => comments().Any(c => c.Body == "Lovely concentration, Amelia!"));
 
-                app.Do("tap Edit", "Edit options");
+                app.Do("tap Edit #2", "Edit options");
                 app.Send("answer Delete");
                 app.Until(() => comments().Count == 2 && !app.Screen.Contains("Amelia!"));
             }

@@ -59,7 +59,7 @@ namespace Capture.Tests
                 app.Do("tap Register", "Your card was declined.");
                 lock (app.Store)
                 {
-                    Assert.Single(app.Store.Organisations);
+                    Assert.DoesNotContain(app.Store.Organisations, o => o.Details.OrganisationName == "Busy Bees");
                     Assert.Contains("GET config/stripeapipublickey", app.Store.Served);
                     Assert.DoesNotContain(app.Store.Served, s => s.StartsWith("POST organisation"));
                 }

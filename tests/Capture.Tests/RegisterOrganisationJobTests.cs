@@ -16,15 +16,15 @@ namespace Capture.Tests
     /// <summary>Creating an organisation from the welcome page: free plan, paid plan declined or paid, and the form's checks.</summary>
     public class RegisterOrganisationJobTests
     {
-        /// <summary>Fills step 1 with the country given, and goes on to step 2.</summary>
-        static void StepOne(AppSession app, string country)
+        /// <summary>Fills step 1 with the country and organisation name given, and goes on to step 2.</summary>
+        static void StepOne(AppSession app, string country, string name = "Busy Bees")
         {
             app.WaitFor("[Create portal]");
             app.Do("tap Create portal", "{Forename}");
-            foreach (var field in new[] { "Forename = Ann", "Surname = Lee", "Organisation name = Busy Bees", "Email = Ann@Example.com", "Post code = AB1 2CD" })
+            foreach (var field in new[] { "Forename = Ann", "Surname = Lee", "Organisation name = " + name, "Email = Ann@Example.com", "Post code = AB1 2CD" })
                 app.Send("type " + field);
             app.Send("pick " + country);
-            app.Do("tap Next", "busybees", "{Choose a password}");
+            app.Do("tap Next", name.Replace(" ", "").ToLower(), "{Choose a password}");
             app.Send("type Choose a password = secret1");
         }
 
@@ -33,7 +33,10 @@ namespace Capture.Tests
         {
             using (var app = new AppSession())
             {
-                StepOne(app, "United Kingdom");
+                StepOne(app, "United Kingdom", "Little Acorns Nursery");
+                app.Do("tap Register", "This URL is not available.");
+                app.Send("answer OK").Do("tap Back", "{Organisation name} Little Acorns Nursery");
+                app.Send("type Organisation name = Busy Bees").Do("tap Next", "busybees");
                 app.Do("tap Register", "AL", "[+]");
                 lock (app.Store)
                 {

@@ -25,7 +25,7 @@ namespace Capture.Mobile.Services
 
         private readonly ISymmetricKeyAlgorithmProvider _algProvider;
         /// <summary>
-        /// Send command to register a new organisation, returns null if the request fails
+        /// Send command to register a new organisation; the server's refusal is rethrown, so callers must handle exceptions
         /// </summary>
         public async Task<RegisterOrganisationResponse> RegisterOrganisation(RegisterOrganisation command)
         {
@@ -39,8 +39,7 @@ namespace Capture.Mobile.Services
                 }
                 catch (Exception ex)
                 {
-                    //Do nothing just return null to indicate exception
-                    return null;
+                    throw;
                 }
             }
         }

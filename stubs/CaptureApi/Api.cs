@@ -512,6 +512,7 @@ namespace CaptureApi
             On("POST", "paymentrequest/members/recurring", c =>
             {
                 var r = c.B<CreateRecurringPaymentRequestForMembers>();
+                c.O.RecurringPaymentRequests.Add(c.J);
                 Func<int, DateTime> due = r.RecurringPaymentInterval switch
                 {
                     PaymentInterval.Weekly => i => r.DatePaymentDue.AddDays(7 * i),

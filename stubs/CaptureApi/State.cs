@@ -52,6 +52,8 @@ namespace CaptureApi
         public List<DiaryEntryBase> Diary = new List<DiaryEntryBase>();
         public List<MessageDetail> Messages = new List<MessageDetail>();
         public List<PaymentRequestSummaryItem> PaymentRequests = new List<PaymentRequestSummaryItem>();
+        /// <summary>Each recurring series as asked for (its interval, count and reminder days), which the requests above don't carry.</summary>
+        public List<JObject> RecurringPaymentRequests = new List<JObject>();
         public List<JObject> Payments = new List<JObject>();
         public List<PhotoBookDetail> PhotoBooks = new List<PhotoBookDetail>();
         public List<OrderDetail> Orders = new List<OrderDetail>();

@@ -103,6 +103,7 @@ namespace Capture.Tests
                 {
                     var series = app.Store.Organisations[0].PaymentRequests.Where(r => r.Description == "Lunch club").ToList();
                     Assert.Contains("POST paymentrequest/members/recurring", app.Store.Served);
+                    Assert.Equal(2, (int)app.Store.Organisations[0].RecurringPaymentRequests.Single()["RecurringPaymentReminderBeforeDays"]);
                     Assert.Equal(6, series.Count);
                     var dues = series.Select(r => r.DatePaymentDue.Value.Date).Distinct().OrderBy(d => d).ToList();
                     Assert.Equal(new[] { dues[0], dues[0].AddMonths(1), dues[0].AddMonths(2) }, dues);

@@ -460,7 +460,7 @@ namespace Capture.Mobile.Views.Payments
                         // The count has already passed int.TryParse above, so Convert.ToInt32
                         // cannot fail here.
                         var request = new CreateRecurringPaymentRequestForMembers(Request.Description, dueDate, amount,
-                            notes, Convert.ToInt32(Request.NumberofRecurringPayments), _paymentInterval, 0,
+                            notes, Convert.ToInt32(Request.NumberofRecurringPayments), _paymentInterval, Convert.ToInt32(RemainderBeforeDays),
                             selectedMembers, ItemisedCosts, message);
 
                         response = await payment.CreateRecurringPaymentRequestsForMembers(request);

@@ -49,7 +49,7 @@ namespace Capture.Tests
                 PickChildren(app);
                 app.Send("type Payment description = Zoo trip");
                 // Fees are not inclusive: 1.4% and 0.20 go on top of the amount.
-                app.Do("type Amount = 100", "Total: £101.60");
+                app.Do("type Amount = 100", "Transaction fee: £1.60", "Total: £101.60");
                 app.Do("tap Create payment", "The payment request was sent.");
 
                 lock (app.Store)

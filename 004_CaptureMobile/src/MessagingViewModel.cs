@@ -417,12 +417,31 @@ namespace Capture.Mobile
             public MessageDetail Message { get; set; }
         }
 
+        private readonly System.Threading.SemaphoreSlim _prepareSemaphore = new System.Threading.SemaphoreSlim(1, 1);
+
+        /// <summary>
+        /// Rebuilds one at a time: a pull's rebuild and the store's change rebuilds each reset
+        /// Messages and Replies and then await, so side by side they would add to each other's lists.
+        /// </summary>
+        async Task PrepareInboxItems()
+        {
+            await _prepareSemaphore.WaitAsync();
+            try
+            {
+                await BuildInboxItems();
+            }
+            finally
+            {
+                _prepareSemaphore.Release();
+            }
+        }
+
         /// <summary>
         /// Builds the summaries for the current ListType. HeadingText is set here and then read
         /// back below to choose between DateSent and DateCreated, so the heading strings and the
         /// branches that compare against them must change together.
         /// </summary>
-        async Task PrepareInboxItems()
+        async Task BuildInboxItems()
         {
             var employees = App.State.Employees;
             var avatarService = new UserAvatarInitial();

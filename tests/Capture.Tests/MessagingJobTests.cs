@@ -66,7 +66,9 @@ namespace Capture.Tests
                         MessageType = MessageType.Message, SubjectText = "New rota", BodyText = "See the board.", DateSent = DateTime.UtcNow, ReadOnly = true, Recipients = rota.Recipients
                     });
                 }
-                app.Do("pull", "Priya Shah | New rota");
+                // A pull lists each message once.
+                var pulled = app.Do("pull", "Priya Shah | New rota");
+                Assert.Single(pulled.Split('\n'), l => l.Contains("Staff meeting on Friday"));
                 List(app, "Sent", "Sarah Green | Farm trip");
                 Assert.DoesNotContain("Staff meeting", app.Screen);
                 List(app, "Drafts", "Drafts");

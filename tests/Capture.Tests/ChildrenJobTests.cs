@@ -37,6 +37,8 @@ namespace Capture.Tests
                 var screen = app.Do("tap My Key Children", "Olivia Smith", "Noah Jones");
                 Assert.DoesNotContain("Amelia Taylor", screen);
                 Assert.DoesNotContain("No key children added", screen);
+                app.Do("tap Reports", "/portal/littleacornsnursery/#compilereports)");
+                app.Do("back", "Olivia Smith", "Noah Jones");
 
                 app.Do("pick Sunshine Room", "Amelia Taylor", "George Wilson");
                 app.Do("tap Amelia Taylor", "Amelia Taylor", "23rd November 2021");

@@ -49,7 +49,7 @@ namespace Capture.Tests
                 PickChildren(app);
                 app.Send("type Payment description = Zoo trip");
                 // Fees are not inclusive: 1.4% and 0.20 go on top of the amount.
-                app.Do("type Amount = 100", "Total: £101.60");
+                app.Do("type Amount = 100", "Transaction fee: £1.60", "Total: £101.60");
                 app.Do("tap Create payment", "The payment request was sent.");
 
                 lock (app.Store)
@@ -103,6 +103,7 @@ namespace Capture.Tests
                 {
                     var series = app.Store.Organisations[0].PaymentRequests.Where(r => r.Description == "Lunch club").ToList();
                     Assert.Contains("POST paymentrequest/members/recurring", app.Store.Served);
+                    Assert.Equal(2, (int)app.Store.Organisations[0].RecurringPaymentRequests.Single()["RecurringPaymentReminderBeforeDays"]);
                     Assert.Equal(6, series.Count);
                     var dues = series.Select(r => r.DatePaymentDue.Value.Date).Distinct().OrderBy(d => d).ToList();
                     Assert.Equal(new[] { dues[0], dues[0].AddMonths(1), dues[0].AddMonths(2) }, dues);

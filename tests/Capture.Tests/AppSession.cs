@@ -43,8 +43,8 @@ namespace Capture.Tests
         {
             while (true)
             {
-                // Test runs side by side each take a free loopback address.
-                address = "127.0.0." + (2 + Interlocked.Increment(ref _lastAddress) % 250);
+                // Test runs side by side each take a free loopback address, above those that other tests fix (.20, .77).
+                address = "127.0.0." + (100 + Interlocked.Increment(ref _lastAddress) % 150);
                 try
                 {
                     return Program.Start($"http://{address}:80", Path.Combine(AppContext.BaseDirectory, "seed.json"));

@@ -37,7 +37,7 @@ namespace Capture.Mobile.Services
                 {
                     return await client.GetAsync<RegisterOrganisationResponse, RegisterOrganisation>(url, HttpMethod.Post, command, command.DeviceId);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     throw;
                 }

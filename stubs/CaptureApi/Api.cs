@@ -288,7 +288,7 @@ namespace CaptureApi
                 var e = c.O.Employees.FirstOrDefault(x => x.Id == c.G("eid")) ?? throw new Fail("Post.EmployeeNotFound");
                 if (p.EmployeesToShareWith.Contains(e.Id)) throw new Fail("Post.EmployeeShareAlreadyAssigned");
                 p.EmployeesToShareWith.Add(e.Id);
-                p.EmployeePublishOption |= EmployeePublishOption.IndividualEmployees;
+                p.EmployeePublishOption = p.EmployeePublishOption & ~EmployeePublishOption.AllEmployees | EmployeePublishOption.IndividualEmployees;
                 Notify(c, p, e.UserId, NotificationType.Shared);
             });
             Post("DELETE", "sharewithemployees/employees/{eid}", (c, p) =>
@@ -300,7 +300,7 @@ namespace CaptureApi
             {
                 if (p.EmployeeGroupsToShareWith.Contains(c.G("gid"))) throw new Fail("Post.GroupShareAlreadyAssigned");
                 p.EmployeeGroupsToShareWith.Add(c.G("gid"));
-                p.EmployeePublishOption |= EmployeePublishOption.EmployeesInGroup;
+                p.EmployeePublishOption = p.EmployeePublishOption & ~EmployeePublishOption.AllEmployees | EmployeePublishOption.EmployeesInGroup;
                 foreach (var e in c.O.Employees.Where(e => e.GroupIds.Contains(c.G("gid")))) Notify(c, p, e.UserId, NotificationType.Shared);
             });
             Post("DELETE", "sharewithemployees/groups/{gid}", (c, p) =>

@@ -250,7 +250,7 @@ namespace Capture.Tests
                 app.Do("tap Shared With All employees", "Share post with employees");
                 app.Do("pick Employees In Group", "Rainbow Room");
                 app.Do("toggle Rainbow Room", "(on) Rainbow Room");
-                Held(app, p => p.EmployeeGroupsToShareWith.Contains(rainbow));
+                Held(app, p => p.EmployeeGroupsToShareWith.Contains(rainbow) && p.EmployeePublishOption == EmployeePublishOption.EmployeesInGroup);
                 app.Do("pick All In Group", "Tom Baker");
                 app.Do("toggle Tom Baker", "(on) Tom Baker");
                 Held(app, p => p.EmployeesToShareWith.Contains(tom));

@@ -213,6 +213,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 					Initials = initals,
 					AvatarBackground = teacherDefaultColour,
 					SharedEmployeeSummaries = employees.Where(x => post.EmployeesToShareWith.Contains(x.Id)).ToList(),
+					SharedWithEmployeesGroups = App.State.GroupSummaries.Where(x => post.EmployeeGroupsToShareWith?.Contains(x.Id) == true).ToList(),
 					PendingOperations = post.PendingOperations,
 					PendingUploads = post.PendingUploads,
 					UploadProgress = post.UploadProgress,

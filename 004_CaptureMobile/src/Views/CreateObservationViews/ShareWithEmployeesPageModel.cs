@@ -185,19 +185,19 @@ namespace Capture.Mobile.Views.CreateObservationViews
             CurrentPost = await post.PostDetailReadModelToPostViewModel(_employeeStore);
             _publishOption = post.EmployeePublishOption;
 
+            // Labels are only set once; later updates do not replace the collection even if the
+            // key people suffix would change.
+            if (ReadablePublishOptions == null)
+            {
+                ReadablePublishOptions = new ObservableCollection<string>(lstEmployeePublishOptions);
+            }
+
             var elementIndex = PublishOptions.IndexOf(post.EmployeePublishOption.ToString());
             // Index 0 is never assigned here, so SelectedItem keeps its default of 0 for the first
             // option.
             if (elementIndex > 0)
             {
                 SelectedItem = elementIndex;
-            }
-
-            // Labels are only set once; later updates do not replace the collection even if the
-            // key people suffix would change.
-            if (ReadablePublishOptions == null)
-            {
-                ReadablePublishOptions = new ObservableCollection<string>(lstEmployeePublishOptions);
             }
 
             // Adds the key people note when any member lists at least one key person.

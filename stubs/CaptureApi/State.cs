@@ -121,6 +121,7 @@ namespace CaptureApi
             s.FilesDir = Path.Combine(Path.GetTempPath(), "CaptureApi-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(s.FilesDir);
             s.Config.BaseUrl ??= s.BaseUrl + "/portal/{0}/";
+            s.Config.AppSettings.TryAdd("TandCNurseryUrl", s.FileUrl("terms.html"));
             foreach (var f in s.Files)
             {
                 var path = Path.Combine(s.FilesDir, f.Key);

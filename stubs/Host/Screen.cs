@@ -1,11 +1,13 @@
 // Stand-in for the phone's screen and touch: it shows the app's pages through TextRenderer,
 // sends the pages' appearing and disappearing as a platform does when the page in front
 // changes, shows the app's alerts and action sheets until they are answered, and carries out
-// touches (tap, type, toggle, pick, swipe, row, pull, scroll, back, menu, answer) and a web view's pages (browse). The console and the tests make the
-// same calls.
+// touches (tap, type, toggle, pick, swipe, row, pull, scroll, back, menu, answer) and a web view's pages (browse), and loads the address
+// that the app sets on a web view. The console and the tests make the same calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -13,7 +15,10 @@ namespace Capture.Host
 {
     public sealed class Screen : IDisposable
     {
+        static readonly HttpClient Http = new HttpClient();
         readonly List<object> _dialogs = new List<object>();
+        readonly HashSet<WebView> _webViews = new HashSet<WebView>();
+        UrlWebViewSource _browsed;
         List<Page> _live = new List<Page>();
         List<Item> _items = new List<Item>();
         string _text = "";
@@ -233,10 +238,42 @@ namespace Capture.Host
             ((IWebViewController)web).SendNavigating(navigating);
             if (!navigating.Cancel)
             {
+                _browsed = source;
                 web.Source = source;
                 ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
             }
         });
+
+        /// <summary>The web view loads the address that the app sets, as a phone's does: Navigating, then, unless the app cancels,
+        /// the page is fetched off the main thread and Navigated tells whether it answered (unless the view has gone on meanwhile).</summary>
+        void Load(WebView web)
+        {
+            if (!(web.Source is UrlWebViewSource source) || source == _browsed || string.IsNullOrWhiteSpace(source.Url))
+            {
+                return;
+            }
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, source.Url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (navigating.Cancel)
+            {
+                return;
+            }
+            Task.Run(async () =>
+            {
+                var result = WebNavigationResult.Failure;
+                try
+                {
+                    using (var response = await Http.GetAsync(source.Url, HttpCompletionOption.ResponseHeadersRead))
+                        result = response.IsSuccessStatusCode ? WebNavigationResult.Success : WebNavigationResult.Failure;
+                }
+                catch (Exception) { }
+                Loop.Post(() =>
+                {
+                    if (web.Source == source)
+                        ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, result));
+                });
+            });
+        }
 
         /// <summary>Carries out one console command; false for quit.</summary>
         public bool Run(string line)
@@ -497,6 +534,11 @@ namespace Capture.Host
                 shown = after;
             }
             _items = shown.Count > 0 ? TextRenderer.Render(shown) : new List<Item>();
+            foreach (var web in _items.Select(i => i.Target).OfType<WebView>().Where(_webViews.Add).ToList())
+            {
+                web.PropertyChanged += (sender, e) => { if (e.PropertyName == WebView.SourceProperty.PropertyName) Load(web); };
+                Load(web);
+            }
             var lines = _items.Select(i => i.Line).Where(l => l != null).ToList();
             foreach (var dialog in _dialogs)
             {

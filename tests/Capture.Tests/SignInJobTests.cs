@@ -187,7 +187,8 @@ namespace Capture.Tests
             {
                 app.Register().Do("tap LB", "PIN number");
                 app.Send("type UserPin = 1234");
-                app.Do("tap Confirm PIN", "[Accept]");
+                app.Do("tap Confirm PIN", "[Accept]", "(web " + app.Store.FileUrl("terms.html") + ")");
+                Assert.True(SpinWait.SpinUntil(() => !app.Screen.Contains("(busy)"), 60000), app.Output);
                 app.Do("tap Accept", "(menu)");
                 lock (app.Store)
                     Assert.Equal("1", app.Store.Organisations[0].Employees.Single(e => e.FirstName == "Leo").AcceptedTermsAndConditionsVersion);

@@ -32,7 +32,7 @@ namespace App.Droid.CustomRenderers
                 Control.SetBackground(gd);
                 if (Control.InputType == Android.Text.InputTypes.ClassText)
                 {
-                    Control.InputType = Android.Text.InputTypes.TextFlagCapWords;
+                    Control.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapWords;
                 }
 
                 // Padding is in raw pixels: 20 on the left and 15 on the other sides, which keeps

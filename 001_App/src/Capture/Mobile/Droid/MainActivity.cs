@@ -293,7 +293,9 @@ namespace Capture.Mobile.Droid
             }
             // Starting the alarm
             AlarmManager manager = (AlarmManager)GetSystemService(AlarmService);
-            PendingIntent pendingIntent = PendingIntent.GetService(this, 0, _periodicServiceIntent, PendingIntentFlags.CancelCurrent);
+            PendingIntent pendingIntent = Build.VERSION.SdkInt >= BuildVersionCodes.O
+                ? PendingIntent.GetForegroundService(this, 0, _periodicServiceIntent, PendingIntentFlags.CancelCurrent)
+                : PendingIntent.GetService(this, 0, _periodicServiceIntent, PendingIntentFlags.CancelCurrent);
             // A trigger time of 0 is already in the past, so the first run fires at once. The
             // service then repeats every 90,000 ms (90 s). Rtc alarms do not wake a sleeping
             // device.

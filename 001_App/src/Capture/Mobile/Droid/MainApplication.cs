@@ -41,7 +41,8 @@ namespace Capture.Mobile.Droid
         }
         public void OnActivityDestroyed(Android.App.Activity activity)
         {
-            CrossCurrentActivity.Current.Activity = activity;
+            if (CrossCurrentActivity.Current.Activity == activity)
+                CrossCurrentActivity.Current.Activity = null;
         }
         public void OnActivityPaused(Android.App.Activity activity)
         {

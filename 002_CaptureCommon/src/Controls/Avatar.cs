@@ -163,7 +163,13 @@ namespace Capture.Common.Controls
 				_label.IsVisible = true;
 
 				_cardView.Content = _label;
-				Content = _cardView;
+				if (Content == _profileImage)
+				{
+					_profileImage.HeightRequest = _profileImage.WidthRequest = WidthRequest;
+					_label.IsVisible = false;
+				}
+				else
+					Content = _cardView;
 			}
 
 			if (propertyName == "ProfileAvatar")

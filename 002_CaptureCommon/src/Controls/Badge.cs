@@ -83,7 +83,8 @@ namespace Capture.Common.Controls
 
                 // Both children fill the whole layout through proportional bounds. The label is
                 // added after the box, so it draws on top.
-                Children.Add(_box, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
+                if (!Children.Contains(_box))
+                    Children.Add(_box, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 
                 _label.SetBinding(Label.TextProperty, new Binding("Text"));
                 _label.BindingContext = this;
@@ -96,7 +97,8 @@ namespace Capture.Common.Controls
                 _label.Margin = new Thickness(0, 0, 0, 0);
                 _label.IsVisible = true;
 
-                Children.Add(_label, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
+                if (!Children.Contains(_label))
+                    Children.Add(_label, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
             }
 
             base.OnPropertyChanged(propertyName);

@@ -180,7 +180,7 @@ namespace Capture.Common.Controls {
         public static readonly BindableProperty SelectedMembersProperty = BindableProperty.Create(propertyName: nameof(SelectedMembers),
             returnType: typeof(List<Guid>),
             declaringType: typeof(MemberSelection),
-            defaultValue: new List<Guid>(),
+            defaultValueCreator: b => new List<Guid>(),
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: ItemsChanged);
 
@@ -229,23 +229,23 @@ namespace Capture.Common.Controls {
                 o.PropertyChanged += (s, e) => {
                     if (e.PropertyName != nameof(WrappedSelection<MemberSummary>.IsSelected)) return;
 
-                    // Assigning a new list raises ItemsChanged, which rebuilds the wrapped rows.
-                    if (SelectedMembers == null) {
-                        SelectedMembers = new List<Guid>();
-                    }
+                    // Assigning a new list raises ItemsChanged, which rebuilds the wrapped rows, so
+                    // it is assigned only once the ID is in it.
+                    var selected = SelectedMembers ?? new List<Guid>();
 
                     WrappedSelection<MemberSummary> ms = (WrappedSelection<MemberSummary>)s;
 
                     if (ms.IsSelected) {
                         // The Any check keeps each ID in the list at most once, and the command
                         // fires only on a real change.
-                        if (!SelectedMembers.Any(x => x == ms.Item.Id)) {
-                            SelectedMembers.Add(ms.Item.Id);
+                        if (!selected.Any(x => x == ms.Item.Id)) {
+                            selected.Add(ms.Item.Id);
+                            SelectedMembers = selected;
                             OnMemberAdded?.Execute(ms.Item);
                         }
                     } else {
-                        if (SelectedMembers.Any(x => x == ms.Item.Id)) {
-                            SelectedMembers.Remove(ms.Item.Id);
+                        if (selected.Any(x => x == ms.Item.Id)) {
+                            selected.Remove(ms.Item.Id);
                             OnMemberRemoved?.Execute(ms.Item);
                         }
                     }

@@ -34,7 +34,6 @@ namespace Capture.Common.Controls
 
                 _isSelected = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsSelected)));
-                PropertyChanged(this, new PropertyChangedEventArgs(nameof(IsSelected)));
             }
         }
 

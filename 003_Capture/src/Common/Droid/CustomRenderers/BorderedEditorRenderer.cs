@@ -40,7 +40,7 @@ namespace Capture.Common.Droid.CustomRenderers
                 Control.SetBackground(gradientDrawable);
                 if (Control.InputType == Android.Text.InputTypes.ClassText)
                 {
-                    Control.InputType = Android.Text.InputTypes.TextFlagCapWords;
+                    Control.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapWords;
                 }
 
                 // Padding comes from the element and is cut to whole pixels, e.g. 12.7 becomes 12.

@@ -41,11 +41,11 @@ namespace Capture.Common.Droid.CustomRenderers
                 }
 
                 Control.SetBackground(gradientDrawable);
-                // Only the plain text class is changed. The new input type carries just the
-                // cap-words flag, and numeric or password types are left as they are.
+                // Only the plain text class is changed. The new input type keeps the text class
+                // and adds the cap-words flag, and numeric or password types are left as they are.
                 if (Control.InputType == Android.Text.InputTypes.ClassText)
                 {
-                    Control.InputType = Android.Text.InputTypes.TextFlagCapWords;
+                    Control.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapWords;
                 }
 
                 // Padding is in raw pixels. The left side is wider to clear the rounded end.

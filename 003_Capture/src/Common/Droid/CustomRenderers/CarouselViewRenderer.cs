@@ -22,7 +22,7 @@ namespace Capture.Common.Droid.CustomRenderers
             // Down counts as well. The first event only records the position.
             if (ev.Action == MotionEventActions.Move || ev.Action == MotionEventActions.Up || ev.Action == MotionEventActions.Down)
             {
-                if (_moving)
+                if (_moving && ev.Action != MotionEventActions.Down)
                 {
                     if (Math.Abs(ev.RawX - _prevX) > Math.Abs(ev.RawY - _prevY))
                     {

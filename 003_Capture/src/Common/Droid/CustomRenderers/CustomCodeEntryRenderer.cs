@@ -34,7 +34,7 @@ namespace Capture.Common.Droid.CustomRenderers
                 Control.SetBackground(gradientDrawable);
                 if (Control.InputType == Android.Text.InputTypes.ClassText)
                 {
-                    Control.InputType = Android.Text.InputTypes.TextFlagCapWords;
+                    Control.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapWords;
                 }
 
                 Control.SetPadding(20, 15, 15, 15);

@@ -30,7 +30,7 @@ namespace Capture.Common.Droid.CustomRenderers
         {
             if (ev.Action == MotionEventActions.Move || ev.Action == MotionEventActions.Up || ev.Action == MotionEventActions.Down)
             {
-                if (_moving)
+                if (_moving && ev.Action != MotionEventActions.Down)
                 {
                     // The test is strict, so equal horizontal and vertical moves leave
                     // interception with the parent.

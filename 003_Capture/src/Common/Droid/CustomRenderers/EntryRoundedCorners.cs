@@ -39,7 +39,7 @@ namespace Capture.Common.Droid.CustomRenderers
                 Control.SetBackground(gradientDrawable);
                 if (Control.InputType == Android.Text.InputTypes.ClassText)
                 {
-                    Control.InputType = Android.Text.InputTypes.TextFlagCapWords;
+                    Control.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapWords;
                 }
 
                 // Padding is in raw pixels; the left side is wider to clear the rounded end.

@@ -41,9 +41,12 @@ namespace Capture.Mobile.Droid.CustomRenderers
 
             // These actions read the field when they run, so they act on whichever native view it
             // holds at that moment, not necessarily the one created below.
-            e.NewElement.StopAction = () => { _videoview.StopPlayback(); };
-            e.NewElement.PauseAction = () => { _videoview.Pause(); };
-            e.NewElement.PlayAction = () => { Play(_currentFileSource); };
+            if (e.NewElement != null)
+            {
+                e.NewElement.StopAction = () => { _videoview.StopPlayback(); };
+                e.NewElement.PauseAction = () => { _videoview.Pause(); };
+                e.NewElement.PlayAction = () => { Play(_currentFileSource); };
+            }
 
             // A new native view and controller are created on every element change.
             _videoview = new AVideoView(Context);

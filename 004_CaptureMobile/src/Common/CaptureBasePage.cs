@@ -58,9 +58,9 @@ namespace Capture.Mobile.Common
 
             var pageModel = this.GetPageModel();
 
-            // No null check here, unlike OnAppearing, so a page without a model throws on
+            // As in OnAppearing, a page without a model has nothing to notify on
             // disappearing.
-            pageModel.OnNavigateAway();
+            pageModel?.OnNavigateAway();
         }
     }
 }

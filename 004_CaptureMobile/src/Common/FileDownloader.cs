@@ -44,10 +44,12 @@ namespace Capture.Mobile.Common
             while (download)
             {
                 // Polls every two seconds; the loop ends on completed, cancelled or failed, and
-                // the file is opened in all three cases.
+                // the file is opened only when completed.
                 await Task.Delay(2000);
                 download = IsDownloading(file);
             }
+
+            if (file.Status != DownloadFileStatus.COMPLETED) return;
 
             await Launcher.OpenAsync(new OpenFileRequest { File = new ReadOnlyFile(filename) });
         }

@@ -95,6 +95,7 @@ namespace Capture.Mobile.Controls
 
             // One-way because the label only shows the badge text.
             Label.SetBinding(Label.TextProperty, new Binding("Text", BindingMode.OneWay, source: this));
+            Label.SetBinding(Label.FontSizeProperty, new Binding("FontSize", BindingMode.OneWay, source: this));
             this.Children.Add(Label, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 
             // The converter takes the width as it is now, so a WidthRequest set later does not

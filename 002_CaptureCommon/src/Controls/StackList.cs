@@ -84,7 +84,7 @@ BindableProperty.Create("ItemTemplate", typeof(DataTemplate), typeof(StackList),
 		private void BuildLayout()
 		{
 			Children.Clear();
-			if (this.ItemsSource != null)
+			if (this.ItemsSource != null && ItemTemplate != null)
 			{
 				// A DataTemplateSelector picks the template per item; otherwise one template
 				// serves all.

@@ -104,7 +104,7 @@ namespace Capture.Mobile
         {
             if (targets)
             {
-                await LoadTargets();
+                await LoadTargets(true);
             }
 
             if (membersAndGroups)

@@ -84,6 +84,7 @@ namespace Capture.Mobile.Services
                 var localPins = await LocalStorage.GetSingleValueByKeyAsync<Dictionary<string, byte[]>>("UserPins");
                 if (localPins == null || !localPins.ContainsKey(id))
                 {
+                    response = response ?? new UserLoginViewModel();
                     response.ErrorMessage = AppResources.LoginOfflineNoPin;
                     return response;
                 }

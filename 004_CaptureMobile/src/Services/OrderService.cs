@@ -69,10 +69,8 @@ namespace Capture.Mobile.Services
                 try
                 {
 
-                    // The bool in the reply is read but ignored; success reflects only the absence
-                    // of an exception.
-                    await client.GetAsync<bool, CreateAddress>(url, HttpMethod.Post, address, orderId.ToString());
-                    success = true;
+                    // success reflects the bool in the reply.
+                    success = await client.GetAsync<bool, CreateAddress>(url, HttpMethod.Post, address, orderId.ToString());
                 }
                 catch (Exception)
                 {
@@ -95,8 +93,7 @@ namespace Capture.Mobile.Services
 
                     // organisationId fills {0} and orderId fills {1}. paymentDescription is passed
                     // as a third segment, but the template has no {2} placeholder.
-                    await client.GetAsync<bool>(url, HttpMethod.Post, organisationId.ToString(), orderId.ToString(), paymentDescription);
-                    success = true;
+                    success = await client.GetAsync<bool>(url, HttpMethod.Post, organisationId.ToString(), orderId.ToString(), paymentDescription);
                 }
                 catch (Exception)
                 {

@@ -443,9 +443,8 @@ namespace Capture.Mobile.Services
                 //(Verify if the user that is trying to recover the artifact is the post owner)
                 if (postDetail == null || postDetail.CreatedByUserId != DeviceSettings.Instance.UserId) continue;
 
-                // Throws if Artifacts is null; unlike CheckPostStatusAndDelete, nothing guards
-                // that here.
-                var artifactSummary = postDetail.Artifacts.FirstOrDefault(artifact => artifact.Id == artifactId);
+                // A null Artifacts list is treated as having no matching artifact.
+                var artifactSummary = postDetail.Artifacts?.FirstOrDefault(artifact => artifact.Id == artifactId);
                 // Already recovered or uploaded: a remote Url, or a local Url whose file still
                 // exists, means the post already points at a usable copy. A null Url would throw
                 // on StartsWith.

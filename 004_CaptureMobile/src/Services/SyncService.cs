@@ -216,13 +216,14 @@ namespace Capture.Mobile.Services
                         foreach (var groupId in groupMembersInState.Keys.ToList())
                         {
                             var groupMembers = groupMembersInState[groupId];
-                            if (groupMembers.Any(x => x.Id == member.Id))
+                            var hadMember = groupMembers.Any(x => x.Id == member.Id);
+                            if (hadMember)
                             {
                                 groupMembers = groupMembers.Where(x => x.Id != member.Id).ToList();
                             }
-                            // This adds the member to every group in the map, not only to groups
-                            // that already held the member.
-                            if (!member.IsDeleted)
+                            // The member is added back only to groups that already held the
+                            // member.
+                            if (!member.IsDeleted && hadMember)
                             {
                                 groupMembers.Add(member);
                             }

@@ -90,9 +90,11 @@ namespace Capture.Mobile.State.Employees
             var delegateItem = GetItem(ev.Employee.Id);
             if (delegateItem == null)
             {
-                // A new item is added even if it is flagged deleted, because the deleted check
-                // runs only for ids already held.
-                AddItem(ev.Employee);
+                // A new item is added only when it is not flagged deleted.
+                if (!ev.Employee.IsDeleted)
+                {
+                    AddItem(ev.Employee);
+                }
             }
             else
             {

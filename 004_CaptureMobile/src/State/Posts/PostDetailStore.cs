@@ -308,7 +308,7 @@ namespace Capture.Mobile.State.Posts
 
                         // Check if Uploaded
                         // if Artifacts.Url hosted then clear pendingartifacts  if count matches to ensure no dupes
-                        if (ev.Post.Artifacts is object && lookup.Uploads.Count == ev.Post.Artifacts.Count)
+                        if (ev.Post.Artifacts is object && lookup.Uploads is object && lookup.Uploads.Count == ev.Post.Artifacts.Count)
                         {
                             if (ev.Post.Artifacts.All(artifact => artifact.Url.StartsWith("http")))
                             {

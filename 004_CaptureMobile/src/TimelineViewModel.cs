@@ -200,10 +200,15 @@ namespace Capture.Mobile
 
                     IsRefreshing = true;
 
-                    await PopulatePostList();
-
-                    IsRefreshing = false;
-                    hasMore = true;
+                    try
+                    {
+                        await PopulatePostList();
+                    }
+                    finally
+                    {
+                        IsRefreshing = false;
+                        hasMore = true;
+                    }
                 });
             }
         }

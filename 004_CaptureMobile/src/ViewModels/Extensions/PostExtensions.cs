@@ -218,7 +218,7 @@ namespace Capture.Mobile.ViewModels.Extensions
 					PendingUploads = post.PendingUploads,
 					UploadProgress = post.UploadProgress,
 					UserLikes = post.UserLikes ?? new List<Guid>(),
-					LikeIcon = post.UserLikes != null && post.UserLikes.Contains(CaptureSettings.Instance.LoggedInUser.UserId) ? ResourceImage.LikeIcon : ResourceImage.LikedIcon
+					LikeIcon = post.UserLikes != null && post.UserLikes.Contains(CaptureSettings.Instance.LoggedInUser.UserId) ? ResourceImage.LikedIcon : ResourceImage.LikeIcon
 				};
 			}
 			catch (Exception)

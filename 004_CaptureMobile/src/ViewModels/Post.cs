@@ -448,20 +448,19 @@ namespace Capture.Mobile.ViewModels
 		    else
 		    {
 			    // Then check for groups
-                if (SharedWithEmployeesGroups != null)
+                if (SharedWithEmployeesGroups != null && SharedWithEmployeesGroups.Any())
                 {
-                    // label is empty here, so this yields "Shared With  " plus names, with two
-                    // spaces. An empty group list still adds the prefix.
-                    label += "Shared With " + label + " " +
+                    // label is empty here, so this yields "Shared With " plus the group names.
+                    label = "Shared With " +
                              string.Join(", ", SharedWithEmployeesGroups.Select(x => x.GroupName));
                 }
 
                 // Then check for a list of employees
                 if (SharedEmployeeSummaries != null && SharedEmployeeSummaries.Any())
                 {
-                    // This wraps whatever label already holds, so with groups A and employee B the
-                    // result is "Shared With Shared With  A B", repeating the prefix.
-                    label = "Shared With " + label + " " +
+                    // This extends any group label, so with groups A and employee B the result is
+                    // "Shared With A, B".
+                    label = (label.Length > 0 ? label + ", " : "Shared With ") +
                             string.Join(", ", SharedEmployeeSummaries.Select(x => x.DisplayName));
                 }
             }

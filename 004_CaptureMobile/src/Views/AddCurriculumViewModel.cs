@@ -218,9 +218,9 @@ namespace Capture.Mobile.Views
                                     .FirstOrDefault(a => a.TargetId == innerTarget.TargetId);
                                 SetTargetPreviousAttainment(innerTarget, previousTargetAttainment?.Level);
 
-                                // CurrentPost is assumed to be non-null here. It is set only when
-                                // the store returned the post.
-                                var currentTargetAttainment = CurrentPost.Achievements?
+                                // CurrentPost may be null here. It is set only when the store
+                                // returned the post.
+                                var currentTargetAttainment = CurrentPost?.Achievements?
                                     .FirstOrDefault(a => a.Target.TargetId == innerTarget.TargetId);
                                 SetTargetAttainment(innerTarget, currentTargetAttainment?.Level);
                             }

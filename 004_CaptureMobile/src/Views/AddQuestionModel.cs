@@ -177,7 +177,7 @@ namespace Capture.Mobile.Views
 
                 // Keeps CurrentMessage in step with store updates for this message; null
                 // notifications are ignored so the last value is kept.
-                _messageStore.ObserveWhere(x => x.Id == _messageId).Subscribe((x) =>
+                _messageStore?.ObserveWhere(x => x.Id == _messageId).Subscribe((x) =>
                 {
                     if (x != null)
                     {

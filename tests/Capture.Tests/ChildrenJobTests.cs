@@ -219,6 +219,11 @@ namespace Capture.Tests
 
                 app.Do("tap Present", "Departed");
                 Assert.Contains("Noah Jones", app.Do("tap Arriving", "Arrived", "Noah Jones"));
+
+                // a mark holds when another class is picked and then this one again
+                app.Do("tap Due", "Amelia Taylor\nArrived");
+                app.Do("pick Rainbow Room", "No members");
+                app.Send("answer OK").Do("pick Sunshine Room", "Amelia Taylor\nArrived");
             }
         }
     }

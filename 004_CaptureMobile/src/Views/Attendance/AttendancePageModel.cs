@@ -213,6 +213,7 @@ namespace Capture.Mobile.Views.Attendance
 
         private ObservableCollection<MemberSummaryModified> _keyMembersFullList;
         private ObservableCollection<MemberSummaryModified> _membersFullList;
+        private readonly Dictionary<Guid, List<MemberSummaryModified>> _loadedMembersByGroup = new Dictionary<Guid, List<MemberSummaryModified>>();
 
         private bool _isArrivingSelected;
         public bool IsArrivingSelected
@@ -378,9 +379,10 @@ namespace Capture.Mobile.Views.Attendance
                 // members present in App.State.MemberSummaries.
                 IsNoKeyMembers = memberSummaries.Count == 0;
 
-                // Created before the group check, so GroupNames is an empty collection rather than
-                // null when there are no groups.
+                // Created before the group check, so GroupNames and Members are empty collections
+                // rather than null when there are no groups.
                 GroupNames = new ObservableCollection<string>();
+                Members = new ObservableCollection<MemberSummaryModified>();
 
                 if (App.State.MembersByGroup != null && App.State.MembersByGroup.Count > 0)
                 {
@@ -420,13 +422,15 @@ namespace Capture.Mobile.Views.Attendance
                     // constructor.
                     SelectedGroup = Groups.FirstOrDefault(x => x.GroupName == SelectedClassName);
 
-                    var selectedGroupId = SelectedGroup.Id;
+                    var selectedGroupId = SelectedGroup?.Id ?? Guid.Empty;
 
                     // Same rule as a later group change: a missing or empty group gives an empty
                     // list and an alert.
                     if (MembersByGroup != null && MembersByGroup.Keys.Contains(selectedGroupId) && MembersByGroup[selectedGroupId].Count > 0)
                     {
-                        Members = new ObservableCollection<MemberSummaryModified>(ConvertToModifiedList(MembersByGroup[selectedGroupId].ToList()));
+                        if (!_loadedMembersByGroup.ContainsKey(selectedGroupId))
+                            _loadedMembersByGroup[selectedGroupId] = ConvertToModifiedList(MembersByGroup[selectedGroupId].ToList());
+                        Members = new ObservableCollection<MemberSummaryModified>(_loadedMembersByGroup[selectedGroupId]);
                     }
                     else
                     {
@@ -476,11 +480,14 @@ namespace Capture.Mobile.Views.Attendance
                             KeyMembers.Where(x => x.Id == id).FirstOrDefault().IsPresent ? "Arrived" : "Due";
                     }
 
-                    // Refreshes the full lists after every toggle. The items are the same objects
+                    // Refreshes the full lists after a toggle in arriving mode. The items are the same objects
                     // that are shown, so Arriving and Departing rebuild from the current presence
                     // flags.
-                    _keyMembersFullList = KeyMembers;
-                    _membersFullList = Members;
+                    if (!IsDepartingSelected)
+                    {
+                        _keyMembersFullList = KeyMembers;
+                        _membersFullList = Members;
+                    }
                 });
 
                 SelectedGroupIndexChanged = new Command(async () =>
@@ -501,7 +508,9 @@ namespace Capture.Mobile.Views.Attendance
                         // are removed, shows an empty list and the NoMembers alert.
                         if (MembersByGroup != null && MembersByGroup.Keys.Contains(selectedGroupId) && MembersByGroup[selectedGroupId].Count > 0)
                         {
-                            Members = new ObservableCollection<MemberSummaryModified>(ConvertToModifiedList(MembersByGroup[selectedGroupId].ToList()));
+                            if (!_loadedMembersByGroup.ContainsKey(selectedGroupId))
+                                _loadedMembersByGroup[selectedGroupId] = ConvertToModifiedList(MembersByGroup[selectedGroupId].ToList());
+                            Members = new ObservableCollection<MemberSummaryModified>(_loadedMembersByGroup[selectedGroupId]);
                         }
                         else
                         {
@@ -521,10 +530,10 @@ namespace Capture.Mobile.Views.Attendance
                     }
 
                     // In departing mode, a newly chosen group is filtered to present members at
-                    // once. The full lists are not updated on this path and keep what they held
-                    // before.
+                    // once. The group's unfiltered list is first recorded as the full members list.
                     if (IsDepartingSelected)
                     {
+                        _membersFullList = Members;
                         KeyMembers = new ObservableCollection<MemberSummaryModified>(KeyMembers.Where(x =>x.IsPresent).ToList());
                         Members = new ObservableCollection<MemberSummaryModified>(Members.Where(x => x.IsPresent).ToList());
                     }

@@ -52,10 +52,10 @@ namespace Capture.Mobile.Views
 
 				var newChoiceButton = new Button { Text = Translate("NewChoice") };
 				// The button's own BindingContext is the question, so the command comes from the
-				// named element's BindingContext; if that name is absent from the XAML, the
-				// binding finds no command.
+				// named element's BindingContext; if that name is absent, the page itself is
+				// used.
 				newChoiceButton.SetBinding(Button.CommandProperty,
-					new Binding("BindingContext.AddChoice", source: this.FindByName<Element>("CreateNewQuestion")));
+					new Binding("BindingContext.AddChoice", source: this.FindByName<Element>("CreateNewQuestion") ?? this));
 				// "." passes the whole question item, so AddChoice knows which card gets the new
 				// choice.
 				newChoiceButton.SetBinding(Button.CommandParameterProperty, ".");

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Capture.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateNewQuestionPage : CaptureBasePage<CreateNewQuestionPageModel>
     {
         public CreateNewQuestionPage() : base(true)

@@ -190,10 +190,10 @@ namespace Capture.Mobile.Views
 
         private void OnBodyUnfocused(object sender, FocusEventArgs e)
         {
-            // Empty text restores the hint and is not sent to the model, so the model never
-            // receives an empty body.
+            // Empty text restores the hint and clears the body held by the model.
             if (string.IsNullOrEmpty(Message.Text))
             {
+                this.GetPageModel<CreateNewQuestionPageModel>().UpdateBody(string.Empty);
                 Message.Text = this.GetPageModel<CreateNewQuestionPageModel>().PlaceholderBody;
             }
             else
@@ -217,6 +217,7 @@ namespace Capture.Mobile.Views
         {
             if (string.IsNullOrEmpty(Subject.Text))
             {
+                this.GetPageModel<CreateNewQuestionPageModel>().UpdateSubject(string.Empty);
                 Subject.Text = this.GetPageModel<CreateNewQuestionPageModel>().PlaceholderSubject;
             }
             else

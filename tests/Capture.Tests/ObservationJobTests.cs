@@ -59,8 +59,10 @@ namespace Capture.Tests
                 lock (app.Store)
                     Assert.True(app.Store.Served.IndexOf("POST post/{id}") < app.Store.Served.IndexOf("PUT post/{id}/title"));
 
-                // a pull brings the server's copy, still shared with all staff
+                // back closes the observation alone (a phone would not leave the app), and a pull brings the
+                // server's copy, still shared with all staff
                 app.Send("answer OK").Do("back", "Add an observation");
+                Assert.DoesNotContain("the phone would leave the app", app.Output);
                 app.Do("pull", "Searching for changes");
                 Assert.True(SpinWait.SpinUntil(() => !app.Screen.Contains("Searching for changes"), 30000));
                 Assert.Contains("Sarah Green created a draft post", app.Screen);

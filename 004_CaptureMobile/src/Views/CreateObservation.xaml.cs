@@ -109,7 +109,7 @@ namespace Capture.Mobile.Views
             // reusing this post's state.
             this.RemovePageTypeFromCache<CreateObservationPageModel>();
             this.Navigation.RemovePage(this);
-            return (base.OnBackButtonPressed());
+            return true;
         }
 
         private void CheckBeforeNavigatingAway()

@@ -668,15 +668,14 @@ namespace Capture.Mobile.Views.SmsEmail
             }
         }
         /// <summary>
-        /// The cached page model is dropped and the page removed before the default back handling
-        /// runs.
+        /// The cached page model is dropped and the page removed, so the press is handled here.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
             CheckBeforeNavigatingAway();
             this.RemovePageTypeFromCache<EmailModel>();
             Navigation.RemovePage(this);
-            return base.OnBackButtonPressed();
+            return true;
         }
         private void CheckBeforeNavigatingAway()
         {

@@ -765,7 +765,7 @@ namespace Capture.Mobile.Views.SmsEmail
             CheckBeforeNavigatingAway();
             this.RemovePageTypeFromCache<SmsPageModel>();
             Navigation.RemovePage(this);
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         /// <summary>

@@ -773,10 +773,12 @@ namespace Capture.Mobile.Views
                 }
 
                 // Both the picker and the work after it run inside a main-thread callback that is
-                // not awaited, so the surrounding try/catch only covers the support check, not
-                // failures inside the callback.
+                // not awaited, so the surrounding try/catch only covers the support check, and
+                // the callback catches its own failures.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     List<MediaFile> response = await CrossMedia.Current.PickPhotosAsync(
                         new PickMediaOptions
                         {
@@ -799,13 +801,19 @@ namespace Capture.Mobile.Views
 
                         // The full image is passed as both the file and its thumbnail path; a
                         // smaller thumbnail is not produced here.
-                        _imageHelper.SaveImage(mFile.Path, filePathToSave);
+                        await _imageHelper.SaveImage(mFile.Path, filePathToSave);
 
                         // EF-1495 skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
                         await AddArtifact(brtFileUid, FileType.Image, filePathToSave, filePathToSave);
                     }
 
                     Loading = false;
+                    }
+                    catch (Exception ex)
+                    {
+                        Loading = false;
+                        await DisplayExceptionAlert(ex);
+                    }
                 });
             }
             catch (Exception e)
@@ -828,6 +836,8 @@ namespace Capture.Mobile.Views
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     // The camera writes directly into a folder named after the post with the
                     // artifact id as the file name, so no copy is needed afterwards.
                     MediaFile mFile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
@@ -845,6 +855,12 @@ namespace Capture.Mobile.Views
                     await AddArtifact(artifactId, FileType.Image, mFile.Path, mFile.Path);
 
                     Loading = false;
+                    }
+                    catch (Exception ex)
+                    {
+                        Loading = false;
+                        await DisplayExceptionAlert(ex);
+                    }
                 });
             }
             catch (Exception e)
@@ -867,6 +883,8 @@ namespace Capture.Mobile.Views
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     MediaFile mFile = await CrossMedia.Current.PickVideoAsync();
 
                     if (mFile == null) return;
@@ -877,13 +895,19 @@ namespace Capture.Mobile.Views
                     var videoExtension = Path.GetExtension(mFile.Path);
                     string filePathToSave = Utils.GetArtifactFilePath(artifactId, PostId, videoExtension);
 
-                    _imageHelper.SaveImage(mFile.Path, filePathToSave);
+                    await _imageHelper.SaveImage(mFile.Path, filePathToSave);
 
                     string thumbnailImage = await GetVideoThumbnailImage(filePathToSave);
 
                     await AddArtifact(artifactId, FileType.Video, filePathToSave, thumbnailImage);
 
                     Loading = false;
+                    }
+                    catch (Exception ex)
+                    {
+                        Loading = false;
+                        await DisplayExceptionAlert(ex);
+                    }
                 });
             }
             catch (Exception e)

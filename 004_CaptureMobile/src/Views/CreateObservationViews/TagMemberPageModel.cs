@@ -377,10 +377,10 @@ namespace Capture.Mobile.Views.CreateObservationViews
                     // cleared together.
                     CurrentPost.Members = CurrentPost.Members.Where(x => x != null && x.Id != member.Id).ToList();
                 }
-                // This line runs even when Members is null, and when the member was already
+                // This line is skipped when Members is null, and when the member was already
                 // filtered out above, FirstOrDefault yields null and Remove(null) returns false,
                 // leaving the list unchanged.
-                CurrentPost.Members.Remove(CurrentPost.Members.FirstOrDefault(x => x.Id == member.Id));
+                CurrentPost.Members?.Remove(CurrentPost.Members.FirstOrDefault(x => x.Id == member.Id));
 
                 await Task.Run(() => {_postsStore.Dispatch<PostDetailStore>(new MemberRemoved(_postId, member.Id)); });
 

@@ -431,7 +431,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
 
                     var extension = Path.GetExtension(file.Path);
                     var filePathToSave = Utils.GetArtifactFilePath(artifactId, _post.Id, extension);
-                    _imageHelper.SaveImage(file.Path, filePathToSave);
+                    await _imageHelper.SaveImage(file.Path, filePathToSave);
                     await _imageHelper.DeleteFile(file.Path);
 
                     var thumbnailPath = await GetVideoThumbnailImage(filePathToSave);
@@ -530,7 +530,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
 
                         var extension = Path.GetExtension(file.Path);
                         var filePathToSave = Utils.GetArtifactFilePath(artifactId, _post.Id, extension);
-                        _imageHelper.SaveImage(file.Path, filePathToSave);
+                        await _imageHelper.SaveImage(file.Path, filePathToSave);
                         await _imageHelper.DeleteFile(file.Path);
 
                         await AddArtifact(artifactId,

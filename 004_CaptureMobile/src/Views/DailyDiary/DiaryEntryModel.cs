@@ -474,9 +474,9 @@ namespace Capture.Mobile.Views.DailyDiary
 			_existingEntry = entry;
 
 			EntryDate = date;
-			// New entries default to the current time of day taken in UTC, while saving treats
+			// New entries default to the current local time of day, matching how saving treats
 			// EntryTime as local time.
-			EntryTime = DateTime.UtcNow.TimeOfDay;
+			EntryTime = DateTime.Now.TimeOfDay;
 			IsDeleteVisible = entry != null;
 
 			_diaryService = new DiaryService();
@@ -1234,9 +1234,8 @@ namespace Capture.Mobile.Views.DailyDiary
 					string ext = Path.GetExtension(file.Path);
 					string filePath = GetArtifactFilePath(artifactId, _entryId, ext);
 
-					// This call is not awaited, so the thumbnail below may be generated from a
-					// file that is still being written.
-					_imageHelper.SaveImage(file.Path, filePath);
+					// The copy completes before the thumbnail below is generated from it.
+					await _imageHelper.SaveImage(file.Path, filePath);
 
 					string fileName = GetFileNameFromPathOrUrl(file.Path);
 
@@ -1310,7 +1309,7 @@ namespace Capture.Mobile.Views.DailyDiary
 					Guid id = Guid.NewGuid();
 					string ext = Path.GetExtension(mediaFile.Path);
 					string filePath = GetArtifactFilePath(id, _entryId, ext);
-					_imageHelper.SaveImage(mediaFile.Path, filePath);
+					await _imageHelper.SaveImage(mediaFile.Path, filePath);
 
 					string fileName = GetFileNameFromPathOrUrl(mediaFile.Path);
 

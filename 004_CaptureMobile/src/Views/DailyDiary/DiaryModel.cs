@@ -526,7 +526,7 @@ namespace Capture.Mobile.Views.DailyDiary
                                     }
                                     else if (CrossDeviceInfo.Current.Platform == Plugin.DeviceInfo.Abstractions.Platform.iOS)
                                     {
-                                        if (uploads.Contains(data.Id))
+                                        if (uploads.Contains(data.Id) && entity.Attachment != null)
                                             entity.Attachment.ThumbnailImageSource = ImageSource.FromResource("Capture.Common.Resources.placeholder.png");
                                     }
                                 }

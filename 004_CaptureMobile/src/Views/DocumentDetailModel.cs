@@ -74,10 +74,16 @@ namespace Capture.Mobile.Views
                 // and no event is sent.
                 if(param is string url && !string.IsNullOrEmpty(url))
                 {
-                    await DownloadFile(url);
-                    // Sent only after the download has finished, and only for a non-empty string
-                    // parameter.
-                    Utils.SendDataToAmplitude("DocumentsDetailPage_Open_Click");
+                    try
+                    {
+                        await DownloadFile(url);
+                        // Sent only after the download has finished, and only for a non-empty string
+                        // parameter.
+                        Utils.SendDataToAmplitude("DocumentsDetailPage_Open_Click");
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }                
             });
 
@@ -88,14 +94,19 @@ namespace Capture.Mobile.Views
         #region [Private Methods]    
 
         /// <summary>
-        /// Loading stays true until the download completes; if DownloadFile throws, the reset below
-        /// is skipped and Loading remains true.
+        /// Loading stays true until the download completes or fails; it is reset to false in both cases.
         /// </summary>
         private async Task DownloadFile(string url)
         {
             Loading = true;
-            await _fileDownloader.DownloadFile(url);            
-            Loading = false;
+            try
+            {
+                await _fileDownloader.DownloadFile(url);
+            }
+            finally
+            {
+                Loading = false;
+            }
         }
         #endregion
     }

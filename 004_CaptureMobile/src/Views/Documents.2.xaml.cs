@@ -213,13 +213,23 @@ namespace Capture.Mobile.Views
         }
 
         /// <summary>
-        /// If the download throws, Loading is never reset because there is no try/finally.
+        /// If the download throws, Loading is reset and the error message is shown.
         /// </summary>
         private async Task DownloadFile(string url)
         {
             Loading = true;
-            await _fileDownloader.DownloadFile(url);
-            Loading = false;
+            try
+            {
+                await _fileDownloader.DownloadFile(url);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(ex.Message);
+            }
+            finally
+            {
+                Loading = false;
+            }
         }
     }
 }

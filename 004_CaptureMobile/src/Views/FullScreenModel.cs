@@ -57,6 +57,7 @@ namespace Capture.Mobile.Views
                 {
                     Artifacts.Add(artifacts[i]); 
                 }
+                Position = 0;
 
                 foreach (var artifact in Artifacts)
                 {

@@ -108,8 +108,13 @@ namespace Capture.Mobile.Views.LoggedOutViews
             await base.Init();
         }
 
+        private int initializeStarted;
+
         async Task Initialize()
         {
+            if (System.Threading.Interlocked.Exchange(ref initializeStarted, 1) == 1)
+                return;
+
             // A failure reading the stored id is treated like an unregistered device.
             Guid deviceId;
             try

@@ -194,8 +194,8 @@ namespace Capture.Mobile.Views.LoggedOutViews
                         await WELVOTO.Mobile.Core.Sync.LocalStorage.SaveByKeyAsync<System.Collections.Generic.Dictionary<Guid, DateTime>>("LoggedUserDetails", deviceLoggedInUserDetails);
 
                         // Roles is only replaced by an empty list on Employee, so a null
-                        // response.Roles still reaches this Contains call directly.
-                        if (response.Roles.Contains(OrganisationRole.PhotoBookCloudEditor))
+                        // response.Roles is treated here as holding no editor role.
+                        if (response.Roles?.Contains(OrganisationRole.PhotoBookCloudEditor) == true)
                         {
                             // Editors must accept the current terms. An accepted version that is
                             // empty or different from the one loaded in Init sends them to the

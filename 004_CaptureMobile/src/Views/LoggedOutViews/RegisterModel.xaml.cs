@@ -736,7 +736,7 @@ namespace Capture.Mobile.Views.LoggedOutViews
             CountrySelectedCommand = new BaseCommand((param) =>
 			{
                 string countryName = param.ToString();
-                Country selectedCountry = Countries.Get().FirstOrDefault(c => c.Name == countryName);
+                Country selectedCountry = Countries.Get().FirstOrDefault(c => c.Name == countryName || AppResources.ResourceManager.GetString(c.Name) == countryName);
 
                 CountryCode = selectedCountry?.Code;
                 marketselected = (selectedCountry?.Market).Value;

@@ -213,9 +213,8 @@ namespace Capture.Mobile.Views.Messaging
                     }
                     if(_message.Responses_Freeform != null && _message.Responses_Freeform.Count > 0)
                     {
-                        // The collection is replaced with every free-text response on the message,
-                        // not only those for this question.
-                        question.FreeFormResponseSummaries = new ObservableCollection<QuestionResponse_Freeform>(_message.Responses_Freeform);
+                        // The collection is replaced with the free-text responses for this question.
+                        question.FreeFormResponseSummaries = new ObservableCollection<QuestionResponse_Freeform>(_message.Responses_Freeform.Where(x => x.QuestionId == question.QuestionId));
                     }
                     break;
                 case QuestionType.MultipleChoice:
@@ -266,11 +265,10 @@ namespace Capture.Mobile.Views.Messaging
                     question.YesOrNoResponseSummary = new YesOrNoResponse();
                     if(_message.Responses_YesNo != null && _message.Responses_YesNo.Count > 0)
                     {
-                        // These counts are taken over all yes/no responses on the message, without
-                        // filtering by question id.
-                        question.YesOrNoResponseSummary.YesCount = _message.Responses_YesNo.Count(x => x.ResponseValue);
-                        question.YesOrNoResponseSummary.NoCount = _message.Responses_YesNo.Count(x => !x.ResponseValue);
-                        // The member lists, unlike the counts, are filtered to this question's id.
+                        // These counts are taken over the yes/no responses for this question id.
+                        question.YesOrNoResponseSummary.YesCount = _message.Responses_YesNo.Count(x => x.ResponseValue && x.QuestionId == question.QuestionId);
+                        question.YesOrNoResponseSummary.NoCount = _message.Responses_YesNo.Count(x => !x.ResponseValue && x.QuestionId == question.QuestionId);
+                        // The member lists, like the counts, are filtered to this question's id.
                         if(_message.Responses_YesNo.Any(x => x.ResponseValue && x.QuestionId == question.QuestionId))
                         {
                             question.YesOrNoResponseSummary.MembersYesList = _message.Responses_YesNo.Where(x => x.ResponseValue && x.QuestionId == question.QuestionId).
@@ -292,7 +290,7 @@ namespace Capture.Mobile.Views.Messaging
                     }
                     if(_message.Responses_Numeric != null && _message.Responses_Numeric.Count > 0)
                     {
-                        foreach(var numericResponseSummary in _message.Responses_Numeric)
+                        foreach(var numericResponseSummary in _message.Responses_Numeric.Where(x => x.QuestionId == question.QuestionId))
                         {
                             // Only the value is copied, so who answered is not available for
                             // numeric answers.

@@ -512,13 +512,13 @@ namespace Capture.Mobile.Views.PhotoBook
 
             });
 
-            // The selected name is matched against Countries.Get() by Name. If nothing matches,
+            // The selected name is matched against Countries.Get() by Name or by its localized name. If nothing matches,
             // the country code becomes null and the market falls back to NONE, while the display
             // name is still stored.
             CountrySelectedCommand = new BaseCommand((param) =>
             {
                 var countryName = param.ToString();
-                var country = Capture.Mobile.Shared.Constants.Countries.Get().FirstOrDefault(c => c.Name == countryName);
+                var country = Capture.Mobile.Shared.Constants.Countries.Get().FirstOrDefault(c => c.Name == countryName || AppResources.ResourceManager.GetString(c.Name) == countryName);
                 this.Address!.AddressCountryCode = country?.Code;
                 this.Address.AddressCountry = countryName;
                 // The value is converted between the shared Market enum and the WELVOTO Market enum by
@@ -746,7 +746,7 @@ namespace Capture.Mobile.Views.PhotoBook
                     // The expiry strings come from the pickers, so "01" converts to 1 and "2030"
                     // converts to 2030. A non-numeric value would throw here and be reported
                     // through the else branch below.
-                    var stripePaymentMethod = await this._stripeService.CreatePaymentMethod(stripeKey, CardNumber, Convert.ToInt32(ExpiryMonthValue), Convert.ToInt32(ExpiryYearValue), SecurityNumber, Address.FirstName, Address.LastName, Address.AddressLine1, Address.AddressLine2, Address.AddressCity, Address.AddressPostalCode);
+                    var stripePaymentMethod = await this._stripeService.CreatePaymentMethod(stripeKey, CardNumber, Convert.ToInt32(ExpiryMonthValue), Convert.ToInt32(ExpiryYearValue), SecurityNumber, Address.FirstName, Address.LastName, Address.AddressLine1, Address.AddressLine2, Address.AddressCity, PostCode);
                     pmId = stripePaymentMethod?.Id;
 
                 }

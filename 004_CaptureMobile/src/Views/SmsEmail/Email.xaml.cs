@@ -515,19 +515,10 @@ namespace Capture.Mobile.Views.SmsEmail
 
                     membersList.ItemsSource = pageModel.WrappedItems;
                     membersList.ItemTemplate = new DataTemplate(() => new Controls.WrappedItemSelectionTemplate("Item.FullName"));
-                    // Each call adds another ItemSelected handler to the same ListView, so opening
-                    // the list again stacks handlers.
-                    membersList.ItemSelected += (sender, e) =>
-                    {
-                        if (e.SelectedItem == null)
-                            return;
-                        var wrappedItem = (WrappedSelection<MemberSummary>)e.SelectedItem;
-                        // A tap toggles selection; resetting SelectedItem to null re-fires this
-                        // event, which the null check above ignores, and allows tapping the same
-                        // row again.
-                        wrappedItem.IsSelected = !wrappedItem.IsSelected;
-                        ((ListView)sender).SelectedItem = null;
-                    };
+                    // The handler is detached before attaching, so opening the list again keeps
+                    // a single ItemSelected handler on the ListView.
+                    membersList.ItemSelected -= MembersList_ItemSelected;
+                    membersList.ItemSelected += MembersList_ItemSelected;
                     membersList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     // Toolbar is replaced by Done, All and None while selecting; OnDoneClicked
                     // restores Send.
@@ -613,14 +604,8 @@ namespace Capture.Mobile.Views.SmsEmail
                   
                     employeeList.ItemsSource = pageModel.EmpWrappedItems;
                     employeeList.ItemTemplate = new DataTemplate(() => new Controls.WrappedItemSelectionTemplate("Item.DisplayName"));
-                    employeeList.ItemSelected += (sender, e) =>
-                    {
-                        if (e.SelectedItem == null)
-                            return;
-                        var wrappedItem = (WrappedSelection<EmployeeSummary>)e.SelectedItem;
-                        wrappedItem.IsSelected = !wrappedItem.IsSelected;
-                        ((ListView)sender).SelectedItem = null;
-                    };
+                    employeeList.ItemSelected -= EmployeeList_ItemSelected;
+                    employeeList.ItemSelected += EmployeeList_ItemSelected;
                     employeeList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     this.ToolbarItems.Clear();
                     var AllButton = new ToolbarItem(AppResources.All, null, SelectAllEmp, order: ToolbarItemOrder.Primary);
@@ -666,6 +651,26 @@ namespace Capture.Mobile.Views.SmsEmail
                 item.IsSelected = false;
                 pageModel.DeleteEmployee(item.Item.Id);
             }
+        }
+        private void MembersList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem == null)
+                return;
+            var wrappedItem = (WrappedSelection<MemberSummary>)e.SelectedItem;
+            // A tap toggles selection; resetting SelectedItem to null re-fires this
+            // event, which the null check above ignores, and allows tapping the same
+            // row again.
+            wrappedItem.IsSelected = !wrappedItem.IsSelected;
+            ((ListView)sender).SelectedItem = null;
+        }
+
+        private void EmployeeList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem == null)
+                return;
+            var wrappedItem = (WrappedSelection<EmployeeSummary>)e.SelectedItem;
+            wrappedItem.IsSelected = !wrappedItem.IsSelected;
+            ((ListView)sender).SelectedItem = null;
         }
         /// <summary>
         /// The cached page model is dropped and the page removed, so the press is handled here.

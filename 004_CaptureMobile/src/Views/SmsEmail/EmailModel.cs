@@ -464,6 +464,10 @@ namespace Capture.Mobile.Views.SmsEmail
                         FileName = mfile.FileName,
                         Value = imagedata
                     };
+                    if (Attachments == null)
+                    {
+                        Attachments = new ObservableCollection<Attachment>();
+                    }
                     Attachments.Add(attachments);
                 }
             }

@@ -24,6 +24,11 @@ namespace Capture.Tests
                 app.Send("menu").Do("tap SMS", "Rainbow Room");
                 app.Send("pick Rainbow Room");
                 Tag(app, "Tag a child", "All");
+                // opened again, the list still toggles a child at each tap
+                app.Do("tap Tag a child", "(on) Noah Jones");
+                app.Do("tap Noah Jones", "(off) Noah Jones");
+                app.Do("tap Noah Jones", "(on) Noah Jones");
+                app.Do("tap Done", "toolbar [Send]");
                 Tag(app, "Tag staff", "Tom Baker");
                 app.Send("type txtmessage = Hello parents");
 

@@ -455,9 +455,8 @@ namespace Capture.Mobile.Views.SmsEmail
                 if (members == null || members.Count == 0)
                 {
                     await DataUtils.LoadOrgData();
-                    // After a reload this looks up groupId again, which stays default for the
-                    // "All" group.
-                    members = App.State.MembersByGroup.Keys.Contains(groupId) ? App.State.MembersByGroup[groupId] : null;
+                    // After a reload the same lookup runs again.
+                    members = pageModel.SelectedGroupName == "All" ? App.State.MemberSummaries.ToList() : (App.State.MembersByGroup.Keys.Contains(groupId) ? App.State.MembersByGroup[groupId] : null);
                     if (members == null || members.Count == 0)
                     {
                         if (CrossConnectivity.Current.IsConnected)

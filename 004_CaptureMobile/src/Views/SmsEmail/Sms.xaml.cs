@@ -225,6 +225,24 @@ namespace Capture.Mobile.Views.SmsEmail
             }
         }
 
+        private void MembersList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            // Clearing SelectedItem below raises this event again with null, which
+            // returns here.
+            if (e.SelectedItem == null) return;
+            var item = (WrappedSelection<MemberSummary>)e.SelectedItem;
+            item.IsSelected = !item.IsSelected;
+            ((ListView)sender).SelectedItem = null;
+        }
+
+        private void EmployeeList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem == null) return;
+            var item = (WrappedSelection<EmployeeSummary>)e.SelectedItem;
+            item.IsSelected = !item.IsSelected;
+            ((ListView)sender).SelectedItem = null;
+        }
+
         async Task SendSms()
         {
             var vm = this.GetPageModel();
@@ -533,8 +551,7 @@ namespace Capture.Mobile.Views.SmsEmail
             {
                 var members = new List<MemberSummary>();
                 var sms = this.GetPageModel();
-                // Stays the empty Guid for the "All" group, so the reload lookup below finds no
-                // entry for it.
+                // Stays the empty Guid for the "All" group.
                 Guid groupId = new Guid();
                 if (sms.SelectedGroupName == "All")
                 {
@@ -553,7 +570,7 @@ namespace Capture.Mobile.Views.SmsEmail
                     // Organisation data is loaded once when the cache has no members for the
                     // group, and the lookup is then repeated.
                     await DataUtils.LoadOrgData();
-                    members = App.State.MembersByGroup.Keys.Contains(groupId) ? App.State.MembersByGroup[groupId] : null;
+                    members = sms.SelectedGroupName == "All" ? App.State.MemberSummaries.ToList() : (App.State.MembersByGroup.Keys.Contains(groupId) ? App.State.MembersByGroup[groupId] : null);
                     if (members == null || members.Count == 0)
                     {
                         // The offer to open reports is shown only when online; offline, the page
@@ -609,15 +626,8 @@ namespace Capture.Mobile.Views.SmsEmail
                     MembersList.ItemTemplate = new DataTemplate(() => new WrappedItemSelectionTemplate("Item.FullName"));
                     // A tap flips the tick and then clears the ListView selection, so tapping the
                     // same row again raises ItemSelected again.
-                    MembersList.ItemSelected += (sender, e) =>
-                    {
-                        // Clearing SelectedItem below raises this event again with null, which
-                        // returns here.
-                        if (e.SelectedItem == null) return;
-                        var item = (WrappedSelection<MemberSummary>)e.SelectedItem;
-                        item.IsSelected = !item.IsSelected;
-                        ((ListView)sender).SelectedItem = null;
-                    };
+                    MembersList.ItemSelected -= MembersList_ItemSelected;
+                    MembersList.ItemSelected += MembersList_ItemSelected;
                     MembersList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     // Clearing first means the Done, All and None items are added in that order,
                     // and the checks after it never find an old item.
@@ -718,13 +728,8 @@ namespace Capture.Mobile.Views.SmsEmail
                     }
                     EmployeeList.ItemsSource = sms.EmpWrappedItems;
                     EmployeeList.ItemTemplate = new DataTemplate(() => new WrappedItemSelectionTemplate("Item.DisplayName"));
-                    EmployeeList.ItemSelected += (sender, e) =>
-                    {
-                        if (e.SelectedItem == null) return;
-                        var item = (WrappedSelection<EmployeeSummary>)e.SelectedItem;
-                        item.IsSelected = !item.IsSelected;
-                        ((ListView)sender).SelectedItem = null;
-                    };
+                    EmployeeList.ItemSelected -= EmployeeList_ItemSelected;
+                    EmployeeList.ItemSelected += EmployeeList_ItemSelected;
                     EmployeeList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     ToolbarItems.Clear();
                     ToolbarItem saveButtonToolBarItem = new ToolbarItem(AppResources.All, null, SelectAllEmp, ToolbarItemOrder.Primary);

@@ -62,10 +62,9 @@ namespace Capture.Mobile.Shared.ReadModels
                     return new DiarySleepEntry();
                 case DiaryEntryType.Nappy:
                     return new DiaryNappyEntry();
-                // Any enum value with no case here gives null, and Populate is then handed a null
-                // target.
+                // Any enum value with no case here reads as a general entry.
                 default:
-                    return null;
+                    return new DiaryGeneralEntry();
             }
         }
     }

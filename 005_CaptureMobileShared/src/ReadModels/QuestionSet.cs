@@ -29,6 +29,7 @@ namespace Capture.Mobile.Shared.ReadModels
 			questions.AddRange(NumericQuestions);
 			questions.AddRange(MultipleChoiceQuestions);
 			questions.AddRange(MultipleSelectQuestions);
+			questions.AddRange(YesNoQuestions);
 			return questions;
 		}
 

@@ -52,6 +52,6 @@ namespace Capture.Mobile.Shared.Validation
         /// <summary>
         /// Regex pattern used to validate web url
         /// </summary>
-        public const string WebUrl = @"^[(http(s)?):\/\/(www\.)?a-zA-Z0-9@:%._\+-~#=]{1,128}\.[a-z]{2,6}\b([-a-zA-Z0-9@:%_\+.~#?&//=]*)$";
+        public const string WebUrl = @"^((http(s)?):\/\/)?(www\.)?[-a-zA-Z0-9@:%._\+~#=]{1,128}\.[a-z]{2,6}\b([-a-zA-Z0-9@:%_\+.~#?&//=]*)$";
     }
 }

@@ -78,8 +78,8 @@ namespace WELVOTO.Mobile.Core.Extensions
         protected override bool TryComputeLength(out long length)
         {
             length = content.Headers.ContentLength.GetValueOrDefault();
-            // Always true, so the request declares the inner length as its Content-Length.
-            return true;
+            // True only when the inner length is known, so the request declares it as its Content-Length.
+            return content.Headers.ContentLength.HasValue;
         }
 
         protected override void Dispose(bool disposing)

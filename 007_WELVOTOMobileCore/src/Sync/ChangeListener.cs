@@ -132,14 +132,14 @@ namespace WELVOTO.Mobile.Core.Sync
                 {
                     _reconnecting = true;
                     await Policy.Handle<HttpRequestException>().Or<HttpClientException>().Or<NullReferenceException>().Or<InvalidOperationException>()
-                        .RetryForeverAsync()
+                        .WaitAndRetryForeverAsync(attempt => TimeSpan.FromSeconds(5))
                         .ExecuteAsync(async () =>
                         {
                             try
                             {
                                 await _connection?.Start();
                             }
-                            catch (Exception)
+                            catch (Exception ex) when (!(ex is HttpRequestException || ex is HttpClientException || ex is NullReferenceException || ex is InvalidOperationException))
                             {
                             }
                         });

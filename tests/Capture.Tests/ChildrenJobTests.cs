@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Capture.Tests
 {
-    /// <summary>Key children, a child's profile, the daily diary and its entries, attendance (issue 15).</summary>
+    /// <summary>Key children, a child's profile, the daily diary and its entries, attendance.</summary>
     public class ChildrenJobTests
     {
         static AppSession Profile(AppSession app, string child, string room = null)

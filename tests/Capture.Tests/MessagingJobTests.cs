@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Capture.Tests
 {
-    /// <summary>Staff messaging (issue 16): the shell's lists, compose, read, reply, responses, back to the timeline.</summary>
+    /// <summary>Staff messaging: the shell's lists, compose, read, reply, responses, back to the timeline.</summary>
     public class MessagingJobTests
     {
         static AppSession Messaging()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Capture.Tests
 {
-    /// <summary>Issue 17: the payments menu, payment requests (J23), manual payments (J24) and history (J25).</summary>
+    /// <summary>The payments menu, payment requests, manual payments and history.</summary>
     public class PaymentsJobTests
     {
         static AppSession OpenPayments(AppSession app)

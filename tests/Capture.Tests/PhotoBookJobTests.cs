@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Capture.Tests
 {
-    /// <summary>Issue 18: photo books (J35 create, J36 preview, J37 order and pay, view orders). One test sets the
+    /// <summary>Photo books (create, preview, order and pay, view orders). One test sets the
     /// app's settings for this process, so the class joins the tests that share them.</summary>
     [Collection("App")]
     public class PhotoBookJobTests

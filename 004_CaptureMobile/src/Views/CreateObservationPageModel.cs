@@ -803,7 +803,7 @@ namespace Capture.Mobile.Views
                         // smaller thumbnail is not produced here.
                         await _imageHelper.SaveImage(mFile.Path, filePathToSave);
 
-                        // EF-1495 skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
+                        // Skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
                         await AddArtifact(brtFileUid, FileType.Image, filePathToSave, filePathToSave);
                     }
 
@@ -851,7 +851,7 @@ namespace Capture.Mobile.Views
 
                     Loading = true;
 
-                    // EF-1495 skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
+                    // Skip the thumbnail and use the full image to create a new thumbnail when uploading and store locally
                     await AddArtifact(artifactId, FileType.Image, mFile.Path, mFile.Path);
 
                     Loading = false;
@@ -1146,7 +1146,7 @@ namespace Capture.Mobile.Views
                         Id = PostId,
                         DateCreated = dateCreated,
                         DateRecorded = dateCreated,
-                        CreatedByUserId = _userId,// EF-589: Missing createdby user object at time of creation
+                        CreatedByUserId = _userId,// Missing createdby user object at time of creation
                         CreatedByUserDisplayName = user.DisplayName,
                         SelectedEmployeePublishOption = EmployeePublishOption.AllEmployees,
                         WorkflowStatus = PostWorkflowStatus.Draft,
@@ -1236,7 +1236,7 @@ namespace Capture.Mobile.Views
                 if (Post == null)
                     return;
 
-                //EF-636: Need to ignore the linked posts
+                //Need to ignore the linked posts
                 Post.FormattedSummaryText = Utils.GetFormattedPostSummaryText(Post.Members, post.CreatedByUserDisplayName, post.EmployeePublishOption, post.WorkflowStatus);
 
                 ShareWithEmployeeLabel = Post.GetShortSharedLabelText();

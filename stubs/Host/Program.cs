@@ -1,4 +1,4 @@
-// Stand-in for the app's Android head (MainActivity in 001_App, which can't build here): the
+// Stand-in for the app's Android head (MainActivity in Capture.Mobile.Droid, which can't build here): the
 // program's start on this machine. It sets up Xamarin.Forms without Android, registers the
 // platform's services, loads the app and passes typed commands in as touches.
 using System;

@@ -13,26 +13,26 @@ namespace Capture.Mobile
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
         private void InitializeComponent ()
         {
-            var label = new Label ();
-            var label1 = new Label ();
+            var searchingForChangesLabel = new Label ();
+            var syncProgressLabel = new Label ();
             var progressBar = new ProgressBar ();
-            var stackLayout = new StackLayout ();
-            var tapGestureRecognizer = new TapGestureRecognizer ();
-            var label2 = new Label ();
-            var stackLayout1 = new StackLayout ();
-            var tapGestureRecognizer1 = new TapGestureRecognizer ();
+            var syncingPostsLayout = new StackLayout ();
+            var showPendingPostsTap = new TapGestureRecognizer ();
+            var pendingPostsLabel = new Label ();
+            var listHeaderLayout = new StackLayout ();
+            var createObservationTap = new TapGestureRecognizer ();
             var rowDefinition = new RowDefinition ();
-            var columnDefinition = new ColumnDefinition ();
-            var columnDefinition1 = new ColumnDefinition ();
-            var translateExtension = new TranslateExtension ();
-            var label3 = new Label ();
-            var svgCachedImage = new SvgCachedImage ();
-            var grid = new Grid ();
-            var stackLayout2 = new StackLayout ();
-            var translateExtension1 = new TranslateExtension ();
-            var label4 = new Label ();
-            var stackLayout3 = new StackLayout ();
-            var stackLayout4 = new StackLayout ();
+            var captionColumn = new ColumnDefinition ();
+            var cameraIconColumn = new ColumnDefinition ();
+            var addObservationTranslation = new TranslateExtension ();
+            var addObservationLabel = new Label ();
+            var cameraIcon = new SvgCachedImage ();
+            var createObservationGrid = new Grid ();
+            var pendingPostsLayout = new StackLayout ();
+            var accountOverdueTranslation = new TranslateExtension ();
+            var accountOverdueLabel = new Label ();
+            var createObservationCard = new StackLayout ();
+            var accountOverdueCard = new StackLayout ();
             var dataTemplate = new DataTemplate ();
             // RecycleElement reuses row views as they scroll, so item templates must take all
             // state from their binding context.
@@ -63,96 +63,96 @@ namespace Capture.Mobile
             listView.SetValue (ListView.SeparatorVisibilityProperty, SeparatorVisibility.None);
             listView.SetValue (VisualElement.BackgroundColorProperty, Color.Transparent);
 
-            stackLayout.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsSyncingPosts"));
+            syncingPostsLayout.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsSyncingPosts"));
             // Both banners share this same blue so they read as one status area.
-            stackLayout.SetValue (VisualElement.BackgroundColorProperty, new Color (0.003921568859368563, 0.5921568870544434, 1, 1));
-            stackLayout.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness (10));
-            stackLayout.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
-            label.SetDynamicResource (VisualElement.StyleProperty, "Title");
-            label.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
-            label.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
-            label.SetValue (Label.TextProperty, "Searching for changes, please wait ...");
-            label.SetValue (Label.TextColorProperty, Color.White);
-            stackLayout.Children.Add (label);
+            syncingPostsLayout.SetValue (VisualElement.BackgroundColorProperty, new Color (0.003921568859368563, 0.5921568870544434, 1, 1));
+            syncingPostsLayout.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness (10));
+            syncingPostsLayout.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
+            searchingForChangesLabel.SetDynamicResource (VisualElement.StyleProperty, "Title");
+            searchingForChangesLabel.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
+            searchingForChangesLabel.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
+            searchingForChangesLabel.SetValue (Label.TextProperty, "Searching for changes, please wait ...");
+            searchingForChangesLabel.SetValue (Label.TextColorProperty, Color.White);
+            syncingPostsLayout.Children.Add (searchingForChangesLabel);
             // Visibility is bound to the numeric percentage, so the label shows only when that
             // value converts to true; a percentage of zero hides it.
-            label1.SetBinding (VisualElement.IsVisibleProperty, new Binding ("SyncProgressPercent"));
-            label1.SetDynamicResource (VisualElement.StyleProperty, "Title");
-            label1.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
-            label1.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
+            syncProgressLabel.SetBinding (VisualElement.IsVisibleProperty, new Binding ("SyncProgressPercent"));
+            syncProgressLabel.SetDynamicResource (VisualElement.StyleProperty, "Title");
+            syncProgressLabel.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
+            syncProgressLabel.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
             // The format wraps the raw SyncProgress value, so a value of 42 reads "Syncing post
             // data: 42%".
-            label1.SetBinding (Label.TextProperty, new Binding ("SyncProgress", stringFormat: "Syncing post data: {0}%"));
-            label1.SetValue (Label.TextColorProperty, Color.White);
-            stackLayout.Children.Add (label1);
+            syncProgressLabel.SetBinding (Label.TextProperty, new Binding ("SyncProgress", stringFormat: "Syncing post data: {0}%"));
+            syncProgressLabel.SetValue (Label.TextColorProperty, Color.White);
+            syncingPostsLayout.Children.Add (syncProgressLabel);
             // ProgressBar expects a fraction from 0 to 1, so SyncProgressPercent must be in that
             // range for the bar to fill properly.
             progressBar.SetBinding (ProgressBar.ProgressProperty, new Binding ("SyncProgressPercent"));
-            stackLayout.Children.Add (progressBar);
-            stackLayout1.Children.Add (stackLayout);
+            syncingPostsLayout.Children.Add (progressBar);
+            listHeaderLayout.Children.Add (syncingPostsLayout);
 
-            stackLayout2.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsPendingPosts"));
-            stackLayout2.SetValue (VisualElement.BackgroundColorProperty, new Color (0.003921568859368563, 0.5921568870544434, 1, 1));
-            stackLayout2.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness (10));
-            stackLayout2.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
+            pendingPostsLayout.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsPendingPosts"));
+            pendingPostsLayout.SetValue (VisualElement.BackgroundColorProperty, new Color (0.003921568859368563, 0.5921568870544434, 1, 1));
+            pendingPostsLayout.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness (10));
+            pendingPostsLayout.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
             // The whole banner is the tap target, not just its text.
-            tapGestureRecognizer.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("ShowPendingPostsCommand"));
-            stackLayout2.GestureRecognizers.Add (tapGestureRecognizer);
-            label2.SetDynamicResource (VisualElement.StyleProperty, "Title");
-            label2.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
-            label2.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
-            label2.SetBinding (Label.TextProperty, new Binding ("PendingPostsText"));
-            label2.SetValue (Label.TextColorProperty, Color.White);
-            stackLayout2.Children.Add (label2);
-            stackLayout1.Children.Add (stackLayout2);
+            showPendingPostsTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("ShowPendingPostsCommand"));
+            pendingPostsLayout.GestureRecognizers.Add (showPendingPostsTap);
+            pendingPostsLabel.SetDynamicResource (VisualElement.StyleProperty, "Title");
+            pendingPostsLabel.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
+            pendingPostsLabel.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
+            pendingPostsLabel.SetBinding (Label.TextProperty, new Binding ("PendingPostsText"));
+            pendingPostsLabel.SetValue (Label.TextColorProperty, Color.White);
+            pendingPostsLayout.Children.Add (pendingPostsLabel);
+            listHeaderLayout.Children.Add (pendingPostsLayout);
 
-            stackLayout3.SetDynamicResource (VisualElement.StyleProperty, "EmphasisedCard");
-            stackLayout3.SetValue (View.MarginProperty, new Thickness (0, 0, 0, 5));
-            tapGestureRecognizer1.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("CreateObservationCommand"));
-            stackLayout3.GestureRecognizers.Add (tapGestureRecognizer1);
+            createObservationCard.SetDynamicResource (VisualElement.StyleProperty, "EmphasisedCard");
+            createObservationCard.SetValue (View.MarginProperty, new Thickness (0, 0, 0, 5));
+            createObservationTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("CreateObservationCommand"));
+            createObservationCard.GestureRecognizers.Add (createObservationTap);
             rowDefinition.SetValue (RowDefinition.HeightProperty, new GridLength (1, GridUnitType.Star));
-            grid.RowDefinitions.Add (rowDefinition);
-            columnDefinition.SetValue (ColumnDefinition.WidthProperty, new GridLength (1, GridUnitType.Star));
-            grid.ColumnDefinitions.Add (columnDefinition);
+            createObservationGrid.RowDefinitions.Add (rowDefinition);
+            captionColumn.SetValue (ColumnDefinition.WidthProperty, new GridLength (1, GridUnitType.Star));
+            createObservationGrid.ColumnDefinitions.Add (captionColumn);
             // A fixed 35-unit column holds the camera icon; the star column gives the rest of the
             // width to the caption.
-            columnDefinition1.SetValue (ColumnDefinition.WidthProperty, new GridLength (35));
-            grid.ColumnDefinitions.Add (columnDefinition1);
-            label3.SetDynamicResource (VisualElement.StyleProperty, "Title");
-            label3.SetValue (View.MarginProperty, new Thickness (5, 5, 0, 5));
-            label3.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
-            label3.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
-            label3.SetValue (Grid.RowProperty, 0);
-            label3.SetValue (Grid.ColumnProperty, 0);
-            translateExtension.Text = "Addanobservation";
+            cameraIconColumn.SetValue (ColumnDefinition.WidthProperty, new GridLength (35));
+            createObservationGrid.ColumnDefinitions.Add (cameraIconColumn);
+            addObservationLabel.SetDynamicResource (VisualElement.StyleProperty, "Title");
+            addObservationLabel.SetValue (View.MarginProperty, new Thickness (5, 5, 0, 5));
+            addObservationLabel.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
+            addObservationLabel.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
+            addObservationLabel.SetValue (Grid.RowProperty, 0);
+            addObservationLabel.SetValue (Grid.ColumnProperty, 0);
+            addObservationTranslation.Text = "Addanobservation";
             // The translation is resolved once, at build time, with no service provider, so a
             // language change takes effect only when the page is rebuilt.
-            label3.Text = (string)translateExtension.ProvideValue (null);
-            label3.SetValue (Label.TextColorProperty, Color.White);
-            grid.Children.Add (label3);
-            svgCachedImage.SetValue (Grid.RowProperty, 0);
-            svgCachedImage.SetValue (Grid.ColumnProperty, 1);
-            svgCachedImage.SetBinding (CachedImage.SourceProperty, new Binding ("CameraIcon"));
-            grid.Children.Add (svgCachedImage);
-            stackLayout3.Children.Add (grid);
-            stackLayout1.Children.Add (stackLayout3);
+            addObservationLabel.Text = (string)addObservationTranslation.ProvideValue (null);
+            addObservationLabel.SetValue (Label.TextColorProperty, Color.White);
+            createObservationGrid.Children.Add (addObservationLabel);
+            cameraIcon.SetValue (Grid.RowProperty, 0);
+            cameraIcon.SetValue (Grid.ColumnProperty, 1);
+            cameraIcon.SetBinding (CachedImage.SourceProperty, new Binding ("CameraIcon"));
+            createObservationGrid.Children.Add (cameraIcon);
+            createObservationCard.Children.Add (createObservationGrid);
+            listHeaderLayout.Children.Add (createObservationCard);
 
-            stackLayout4.SetDynamicResource (VisualElement.StyleProperty, "ErrorCard");
-            stackLayout4.SetBinding (VisualElement.IsVisibleProperty, new Binding ("AccountOverdue"));
-            label4.SetDynamicResource (VisualElement.StyleProperty, "Title");
-            label4.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
-            label4.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
-            label4.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
-            translateExtension1.Text = "AccountOverdue";
+            accountOverdueCard.SetDynamicResource (VisualElement.StyleProperty, "ErrorCard");
+            accountOverdueCard.SetBinding (VisualElement.IsVisibleProperty, new Binding ("AccountOverdue"));
+            accountOverdueLabel.SetDynamicResource (VisualElement.StyleProperty, "Title");
+            accountOverdueLabel.SetValue (View.MarginProperty, new Thickness (0, 5, 0, 0));
+            accountOverdueLabel.SetValue (Label.FontAttributesProperty, FontAttributes.Bold);
+            accountOverdueLabel.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
+            accountOverdueTranslation.Text = "AccountOverdue";
             // This label's colour comes only from the "Title" style, unlike the other header
             // labels, which set white explicitly.
-            label4.Text = (string)translateExtension1.ProvideValue (null);
-            stackLayout4.Children.Add (label4);
-            stackLayout1.Children.Add (stackLayout4);
+            accountOverdueLabel.Text = (string)accountOverdueTranslation.ProvideValue (null);
+            accountOverdueCard.Children.Add (accountOverdueLabel);
+            listHeaderLayout.Children.Add (accountOverdueCard);
 
             // The banners sit in the list header, so they scroll away with the posts rather than
             // staying pinned.
-            listView.SetValue (ListView.HeaderProperty, stackLayout1);
+            listView.SetValue (ListView.HeaderProperty, listHeaderLayout);
             var templateLoader = new PostItemTemplate ();
             // The parent chain, from template to list to page, lets markup inside the post
             // template resolve against the page.

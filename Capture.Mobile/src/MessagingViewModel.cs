@@ -521,8 +521,8 @@ namespace Capture.Mobile
                 // nor initials. Its initials are not used, only its image.
                 if (avatarImage == null && avatarInitials == null)
                 {
-                       var avatarInitials2 = await avatarService.GetUserAvatarInitialsFromUserId(messageDetail.AuthorUserId);
-                       avatarImage = avatarInitials2.Avatar;
+                       var authorAvatarInitials = await avatarService.GetUserAvatarInitialsFromUserId(messageDetail.AuthorUserId);
+                       avatarImage = authorAvatarInitials.Avatar;
                 }
 
                 switch (messageDetail.MessageType)

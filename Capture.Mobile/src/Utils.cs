@@ -126,18 +126,18 @@ namespace Capture.Mobile
         {
             // Counts members after the first, e.g. 2 members give " and 1 other" and 4 give " and
             // 3 others". One or zero members give an empty string.
-            var members1 = string.Empty;
+            var extraMembersText = string.Empty;
 
             if (members.Count > 1)
             {
-                members1 += $" and {members.Count - 1} other";
+                extraMembersText += $" and {members.Count - 1} other";
             }
             if (members.Count > 2)
             {
-                members1 += "s";
+                extraMembersText += "s";
             }
 
-            return members1;
+            return extraMembersText;
         }
 
         /// <summary>

@@ -12,21 +12,21 @@ namespace Capture.Mobile.Controls
         /// </summary>
         public int index;
 
-        private DotButtonsLayout layout1;
+        private DotButtonsLayout layout;
 
         internal DotButtonsLayout Layout1
         {
             get
             {
-                return this.layout1;
+                return this.layout;
             }
 
             set
             {
-                if (object.Equals(this.layout1, value))
+                if (object.Equals(this.layout, value))
                     return;
 
-                this.layout1 = value;
+                this.layout = value;
                 OnPropertyChanged();
             }
         }

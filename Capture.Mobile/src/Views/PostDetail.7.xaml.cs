@@ -32,31 +32,31 @@ namespace Capture.Mobile.Views
                 _TapGestureRecognizer.SetBinding (global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding ("Id"));
                 _Frame.GestureRecognizers.Add (_TapGestureRecognizer);
 
-                var _StackLayout = new global::Xamarin.Forms.StackLayout();
+                var _BorderLayout = new global::Xamarin.Forms.StackLayout();
                 // The outer stack uses a 1-unit padding over a themed background, with a white
                 // inner stack, which draws a 1-unit border line around the card.
-                _StackLayout.SetDynamicResource (global::Xamarin.Forms.VisualElement.BackgroundColorProperty, "LightBackgroundColor");
-                _StackLayout.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (1));
+                _BorderLayout.SetDynamicResource (global::Xamarin.Forms.VisualElement.BackgroundColorProperty, "LightBackgroundColor");
+                _BorderLayout.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (1));
 
-                var _StackLayout0 = new global::Xamarin.Forms.StackLayout();
-                _StackLayout0.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (5));
-                _StackLayout0.SetValue (global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.White);
+                var _ContentLayout = new global::Xamarin.Forms.StackLayout();
+                _ContentLayout.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (5));
+                _ContentLayout.SetValue (global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.White);
 
-                var _Grid = new global::Xamarin.Forms.Grid();
+                var _HeaderGrid = new global::Xamarin.Forms.Grid();
                 var _RowDefinition = new global::Xamarin.Forms.RowDefinition();
                 // Row height 45 leaves room for the two stacked text lines beside a 35-wide avatar
                 // column.
                 _RowDefinition.SetValue (global::Xamarin.Forms.RowDefinition.HeightProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("45"));
-                _Grid.RowDefinitions.Add (_RowDefinition);
-                var _ColumnDefinition = new global::Xamarin.Forms.ColumnDefinition();
-                _ColumnDefinition.SetValue (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("35"));
-                _Grid.ColumnDefinitions.Add (_ColumnDefinition);
-                var _ColumnDefinition0 = new global::Xamarin.Forms.ColumnDefinition();
-                _ColumnDefinition0.SetValue (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("*"));
-                _Grid.ColumnDefinitions.Add (_ColumnDefinition0);
+                _HeaderGrid.RowDefinitions.Add (_RowDefinition);
+                var _AvatarColumn = new global::Xamarin.Forms.ColumnDefinition();
+                _AvatarColumn.SetValue (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("35"));
+                _HeaderGrid.ColumnDefinitions.Add (_AvatarColumn);
+                var _SummaryColumn = new global::Xamarin.Forms.ColumnDefinition();
+                _SummaryColumn.SetValue (global::Xamarin.Forms.ColumnDefinition.WidthProperty, new global::Xamarin.Forms.GridLengthTypeConverter ().ConvertFromInvariantString ("*"));
+                _HeaderGrid.ColumnDefinitions.Add (_SummaryColumn);
 
-                var _StackLayout1 = new global::Xamarin.Forms.StackLayout();
-                _StackLayout1.SetValue (global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Center);
+                var _AvatarLayout = new global::Xamarin.Forms.StackLayout();
+                _AvatarLayout.SetValue (global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Center);
 
                 var _Avatar = new global::Capture.Common.Controls.Avatar();
                 _Avatar.SetValue (global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Center);
@@ -70,44 +70,44 @@ namespace Capture.Mobile.Views
                 _OnIdiom.Phone = 35;
                 _OnIdiom.Tablet = 35;
                 _Avatar.SetValue (global::Xamarin.Forms.VisualElement.WidthRequestProperty, (global::System.Double)(_OnIdiom));
-                _StackLayout1.Children.Add (_Avatar);
-                _Grid.Children.Add (_StackLayout1);
+                _AvatarLayout.Children.Add (_Avatar);
+                _HeaderGrid.Children.Add (_AvatarLayout);
 
-                var _StackLayout2 = new global::Xamarin.Forms.StackLayout();
-                _StackLayout2.SetValue (global::Xamarin.Forms.Grid.ColumnProperty, 1);
-                _StackLayout2.SetValue (global::Xamarin.Forms.Grid.RowProperty, 0);
+                var _SummaryLayout = new global::Xamarin.Forms.StackLayout();
+                _SummaryLayout.SetValue (global::Xamarin.Forms.Grid.ColumnProperty, 1);
+                _SummaryLayout.SetValue (global::Xamarin.Forms.Grid.RowProperty, 0);
 
-                var _Label = new global::Xamarin.Forms.Label();
-                _Label.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, 4, 0, 0));
-                _Label.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "TinyText");
-                _Label.SetBinding (global::Xamarin.Forms.Label.FormattedTextProperty, new global::Xamarin.Forms.Binding ("FormattedSummaryText"));
-                _StackLayout2.Children.Add (_Label);
+                var _SummaryLabel = new global::Xamarin.Forms.Label();
+                _SummaryLabel.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, 4, 0, 0));
+                _SummaryLabel.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "TinyText");
+                _SummaryLabel.SetBinding (global::Xamarin.Forms.Label.FormattedTextProperty, new global::Xamarin.Forms.Binding ("FormattedSummaryText"));
+                _SummaryLayout.Children.Add (_SummaryLabel);
 
-                var _Label0 = new global::Xamarin.Forms.Label();
+                var _DateLabel = new global::Xamarin.Forms.Label();
                 // The negative top margin pulls the relative date up against the summary,
                 // offsetting the 4-unit top margin given to the summary label.
-                _Label0.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, -4, 0, 0));
-                _Label0.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "TinyText");
+                _DateLabel.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, -4, 0, 0));
+                _DateLabel.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "TinyText");
                 // DateCreated is shown through RelativeDateConverter as a relative age rather than a
                 // raw date.
-                _Label0.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding ("DateCreated", converter: new global::Capture.Common.ValueConverters.RelativeDateConverter ()));
-                _StackLayout2.Children.Add (_Label0);
-                _Grid.Children.Add (_StackLayout2);
-                _StackLayout0.Children.Add (_Grid);
+                _DateLabel.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding ("DateCreated", converter: new global::Capture.Common.ValueConverters.RelativeDateConverter ()));
+                _SummaryLayout.Children.Add (_DateLabel);
+                _HeaderGrid.Children.Add (_SummaryLayout);
+                _ContentLayout.Children.Add (_HeaderGrid);
 
-                var _StackLayout3 = new global::Xamarin.Forms.StackLayout();
+                var _NotesLayout = new global::Xamarin.Forms.StackLayout();
                 // The 15-unit left padding indents the notes relative to the header grid.
-                _StackLayout3.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (15, 0, 0, 0));
-                var _Label1 = new global::Xamarin.Forms.Label();
-                _Label1.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding ("Notes"));
-                _Label1.SetValue (global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Black);
-                _Label1.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "SmallText");
+                _NotesLayout.SetValue (global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness (15, 0, 0, 0));
+                var _NotesLabel = new global::Xamarin.Forms.Label();
+                _NotesLabel.SetBinding (global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding ("Notes"));
+                _NotesLabel.SetValue (global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Black);
+                _NotesLabel.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "SmallText");
                 // Long notes are cut at the end with tail truncation.
-                _Label1.SetValue (global::Xamarin.Forms.Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.TailTruncation);
-                _StackLayout3.Children.Add (_Label1);
-                _StackLayout0.Children.Add (_StackLayout3);
-                _StackLayout.Children.Add (_StackLayout0);
-                _Frame.SetValue (global::Xamarin.Forms.ContentView.ContentProperty, _StackLayout);
+                _NotesLabel.SetValue (global::Xamarin.Forms.Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.TailTruncation);
+                _NotesLayout.Children.Add (_NotesLabel);
+                _ContentLayout.Children.Add (_NotesLayout);
+                _BorderLayout.Children.Add (_ContentLayout);
+                _Frame.SetValue (global::Xamarin.Forms.ContentView.ContentProperty, _BorderLayout);
                 return _Frame;
             }
 

@@ -14,21 +14,21 @@ namespace Capture.Mobile.Views.LoggedOutViews
     {
         public LoggedOutAppModel()
         {
-            DeviceSettings.Instance.LoadComplete += Instance_LoadComplete1;
-            CaptureSettings.Instance.LoadComplete += Instance_LoadComplete;
+            DeviceSettings.Instance.LoadComplete += DeviceSettings_LoadComplete;
+            CaptureSettings.Instance.LoadComplete += CaptureSettings_LoadComplete;
         }
 
         /// <summary>
         /// Both settings load asynchronously and in either order; each handler starts only once
         /// both are ready.
         /// </summary>
-        private async void Instance_LoadComplete1(object sender, System.EventArgs e)
+        private async void DeviceSettings_LoadComplete(object sender, System.EventArgs e)
         {
             if(DeviceSettings.Instance.Instantiated && CaptureSettings.Instance.Instantiated)
                 await Initialize();
         }
 
-        private async void Instance_LoadComplete(object sender, System.EventArgs e)
+        private async void CaptureSettings_LoadComplete(object sender, System.EventArgs e)
         {
             //This is used if the async settings initializes after the page
             if (DeviceSettings.Instance.Instantiated && CaptureSettings.Instance.Instantiated)

@@ -1173,9 +1173,9 @@ namespace Capture.Mobile.Views.LoggedOutViews
 		{
 			List<string> organisationSize = new List<string>();
 
-			// The step of 5 equals incrementMember. With 10 and 200 this makes 39 labels, from "Up
-			// to 10 Members" to "Up to 200 Members".
-			for (int i = minMemberCount; i <= maxMemberCount; i = i + 5)
+			// The step is incrementMember. With 10 and 200 this makes 39 labels, from "Up to 10
+			// Members" to "Up to 200 Members".
+			for (int i = minMemberCount; i <= maxMemberCount; i = i + incrementMember)
 			{
 				organisationSize.Add(string.Format("Up to {0} Members", i));
 			}

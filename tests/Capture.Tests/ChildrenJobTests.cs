@@ -171,7 +171,9 @@ namespace Capture.Tests
                 app.Do("tap 5. image", "Arrival", "[Delete]");
                 app.Do("tap Delete", "Are you sure you want to delete this entry?");
                 app.Do("answer Yes", "[«]");
-                Assert.DoesNotContain("Arrived at", app.WaitFor("Departed at"));
+                // the diary shows its old list until it has loaded the day again
+                app.WaitFor("Departed at");
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => !app.Screen.Contains("Arrived at"), 30000), app.Screen);
                 lock (app.Store)
                     Assert.True(app.Store.Organisations[0].Diary.OfType<DiaryArrivalEntry>().Single().IsDeleted);
             }

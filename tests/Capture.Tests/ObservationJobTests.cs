@@ -94,9 +94,8 @@ namespace Capture.Tests
                 app.Do("tap Done", "Tag a child (1)");
                 app.Do("tap Add a target", "Early Years Foundation Stage");
                 app.Do("pick Early Years Foundation Stage", "Communication and Language");
-                // With one child tagged, the tree shows that child's earlier attainments.
-                lock (app.Store)
-                    Assert.Contains("GET member/{id}/achievements/{tree}", app.Store.Served);
+                // With one child tagged, the tree shows that child's earlier attainments (fetched while it shows).
+                app.Until(() => app.Store.Served.Contains("GET member/{id}/achievements/{tree}"));
                 app.Do("tap Communication and Language", "Listens attentively");
                 app.Do("tap Listens attentively in a range of situations", "Attainment level");
                 app.Do("pick Expected", "situations | Expected");

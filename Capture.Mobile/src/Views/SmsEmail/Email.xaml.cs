@@ -516,8 +516,8 @@ namespace Capture.Mobile.Views.SmsEmail
                     membersList.ItemTemplate = new DataTemplate(() => new Controls.WrappedItemSelectionTemplate("Item.FullName"));
                     // The handler is detached before attaching, so opening the list again keeps
                     // a single ItemSelected handler on the ListView.
-                    membersList.ItemSelected -= MembersList_ItemSelected;
-                    membersList.ItemSelected += MembersList_ItemSelected;
+                    membersList.ItemSelected -= ToggleSelected<MemberSummary>;
+                    membersList.ItemSelected += ToggleSelected<MemberSummary>;
                     membersList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     // Toolbar is replaced by Done, All and None while selecting; OnDoneClicked
                     // restores Send.
@@ -603,8 +603,8 @@ namespace Capture.Mobile.Views.SmsEmail
                   
                     employeeList.ItemsSource = pageModel.EmpWrappedItems;
                     employeeList.ItemTemplate = new DataTemplate(() => new Controls.WrappedItemSelectionTemplate("Item.DisplayName"));
-                    employeeList.ItemSelected -= EmployeeList_ItemSelected;
-                    employeeList.ItemSelected += EmployeeList_ItemSelected;
+                    employeeList.ItemSelected -= ToggleSelected<EmployeeSummary>;
+                    employeeList.ItemSelected += ToggleSelected<EmployeeSummary>;
                     employeeList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     this.ToolbarItems.Clear();
                     var AllButton = new ToolbarItem(AppResources.All, null, SelectAllEmp, order: ToolbarItemOrder.Primary);
@@ -651,23 +651,14 @@ namespace Capture.Mobile.Views.SmsEmail
                 pageModel.DeleteEmployee(item.Item.Id);
             }
         }
-        private void MembersList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private void ToggleSelected<T>(object sender, SelectedItemChangedEventArgs e)
         {
             if (e.SelectedItem == null)
                 return;
-            var wrappedItem = (WrappedSelection<MemberSummary>)e.SelectedItem;
+            var wrappedItem = (WrappedSelection<T>)e.SelectedItem;
             // A tap toggles selection; resetting SelectedItem to null re-fires this
             // event, which the null check above ignores, and allows tapping the same
             // row again.
-            wrappedItem.IsSelected = !wrappedItem.IsSelected;
-            ((ListView)sender).SelectedItem = null;
-        }
-
-        private void EmployeeList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-            if (e.SelectedItem == null)
-                return;
-            var wrappedItem = (WrappedSelection<EmployeeSummary>)e.SelectedItem;
             wrappedItem.IsSelected = !wrappedItem.IsSelected;
             ((ListView)sender).SelectedItem = null;
         }

@@ -225,20 +225,12 @@ namespace Capture.Mobile.Views.SmsEmail
             }
         }
 
-        private void MembersList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private void ToggleSelected<T>(object sender, SelectedItemChangedEventArgs e)
         {
             // Clearing SelectedItem below raises this event again with null, which
             // returns here.
             if (e.SelectedItem == null) return;
-            var item = (WrappedSelection<MemberSummary>)e.SelectedItem;
-            item.IsSelected = !item.IsSelected;
-            ((ListView)sender).SelectedItem = null;
-        }
-
-        private void EmployeeList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-            if (e.SelectedItem == null) return;
-            var item = (WrappedSelection<EmployeeSummary>)e.SelectedItem;
+            var item = (WrappedSelection<T>)e.SelectedItem;
             item.IsSelected = !item.IsSelected;
             ((ListView)sender).SelectedItem = null;
         }
@@ -626,8 +618,8 @@ namespace Capture.Mobile.Views.SmsEmail
                     MembersList.ItemTemplate = new DataTemplate(() => new WrappedItemSelectionTemplate("Item.FullName"));
                     // A tap flips the tick and then clears the ListView selection, so tapping the
                     // same row again raises ItemSelected again.
-                    MembersList.ItemSelected -= MembersList_ItemSelected;
-                    MembersList.ItemSelected += MembersList_ItemSelected;
+                    MembersList.ItemSelected -= ToggleSelected<MemberSummary>;
+                    MembersList.ItemSelected += ToggleSelected<MemberSummary>;
                     MembersList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     // Clearing first means the Done, All and None items are added in that order,
                     // and the checks after it never find an old item.
@@ -728,8 +720,8 @@ namespace Capture.Mobile.Views.SmsEmail
                     }
                     EmployeeList.ItemsSource = sms.EmpWrappedItems;
                     EmployeeList.ItemTemplate = new DataTemplate(() => new WrappedItemSelectionTemplate("Item.DisplayName"));
-                    EmployeeList.ItemSelected -= EmployeeList_ItemSelected;
-                    EmployeeList.ItemSelected += EmployeeList_ItemSelected;
+                    EmployeeList.ItemSelected -= ToggleSelected<EmployeeSummary>;
+                    EmployeeList.ItemSelected += ToggleSelected<EmployeeSummary>;
                     EmployeeList.HorizontalOptions = LayoutOptions.FillAndExpand;
                     ToolbarItems.Clear();
                     ToolbarItem saveButtonToolBarItem = new ToolbarItem(AppResources.All, null, SelectAllEmp, ToolbarItemOrder.Primary);

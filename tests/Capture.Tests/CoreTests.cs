@@ -159,6 +159,16 @@ namespace Capture.Tests
             await queue.AddTask(c);
             await Until(async () => sent.Contains("c 400") && !((await queue.GetTask(c.Id))?.InProcess ?? false), () => _ = queue.Process());
             Assert.Null(await queue.GetTask(c.Id));
+
+            // so does it for an upload under way, which is then reported completed
+            var completed = new ConcurrentQueue<Guid>();
+            queue.TaskCompletedEventHandler += (sender, task) => completed.Enqueue(task.Id);
+            var d = new RestTaskInfo(Guid.Empty, "items/{0}", HttpMethod.Post, Guid.NewGuid(), urlParameters: "d")
+                { IsUpload = true, InProcess = true, OperatingSystemTaskId = "upload-d", ErrorMessagesTreatAsSuccess = c.ErrorMessagesTreatAsSuccess };
+            await queue.AddTask(d);
+            await queue.UploadFaulted("upload-d", "Item.AlreadyCreated");
+            Assert.Null(await queue.GetTask(d.Id));
+            Assert.Contains(d.Id, completed);
         }
 
         // A task added while a pass of the queue runs may wait for the next pass, which the app starts on a

@@ -404,9 +404,9 @@ namespace WELVOTO.Mobile.Core.Services
                     // treat the message as success - we cannot reprocess
                     task.Completed = true;
                     task.InProcess = false;
-                    await _taskList.Delete(task.Id);
-                    // UploadCompleted looks the task up again after it has been deleted here, so
-                    // its completion events are raised only if that lookup still finds it.
+                    await _taskList.Update(task);
+                    // UploadCompleted looks the task up again, deletes it and raises its
+                    // completion events.
                     await UploadCompleted(task.OperatingSystemTaskId);
                 }
                 else

@@ -242,16 +242,21 @@ namespace Capture.Tests
         {
             using (var app = NewObservation())
             {
-                Guid rainbow, tom;
+                Guid rainbow, tom, priya;
                 lock (app.Store)
                 {
                     rainbow = app.Store.Organisations[0].Groups.First(g => g.GroupName == "Rainbow Room").Id;
                     tom = app.Store.Organisations[0].Employees.First(e => e.FirstName == "Tom").Id;
+                    priya = app.Store.Organisations[0].Employees.First(e => e.FirstName == "Priya").Id;
                 }
                 app.Do("tap Shared With All employees", "Share post with employees");
                 app.Do("pick Employees In Group", "Rainbow Room");
                 app.Do("toggle Rainbow Room", "(on) Rainbow Room");
                 Held(app, p => p.EmployeeGroupsToShareWith.Contains(rainbow) && p.EmployeePublishOption == EmployeePublishOption.EmployeesInGroup);
+                // the roles replace the group list; Priya is the teacher
+                Assert.DoesNotContain("Rainbow Room", app.Do("pick Role", "(off) Teacher"));
+                app.Do("row 3", "(on) Teacher");
+                Held(app, p => p.EmployeesToShareWith.Contains(priya));
                 app.Do("pick All In Group", "Tom Baker");
                 app.Do("toggle Tom Baker", "(on) Tom Baker");
                 Held(app, p => p.EmployeesToShareWith.Contains(tom));

@@ -81,7 +81,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
                 EmployeePublishOption.TryParse(this.GetPageModel().PublishOptions[picker.SelectedIndex], out EmployeePublishOption option);
                 switch (option)
                 {
-                    // NoEmployees and Role leave the layout untouched, so whatever the last option built
+                    // NoEmployees leaves the layout untouched, so whatever the last option built
                     // stays shown.
                     case EmployeePublishOption.NoEmployees:
                         break;
@@ -101,6 +101,7 @@ namespace Capture.Mobile.Views.CreateObservationViews
                         OptionsDisplayLayout.Children.Clear();
                         break;
                     case EmployeePublishOption.Role:
+                        DisplayRoleSelection();
                         break;
                 }
             }
@@ -189,6 +190,28 @@ namespace Capture.Mobile.Views.CreateObservationViews
                     }
                 };
             }
+
+            ListView roleList = new ListView
+            {
+                ItemsSource = stringItemsWrap,
+                ItemTemplate = new DataTemplate(() => new WrappedItemSelectionTemplate("Item")),
+                BackgroundColor = Color.White,
+            };
+
+            roleList.ItemSelected += (sender, e) =>
+            {
+                if (e.SelectedItem == null)
+                {
+                    return;
+                }
+
+                WrappedSelection<string> selection = (WrappedSelection<string>)e.SelectedItem;
+                selection.IsSelected = !selection.IsSelected;
+                ((ListView)sender).SelectedItem = null;
+            };
+
+            OptionsDisplayLayout.Children.Add(label);
+            OptionsDisplayLayout.Children.Add(roleList);
         }
 
         private async Task DisplayAllEmployees()

@@ -600,7 +600,7 @@ namespace CaptureApi
                 var amount = order.PriceExcludingVat + order.Vat + order.DeliveryFee;
                 var request = new PaymentRequestSummaryItem
                 {
-                    Id = Guid.NewGuid(), PersonaType = PaymentPersona.Organisation, PersonaId = c.O.Id, Description = "Order " + order.Id, DateCreated = DateTime.UtcNow,
+                    Id = Guid.NewGuid(), PersonaType = PaymentPersona.Organisation, PersonaId = c.O.Id, Description = c.Q("paymentDescription"), DateCreated = DateTime.UtcNow,
                     Amount = amount, PaymentRequestStatus = PaymentRequestStatus.Pending, OrderId = order.Id
                 };
                 c.O.PaymentRequests.Add(request);

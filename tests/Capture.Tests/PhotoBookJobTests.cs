@@ -272,7 +272,8 @@ namespace Capture.Tests
                 {
                     var org = store.Organisations[0];
                     Assert.StartsWith("pm_", org.PaymentCard.Id);
-                    Assert.Equal(22.78m, org.PaymentRequests.Single(r => r.OrderId == org.Orders.Single().Id).Amount);
+                    var request = org.PaymentRequests.Single(r => r.OrderId == org.Orders.Single().Id);
+                    Assert.Equal(("New Photobook Order", 22.78m), (request.Description, request.Amount));
                 }
                 app.Run("quit");
             }

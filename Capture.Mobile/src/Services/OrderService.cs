@@ -131,15 +131,14 @@ namespace Capture.Mobile.Services
         {
             PaymentIntent intent = null;
 
-            string url = TypedAppConfig.Current.BaseApiUrl + "order/{0}/finaliseorder";
+            string url = TypedAppConfig.Current.BaseApiUrl + "order/{0}/finaliseorder?paymentDescription={1}";
 
             using (var client = new DefaultHttpClient())
             {
                 try
                 {
 
-                    // orderId fills {0}; there is no placeholder in the template for
-                    // paymentDescription.
+                    // orderId fills {0} and paymentDescription {1}.
                     intent = await client.GetAsync<PaymentIntent>(url, HttpMethod.Post, orderId.ToString(), paymentDescription);
                 }
                 catch (Exception)

@@ -346,19 +346,23 @@ namespace Capture.Mobile.Views.PhotoBook
                                 return;
                             }
 
-                            // When there is no redirect, the payment is treated as done. Pay is
+                            // A confirmation with no redirect means the payment is done. Pay is
                             // then hidden so the same order cannot be submitted a second time from
-                            // this screen.
+                            // this screen. No confirmation at all is a failed payment.
                             if(confirmPayment != null && !String.IsNullOrEmpty(confirmPayment.RedirectToUrl))
                             {
                                 // The order id passed on is the constructor argument captured by
                                 // this lambda, which is the same value as _orderId.
                                 await SafeNavigate<PaymentAuthorisationModel>(new PaymentAuthorisationModel("Authorisation", confirmPayment.RedirectToUrl, orderId));
                             }
-                            else
+                            else if (confirmPayment != null)
                             {
                                 DisplayAlertRequest?.Invoke(this, "Payment successful for order.");
                                 Device.BeginInvokeOnMainThread(() => IsPayCommandVisible = false);
+                            }
+                            else
+                            {
+                                DisplayAlertRequest?.Invoke(this, "Payment failed for order.");
                             }
                         }
                         else

@@ -61,8 +61,7 @@ namespace Capture.Mobile.Views.PhotoBook
             // State; otherwise it stays empty.
             if (Application.Current is App && App.State != null)
             {
-                // With no preview images the page shows an alert and returns early, so BackCommand
-                // stays unset and base Init does not run.
+                // With no preview images the page shows an alert; the back button still works.
                 if (_photoBookDetails?.PreviewImageArtifacts != null && _photoBookDetails.PreviewImageArtifacts.Count > 0)
                 {
                     var imagesList = GetPreviewImages(_photoBookDetails.PreviewImageArtifacts);
@@ -71,7 +70,6 @@ namespace Capture.Mobile.Views.PhotoBook
                 else
                 {
                     DisplayAlertRequest?.Invoke(this, AppResources.NoArtifacts);
-                    return;
                 }
             }
             BackCommand = new BaseCommand(BackButtonPressed);

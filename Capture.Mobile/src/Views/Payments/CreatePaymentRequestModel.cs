@@ -487,8 +487,7 @@ namespace Capture.Mobile.Views.Payments
 
                                 // response.Message is treated as a comma-separated list of member
                                 // ids; a part that is not a valid Guid makes the Guid constructor
-                                // throw, and the catch below then swallows it, so no failure alert
-                                // is shown at all.
+                                // throw, and the catch below then shows the general failure alert.
                                 foreach (var a in response.Message.Split(',').ToList())
                                 {
                                     // Only ids that are also in SelectedMembers are named, so ids
@@ -522,7 +521,8 @@ namespace Capture.Mobile.Views.Payments
                 }
                 catch (Exception)
                 {
-                    //do nothing just catch
+                    await ((Page)this.GetCurrentPage<CreatePaymentRequestModel>()).DisplayAlert(AppResources.Attention,
+                        "An error occurred while creating new Payment Request. Please try again later.", AppResources.OkButton);
                 }
 
                 // This runs after the catch, so the loading indicator is hidden on the normal path

@@ -56,8 +56,8 @@ namespace Capture.Mobile.Views.PhotoBook
 
         protected void ModelReady(object sender, bool e)
         {
-            // Each time ModelReady fires, handlers are added to the current WrappedItems and
-            // another ItemSelected handler is added to the list.
+            // Each time ModelReady fires, handlers are added to the current WrappedItems; the
+            // list keeps a single ItemSelected handler.
             InitializeMultiSelect();
         }
 
@@ -90,19 +90,23 @@ namespace Capture.Mobile.Views.PhotoBook
                 };
             }
 
-            MembersList.ItemSelected += (object sender, SelectedItemChangedEventArgs e) =>
-            {
-                if (e.SelectedItem == null)
-                    return;
+            // Removed first, so a second ModelReady does not add a handler that flips the row back.
+            MembersList.ItemSelected -= MembersList_ItemSelected;
+            MembersList.ItemSelected += MembersList_ItemSelected;
+        }
 
-                var item = (e.SelectedItem as Capture.Common.Controls.WrappedSelection<Shared.ReadModels.MemberSummary>);
-                // Tapping anywhere on a row flips its switch. The switch's IsSelected change then
-                // reaches the PropertyChanged handler above, which updates SelectedMembers.
-                item.IsSelected = !item.IsSelected;
+        private void MembersList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem == null)
+                return;
 
-                // Deselect 
-                ((ListView)sender).SelectedItem = null;
-            };
+            var item = (e.SelectedItem as Capture.Common.Controls.WrappedSelection<Shared.ReadModels.MemberSummary>);
+            // Tapping anywhere on a row flips its switch. The switch's IsSelected change then
+            // reaches the PropertyChanged handler above, which updates SelectedMembers.
+            item.IsSelected = !item.IsSelected;
+
+            // Deselect 
+            ((ListView)sender).SelectedItem = null;
         }
 
         public void HideAndDisplayPhotoBook(object sender, bool displayPayments)

@@ -256,6 +256,13 @@ namespace Capture.Mobile.Views.PhotoBook
             await base.Init();
         }
 
+        internal override void OnNavigateAway()
+        {
+            // Init subscribes again when the list shows once more.
+            _subscriptionHandle?.Dispose();
+            base.OnNavigateAway();
+        }
+
         private void PreparePhotoBookList()
         {
             // Set at the start of every rebuild, including rebuilds triggered from the store

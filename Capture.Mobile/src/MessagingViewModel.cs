@@ -326,7 +326,7 @@ namespace Capture.Mobile
                 _messageSubscription.Dispose();
             }
 
-            MessagingCenter.Unsubscribe<object>(this, "FilterMessagingTimeLine");
+            MessagingCenter.Unsubscribe<object, MessageListType>(this, "FilterMessagingTimeLine");
             base.OnNavigateAway();
         }
 

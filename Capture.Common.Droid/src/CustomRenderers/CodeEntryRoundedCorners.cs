@@ -1,16 +1,17 @@
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
+using Capture.Common.Controls;
 using Capture.Common.Droid.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Entry), typeof(CodeEntryRoundedCorners))]
+[assembly: ExportRenderer(typeof(CodeEntry), typeof(CodeEntryRoundedCorners))]
 namespace Capture.Common.Droid.CustomRenderers
 {
     /// <summary>
-    /// Registered for every plain Entry. It always uses a white pill outline and wider letter
-    /// spacing.
+    /// Registered for CodeEntry, the registration code and PIN entry. It always uses a white pill
+    /// outline and wider letter spacing.
     /// </summary>
     public class CodeEntryRoundedCorners : EntryRenderer
     {

@@ -404,7 +404,6 @@ namespace WELVOTO.Mobile.Core.Services
                     // treat the message as success - we cannot reprocess
                     task.Completed = true;
                     task.InProcess = false;
-                    await _taskList.Update(task);
                     // UploadCompleted looks the task up again, deletes it and raises its
                     // completion events.
                     await UploadCompleted(task.OperatingSystemTaskId);
